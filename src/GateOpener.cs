@@ -1,0 +1,126 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Opens a level crossing barrier gate when the bus hits its trigger volume.
+/// </summary>
+public class GateOpener : MonoBehaviour
+{
+    /// <summary>
+    /// The gate which will be open and close. Make sure to set the pivot
+    /// point.
+    /// </summary>
+    public Transform gate;
+
+    /// <summary>
+    /// If true the gate is still opening or closing.
+    /// </summary>
+    private bool gateBussy;
+
+    /// <summary>
+    /// If true the gate has opened.
+    /// </summary>
+    private bool gateOpened;
+
+    /// <summary>
+    /// The direction of the object's lift. Use to negate.
+    /// </summary>
+    public float direction = 1;
+    
+    /// <summary>
+    /// Start is called on the frame when a script is enabled just before 
+    /// any of the Update methods is called the first time.
+    /// </summary>
+    void Start()
+    {
+        gateBussy = false;
+        gateOpened = false;
+
+        if(gate == null)
+        {
+            Debug.LogError("Gate could not be found");
+            // Disabling the component stops it from moving a null gate. Trigger callbacks still
+            // run on a disabled script, however.
+            this.enabled = false;
+        }
+    }
+
+    /// <summary>
+    /// OnTrigger Enter event does not support failsafe so use OnTriggerStay.
+    /// </summary>
+    /// <param name="collision"></param>
+    private void OnTriggerEnter(Collider collision) 
+    {
+        // Enter the coroutine on the first frame the be enteres the trigger volume
+        if (collision.tag == "BusTrigger" && !gateBussy && !gateOpened)
+        {
+            gateBussy = true;
+            StartCoroutine("GateOpening");
+        }
+    }
+
+    /// <summary>
+    /// Event called when the object is still inside the trigger volume.
+    /// </summary>
+    /// <param name="collision"></param>
+    void OnTriggerStay(Collider collision)
+    {        
+        // If the bus is still in the trigger volume (OnTriggerEnter failsafe)
+        if (collision.tag == "BusTrigger" && !gateBussy && !gateOpened)
+        {
+            gateBussy = true;
+            StartCoroutine("GateOpening");
+        }               
+    }
+
+    /// <summary>
+    /// Event called when the object leaves the trigger volume.
+    /// </summary>
+    /// <param name="collision"></param>
+    void OnTriggerExit(Collider collision)
+    {
+        // When the bus leaves the trigger volume
+        if (collision.tag == "BusTrigger" && !gateBussy && gateOpened)
+        {
+            gateBussy = true;
+            StartCoroutine("GateClosing");
+        }
+    }
+
+    IEnumerator GateOpening()
+    {
+        // The phase runs from about 1.67 to 4.67 rad, about pi/2 + 0.1 to 3pi/2 + 0.1, taking
+        // roughly 2 s at 1.5 rad/s. sin goes from near 1 to near -1, so the z angle goes from
+        // about 0° to about -90°, scaled by 45 and shifted by -45.
+        float value = 1.6666f;
+        
+        while (value < 4.666f)
+        {
+            value += Time.deltaTime * 1.5f;
+            float cosRot = Mathf.Sin(value);
+            // The direction field is never applied here, so the lift always turns toward negative
+            // z.
+            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, cosRot * 45 - 45);
+            yield return null;
+        }
+        
+        gateOpened = true;
+        gateBussy = false;
+    }
+
+    IEnumerator GateClosing()
+    {
+        float value = 4.6666f;
+
+        while (value > 1.666f)
+        {
+            value -= Time.deltaTime * 1.5f;
+            float cosRot = Mathf.Sin(value);
+            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, cosRot * 45 - 45);
+            yield return null;
+        }
+        
+        gateOpened = false;
+        gateBussy = false;
+    }
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+
+/// <summary>
+/// Spins a prop around one axis, only while it is visible.
+/// </summary>
+public class Rotator : MonoBehaviour
+{
+    public Transform objectToRotate;
+
+    public enum Axis { X, Y, Z }
+
+    public Axis myAxis;
+
+    /// <summary>
+    /// This field hides Behaviour.enabled, so the component itself is never switched off.
+    /// </summary>
+    private bool enabled = true;
+
+    void OnBecameVisible()
+    {
+        enabled = true;
+    }
+    void OnBecameInvisible()
+    {
+        enabled = false;
+    }
+
+    public float speed = 5.0f;
+        
+    void FixedUpdate()
+    {
+        if(!enabled) { return; }
+
+		// Reading the Euler angles back each step can wrap or flip near ±90 degrees on X.
+		float x = objectToRotate.eulerAngles.x;
+		float y = objectToRotate.eulerAngles.y;
+		float z = objectToRotate.eulerAngles.z;
+
+        switch(myAxis)
+        {
+            case Axis.X:
+                x +=  speed * Time.deltaTime;
+                break;
+            case Axis.Y:
+                y +=  speed * Time.deltaTime;
+                break;
+            case Axis.Z:
+                z +=  speed * Time.deltaTime;
+                break;
+        }
+
+		objectToRotate.eulerAngles = new Vector3(x, y, z);
+    }
+}
