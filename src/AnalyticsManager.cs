@@ -7,13 +7,12 @@ public class AnalyticsManager : MonoBehaviour {
 		instance =this;
     }
     /// <summary>
-    /// Events are skipped when no analytics instance exists.
+    /// Both hand on to WelbeVel.Analytics.AnalyticsManager, which logs to every analytics service.
     /// </summary>
     public void CreateEvent(string Category, string Name){
-        if (GoogleAnalyticsV4.instance != null) {
-            GoogleAnalyticsV4.instance.LogEvent(Category,Name,string.Empty,0);
-        }
+        WelbeVel.Analytics.AnalyticsManager.CreateEvent(Category, Name);
     }
     public void CreateScreen(string Name){
+        WelbeVel.Analytics.AnalyticsManager.CreateScreen(Name);
     }
 }

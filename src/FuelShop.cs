@@ -27,7 +27,7 @@ public class FuelShop : MonoBehaviour {
 
 
 
-    public void OpenFuelShop(bool isEmergency)
+    public void OpenFuelShop(bool isEmergency = false)
     {
         if (!GameData.instance.GameStarted)
             return;

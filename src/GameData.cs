@@ -11,7 +11,8 @@ public class GameData : MonoBehaviour
     {
         Realistic,
         Arcade,
-        FreeRide
+        FreeRide,
+        Demo
     }
     public static GameData instance;
 

@@ -29,7 +29,7 @@ namespace WelbeVel.Purchasing.Impl
 
             var obj = new PurchaseProduct();
             obj.SetProductId(productDefinition.id);
-            obj.SetProductType(productDefinition.type);
+            obj.SetProductType((PurchaseProductType)System.Enum.Parse(typeof(PurchaseProductType), productDefinition.type.ToString()));
             obj.SetCurrencyCode(productMetadata.isoCurrencyCode);
             var currencySymbol = string.Empty;
             obj.SetCurrencySymbol(currencySymbol);
