@@ -223,9 +223,8 @@ public class EmpireManager : MonoBehaviour {
 	}
 
 	public void OverduePay(){
-		// The difference is truncated toward zero, so partial days never count. When the loop
-		// count is zero or negative, no pay is made.
-		int daysTilNow = (int)(lastChecked - DateTime.Now).TotalDays;
+		// The difference is truncated toward zero, so partial days never count.
+		int daysTilNow = (int)(DateTime.Now - lastChecked).TotalDays;
 		Debug.Log (daysTilNow);
 		for (int i = 0; i < daysTilNow; i++) {
 			PayEmployees ();
@@ -252,8 +251,8 @@ public class EmpireManager : MonoBehaviour {
 		Debug.Log (loadedTime);
 		lastChecked = DateTime.FromBinary (loadedTime);
 		Debug.Log (lastChecked);
-		// Values below -1000 are treated as invalid, and the time falls back to now.
-		if(loadedTime < -1000){
+		// Zero (a time never set) is treated as invalid, and the time falls back to now.
+		if(loadedTime == 0){
 			lastChecked = DateTime.Now;
 		}
 

@@ -1,0 +1,353 @@
+// The start's typed commands (one per line, `#` starts a comment):
+//   call Component.Method [args]        public method of the first active component of that type
+//   call Name/Component.Method [args]   the same on the active GameObject with that name
+//   wait SECONDS                        run frames
+//   hold THROTTLE BRAKE STEER SECONDS   hold the dashboard pedals and steering, then release
+//   goto NAME                           put the bus at the named object's pose, run one frame
+//                                       (NAME may also be Component.Method returning an object, e.g.
+//                                       goto MissionManager.GetCurrentBusStop)
+//   key KEYCODE                         press a key for one frame
+//   show                                print the screen: active Texts, Toggles, Sliders, and the bus
+//   quit                                quit the application (Application.Quit)
+// Commands.Run returns everything printed while the command ran (Debug.Log lines too); it also goes to Console.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public class Commands
+	{
+		/// <summary>Set once a `quit` command has run.</summary>
+		public bool Quit { get; private set; }
+
+		/// <summary>Runs one command line; returns what it printed.</summary>
+		public string Run(string line)
+		{
+			StringWriter captured = new StringWriter();
+			TextWriter original = Console.Out;
+			Console.SetOut(new Tee(original, captured));
+			try
+			{
+				Execute(line);
+			}
+			catch (Exception e)
+			{
+				PrintError(e);
+			}
+			finally
+			{
+				Console.Out.Flush();
+				Console.SetOut(original);
+			}
+			return captured.ToString();
+		}
+
+		static void PrintError(Exception e)
+		{
+			while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+			// The first stack line outside the runtime's own code says where the game failed.
+			string[] lines = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
+			string first = lines.FirstOrDefault(l => !l.StartsWith("at System.")) ?? lines.FirstOrDefault() ?? "";
+			Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message + (first.Length > 0 ? " (" + first + ")" : ""));
+		}
+
+		void Execute(string line)
+		{
+			int hash = line.IndexOf('#');
+			if (hash >= 0) line = line.Substring(0, hash);
+			List<string> words = Split(line.Trim());
+			if (words.Count == 0) return;
+			string cmd = words[0].ToLowerInvariant();
+			List<string> args = words.Skip(1).ToList();
+			switch (cmd)
+			{
+				case "call": Call(args); break;
+				case "wait": Frames(Num(args, 0), null); break;
+				case "hold":
+					if (args.Count < 4) throw new ArgumentException("usage: hold THROTTLE BRAKE STEER SECONDS");
+					Hold(Num(args, 0), Num(args, 1), Num(args, 2), Num(args, 3));
+					break;
+				case "goto": Goto(string.Join(" ", args)); break;
+				case "key":
+					if (args.Count < 1) throw new ArgumentException("usage: key KEYCODE");
+					Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), args[0], true));
+					Step();
+					break;
+				case "show": Show(); break;
+				case "quit":
+					Quit = true;
+					Application.Quit();
+					break;
+				default: throw new ArgumentException("unknown command '" + cmd + "'");
+			}
+		}
+
+		static float Num(List<string> args, int i)
+		{
+			if (i >= args.Count) throw new ArgumentException("missing number");
+			return float.Parse(args[i], CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>Words split on spaces; "double quotes" keep spaces.</summary>
+		static List<string> Split(string line)
+		{
+			List<string> words = new List<string>();
+			StringBuilder cur = new StringBuilder();
+			bool quoted = false, any = false;
+			foreach (char ch in line)
+			{
+				if (ch == '"') { quoted = !quoted; any = true; continue; }
+				if (char.IsWhiteSpace(ch) && !quoted)
+				{
+					if (any) words.Add(cur.ToString());
+					cur.Clear();
+					any = false;
+					continue;
+				}
+				cur.Append(ch);
+				any = true;
+			}
+			if (any) words.Add(cur.ToString());
+			return words;
+		}
+
+		// ------------------------------------------------------------ frames
+
+		/// <summary>One frame; an exception from a game script is printed and the run goes on.</summary>
+		static void Step()
+		{
+			try { Engine.Step(); }
+			catch (Exception e) { PrintError(e); }
+		}
+
+		/// <summary>Frames for `seconds` of unscaled time (0.02 s each); before each, perFrame runs.</summary>
+		static void Frames(float seconds, Action perFrame)
+		{
+			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / 0.02f));
+			for (int i = 0; i < frames; i++)
+			{
+				if (perFrame != null) perFrame();
+				Step();
+			}
+		}
+
+		/// <summary>The dashboard pedals go through InterfaceManager (brake lights) when it is up, steering to GameData.</summary>
+		static void SetInputs(float throttle, float brake, float steer)
+		{
+			if (GameData.instance == null) throw new InvalidOperationException("no GameData");
+			if (InterfaceManager.instance != null && GameData.instance.curPlayer != null)
+			{
+				InterfaceManager.instance.UpdateThrottle(throttle);
+				InterfaceManager.instance.UpdateBrake(brake);
+			}
+			else
+			{
+				GameData.instance.UpdateThrottle(throttle);
+				GameData.instance.UpdateBrake(brake);
+			}
+			GameData.instance.UpdateSteerInput(steer);
+		}
+
+		static void Hold(float throttle, float brake, float steer, float seconds)
+		{
+			try
+			{
+				Frames(seconds, () => SetInputs(throttle, brake, steer));
+			}
+			finally
+			{
+				SetInputs(0, 0, 0);
+			}
+		}
+
+		// ------------------------------------------------------------ call
+
+		static Type FindType(string name)
+		{
+			Type best = null;
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try { types = a.GetTypes(); }
+				catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+				foreach (Type t in types)
+				{
+					if (!typeof(Component).IsAssignableFrom(t)) continue;
+					if (t.FullName == name) return t;
+					if (t.Name == name && (best == null || a.GetName().Name.StartsWith("Assembly"))) best = t;
+				}
+			}
+			return best;
+		}
+
+		static void Call(List<string> args)
+		{
+			Invoke(args, true);
+		}
+
+		/// <summary>Calls [Name/]Component.Method with text arguments; returns what it returned.</summary>
+		static object Invoke(List<string> args, bool print = false)
+		{
+			if (args.Count == 0) throw new ArgumentException("usage: call [Name/]Component.Method [args]");
+			string target = args[0];
+			string objectName = null;
+			int slash = target.LastIndexOf('/');
+			if (slash >= 0)
+			{
+				objectName = target.Substring(0, slash);
+				target = target.Substring(slash + 1);
+			}
+			int dot = target.LastIndexOf('.');
+			if (dot <= 0) throw new ArgumentException("expected Component.Method, got '" + target + "'");
+			string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+			Type type = FindType(typeName);
+			if (type == null) throw new ArgumentException("no component type '" + typeName + "'");
+
+			Component comp = null;
+			foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(type))
+			{
+				Component c = o as Component;
+				if (c == null) continue;
+				if (objectName == null || c.gameObject.name == objectName || Path(c.transform).EndsWith(objectName)) { comp = c; break; }
+			}
+			if (comp == null) throw new ArgumentException("no active " + typeName + (objectName != null ? " on '" + objectName + "'" : ""));
+
+			List<string> values = args.Skip(1).ToList();
+			MethodInfo method = null;
+			object[] parsed = null;
+			string lastError = null;
+			foreach (MethodInfo m in type.GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == methodName))
+			{
+				ParameterInfo[] ps = m.GetParameters();
+				int required = ps.Count(p => !p.IsOptional);
+				if (values.Count < required || values.Count > ps.Length) continue;
+				try
+				{
+					object[] a = new object[ps.Length];
+					for (int i = 0; i < ps.Length; i++)
+						a[i] = i < values.Count ? Parse(values[i], ps[i].ParameterType) : ps[i].DefaultValue;
+					method = m;
+					parsed = a;
+					break;
+				}
+				catch (Exception e) { lastError = e.Message; }
+			}
+			if (method == null)
+				throw new ArgumentException("no public " + typeName + "." + methodName + " taking " + values.Count + " argument(s)" + (lastError != null ? ": " + lastError : ""));
+			object result = method.Invoke(comp, parsed);
+			if (print && method.ReturnType != typeof(void)) Console.WriteLine("=> " + Describe(result));
+			return result;
+		}
+
+		static object Parse(string s, Type t)
+		{
+			if (t == typeof(string)) return s;
+			if (t == typeof(int)) return int.Parse(s, CultureInfo.InvariantCulture);
+			if (t == typeof(float)) return float.Parse(s, CultureInfo.InvariantCulture);
+			if (t == typeof(double)) return double.Parse(s, CultureInfo.InvariantCulture);
+			if (t == typeof(long)) return long.Parse(s, CultureInfo.InvariantCulture);
+			if (t == typeof(bool)) return s == "1" || bool.Parse(s);
+			if (t.IsEnum) return Enum.Parse(t, s, true);
+			throw new ArgumentException("cannot pass a " + t.Name + " from text");
+		}
+
+		static string Describe(object o)
+		{
+			if (o == null) return "null";
+			if (o is UnityEngine.Object uo) return uo == null ? "null (destroyed)" : uo.name + " (" + o.GetType().Name + ")";
+			if (o is float f) return f.ToString("0.###", CultureInfo.InvariantCulture);
+			if (o is System.Collections.ICollection col) return o.GetType().Name + " (" + col.Count + ")";
+			return o.ToString();
+		}
+
+		// ------------------------------------------------------------ goto
+
+		static void Goto(string name)
+		{
+			if (string.IsNullOrEmpty(name)) throw new ArgumentException("usage: goto NAME");
+			GameObject target = SceneBuilder.FindObject(name);
+			if (target == null)
+				foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+					if (t.gameObject.name == name) { target = t.gameObject; break; }
+			if (target == null && name.Contains("."))
+			{
+				// `goto Component.Method` goes to the object a method returns (e.g. MissionManager.GetCurrentBusStop).
+				object r = Invoke(new List<string> { name });
+				if (r is Component rc && rc != null) target = rc.gameObject;
+				else if (r is GameObject rg && rg != null) target = rg;
+			}
+			if (target == null) throw new ArgumentException("no object named '" + name + "'");
+			BusPlayer bus = (GameData.instance != null ? GameData.instance.curPlayer as BusPlayer : null) ?? UnityEngine.Object.FindObjectOfType<BusPlayer>();
+			if (bus == null) throw new InvalidOperationException("no bus in the game");
+			Rigidbody body = bus.GetComponent<Rigidbody>();
+			if (body != null)
+			{
+				body.velocity = Vector3.zero;
+				body.angularVelocity = Vector3.zero;
+			}
+			bus.transform.position = target.transform.position;
+			bus.transform.rotation = target.transform.rotation;
+			Step();
+			Console.WriteLine("bus at " + Vec(bus.transform.position) + " (" + name + ")");
+		}
+
+		// ------------------------------------------------------------ show
+
+		/// <summary>Hierarchy path of a transform, root first.</summary>
+		public static string Path(Transform t)
+		{
+			string p = t.gameObject.name;
+			for (Transform x = t.parent; x != null; x = x.parent) p = x.gameObject.name + "/" + p;
+			return p;
+		}
+
+		static string Vec(Vector3 v)
+		{
+			return string.Format(CultureInfo.InvariantCulture, "({0:0.#}, {1:0.#}, {2:0.#})", v.x, v.y, v.z);
+		}
+
+		static void Show()
+		{
+			foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>())
+			{
+				if (!t.enabled) continue;
+				Console.WriteLine(Path(t.transform) + ": " + (t.text ?? "").Replace("\n", "\\n"));
+			}
+			foreach (Toggle t in UnityEngine.Object.FindObjectsOfType<Toggle>())
+				Console.WriteLine(Path(t.transform) + ": [" + (t.isOn ? "x" : " ") + "]" + (t.interactable ? "" : " (locked)"));
+			foreach (Slider s in UnityEngine.Object.FindObjectsOfType<Slider>())
+				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}: {1:0.##} of {2:0.##}..{3:0.##}", Path(s.transform), s.value, s.minValue, s.maxValue));
+			GameData gd = GameData.instance;
+			if (gd == null) return;
+			string line = string.Format(CultureInfo.InvariantCulture, "bus: speed {0:0.#} km/h, fuel {1:0.#}/{2:0.#}, health {3:0.#}/{4:0.#} (bus health {5:0.#}), happiness {6:0.##}",
+				gd.Speed, gd.Fuel, gd.MaxFuel, gd.Health, gd.MaxHealth, gd.BusHealth, gd.Happiness);
+			if (gd.curPlayer != null)
+			{
+				PassengerManager pm = gd.curPlayer.GetComponent<PassengerManager>();
+				if (pm != null) line += string.Format(CultureInfo.InvariantCulture, " (passengers {0:0.##})", pm.GlobalPassengerHappiness);
+				line += ", at " + Vec(gd.curPlayer.transform.position) + ", block " + (gd.curBlock != null ? gd.curBlock.name : "-");
+			}
+			else line += ", not driving";
+			Console.WriteLine(line);
+		}
+
+		/// <summary>Writes to two writers (the console and the capture of one command).</summary>
+		class Tee : TextWriter
+		{
+			readonly TextWriter a, b;
+			public Tee(TextWriter a, TextWriter b) { this.a = a; this.b = b; }
+			public override Encoding Encoding { get { return a.Encoding; } }
+			public override void Write(char value) { a.Write(value); b.Write(value); }
+			public override void Write(string value) { a.Write(value); b.Write(value); }
+			public override void WriteLine(string value) { a.WriteLine(value); b.WriteLine(value); }
+			public override void Flush() { a.Flush(); b.Flush(); }
+		}
+	}
+}

@@ -1,0 +1,237 @@
+// Stand-in for UnityEngine's physics: colliders, Rigidbody, trigger/collision messages and Raycast (Unity is not on this machine).
+// Plain: boxes overlap-tested as world-space axis-aligned boxes each fixed step; no gravity, no contact response.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
+        FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+    }
+
+    /// <summary>Base collider: a local box (center, size) on its object.</summary>
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+        internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
+        internal virtual Vector3 LocalSize { get { return Vector3.one; } }
+        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(true); } }
+        /// <summary>World-space axis-aligned box around the collider.</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3 c = LocalCenter, h = LocalSize * 0.5f;
+                Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
+                for (int i = 0; i < 8; i++)
+                {
+                    var p = transform.TransformPoint(c + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z));
+                    min = Vector3.Min(min, p); max = Vector3.Max(max, p);
+                }
+                return new Bounds((min + max) * 0.5f, max - min);
+            }
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+        internal override Vector3 LocalCenter { get { return center; } }
+        internal override Vector3 LocalSize { get { return size; } }
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity;
+        public Vector3 angularVelocity;
+        public float mass = 1f;
+        public float drag;
+        public float angularDrag = 0.05f;
+        public bool isKinematic;
+        public bool useGravity = true;
+        public bool detectCollisions = true;
+        public RigidbodyConstraints constraints;
+        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+        public void MovePosition(Vector3 p) { transform.position = p; }
+        public void MoveRotation(Quaternion q) { transform.rotation = q; }
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic) return;
+            float dt = Time.fixedDeltaTime, m = mass > 0 ? mass : 1f;
+            velocity += mode == ForceMode.Force ? force * dt / m : mode == ForceMode.Acceleration ? force * dt : mode == ForceMode.Impulse ? force / m : force;
+        }
+
+        internal void Move(float dt)
+        {
+            if (isKinematic) return;
+            var c = constraints;
+            if ((c & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0;
+            if ((c & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0;
+            if ((c & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0;
+            if ((c & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation) angularVelocity = Vector3.zero;
+            if (drag > 0) velocity *= Math.Max(0f, 1f - drag * dt);
+            if (velocity.sqrMagnitude > 0) transform.position += velocity * dt;
+            float w = angularVelocity.magnitude;
+            if (w > 0) transform.rotation = Quaternion.AngleAxis(w * Mathf.Rad2Deg * dt, angularVelocity / w) * transform.rotation;
+        }
+    }
+
+    /// <summary>What OnCollisionEnter/Stay/Exit receive: the other collider and the relative velocity.</summary>
+    public class Collision
+    {
+        public Vector3 relativeVelocity { get; internal set; }
+        public Collider collider { get; internal set; }
+        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
+        public GameObject gameObject { get { return collider.gameObject; } }
+        public Transform transform { get { return collider.transform; } }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point;
+        public Vector3 normal;
+        public float distance;
+        public Collider collider { get; internal set; }
+        public Transform transform { get { return collider == null ? null : collider.transform; } }
+        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = ~(1 << 2);
+        public const int AllLayers = ~0;
+        sealed class Contact { public Collider a, b; public bool trigger; }
+        static Dictionary<(int, int), Contact> contacts = new Dictionary<(int, int), Contact>();
+
+        internal static void Clear() { contacts = new Dictionary<(int, int), Contact>(); cached = new List<Collider>(); cachedFrame = -1; }
+
+        static List<Collider> cached = new List<Collider>();
+        static List<Bounds> boxes = new List<Bounds>();
+        static int cachedFrame = -1;
+
+        /// <summary>Enabled colliders on active objects and their world boxes, taken once a frame (and at each physics step).</summary>
+        static List<Collider> Live(bool refresh = false)
+        {
+            if (!refresh && cachedFrame == Time.frameCount) return cached;
+            cached = new List<Collider>();
+            foreach (var g in Engine.objects)
+                if (!g.destroyed && g.activeInHierarchy)
+                    foreach (var c in g.comps) if (c is Collider col && col.enabled) cached.Add(col);
+            boxes = cached.ConvertAll(c => c.bounds);
+            cachedFrame = Time.frameCount;
+            return cached;
+        }
+        static bool Valid(Collider c) { return c && c.enabled && c.gameObject.activeInHierarchy; }
+
+        /// <summary>One fixed step: moves bodies by their velocity, then sends trigger and collision messages.</summary>
+        internal static void Simulate(float dt)
+        {
+            foreach (var g in Engine.objects.ToArray())
+                if (!g.destroyed && g.activeInHierarchy)
+                    foreach (var c in g.comps.ToArray()) if (c is Rigidbody rb) rb.Move(dt);
+
+            var cols = Live(true);
+            var bodies = cols.ConvertAll(c => c.attachedRigidbody);
+            var now = new Dictionary<(int, int), Contact>();
+            for (int i = 0; i < cols.Count; i++)
+            {
+                Rigidbody ra = bodies[i];
+                if (ra == null || !ra.detectCollisions) continue;
+                for (int j = 0; j < cols.Count; j++)
+                {
+                    Rigidbody rb = bodies[j];
+                    if (j == i || ra == rb || (rb != null && (j < i || !rb.detectCollisions))) continue;
+                    bool trigger = cols[i].isTrigger || cols[j].isTrigger;
+                    if (!trigger && ra.isKinematic && (rb == null || rb.isKinematic)) continue;
+                    if (!Overlap(boxes[i], boxes[j])) continue;
+                    var key = cols[i].id < cols[j].id ? (cols[i].id, cols[j].id) : (cols[j].id, cols[i].id);
+                    now[key] = new Contact { a = cols[i], b = cols[j], trigger = trigger };
+                }
+            }
+            var before = contacts;
+            contacts = now;
+            foreach (var kv in now)
+                Send(kv.Value, before.ContainsKey(kv.Key) ? "Stay" : "Enter");
+            foreach (var kv in before)
+                if (!now.ContainsKey(kv.Key) && Valid(kv.Value.a) && Valid(kv.Value.b)) Send(kv.Value, "Exit");
+        }
+
+        static bool Overlap(Bounds a, Bounds b)
+        {
+            Vector3 amin = a.min, amax = a.max, bmin = b.min, bmax = b.max;
+            return amin.x < bmax.x && bmin.x < amax.x && amin.y < bmax.y && bmin.y < amax.y && amin.z < bmax.z && bmin.z < amax.z;
+        }
+
+        static void Send(Contact k, string phase)
+        {
+            if (!Valid(k.a) || !Valid(k.b)) return;
+            SendSide(k.a, k.b, k.trigger, phase);
+            if (Valid(k.a) && Valid(k.b)) SendSide(k.b, k.a, k.trigger, phase);
+        }
+
+        /// <summary>Sends to the scripts on <paramref name="self"/>'s object and on its rigidbody's object.</summary>
+        static void SendSide(Collider self, Collider other, bool trigger, string phase)
+        {
+            object arg = other;
+            if (!trigger)
+            {
+                var rs = self.attachedRigidbody; var ro = other.attachedRigidbody;
+                arg = new Collision { collider = other, relativeVelocity = (rs == null ? Vector3.zero : rs.velocity) - (ro == null ? Vector3.zero : ro.velocity) };
+            }
+            string msg = (trigger ? "OnTrigger" : "OnCollision") + phase;
+            var targets = new List<GameObject> { self.gameObject };
+            var body = self.attachedRigidbody;
+            if (body != null && body.gameObject != self.gameObject) targets.Add(body.gameObject);
+            foreach (var g in targets)
+                foreach (var c in g.comps.ToArray())
+                    if (c is MonoBehaviour mb && !mb.destroyed && g.activeInHierarchy) Engine.Call(mb, msg, arg);
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(origin, direction, out _, float.PositiveInfinity, DefaultRaycastLayers); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask = DefaultRaycastLayers) { return Raycast(origin, direction, out _, maxDistance, layerMask); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
+        /// <summary>Nearest enabled collider on a layer in <paramref name="layerMask"/> whose box the ray enters within maxDistance.</summary>
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            hitInfo = default(RaycastHit);
+            var d = direction.normalized;
+            if (d.sqrMagnitude == 0) return false;
+            float best = maxDistance; bool hit = false;
+            var cols = Live();
+            for (int i = 0; i < cols.Count; i++)
+            {
+                var c = cols[i];
+                if (!c || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (!Slab(origin, d, boxes[i].min, boxes[i].max, out float t, out Vector3 n) || t > best) continue;
+                best = t; hit = true;
+                hitInfo = new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c };
+            }
+            return hit;
+        }
+
+        static bool Slab(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float tEnter, out Vector3 normal)
+        {
+            tEnter = 0; normal = Vector3.zero;
+            float tExit = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                float oi = o[i], di = d[i];
+                if (Math.Abs(di) < 1e-9f) { if (oi < min[i] || oi > max[i]) return false; continue; }
+                float t1 = (min[i] - oi) / di, t2 = (max[i] - oi) / di;
+                var axis = Vector3.zero; axis[i] = di > 0 ? -1 : 1;
+                if (t1 > t2) { var s = t1; t1 = t2; t2 = s; }
+                if (t1 > tEnter) { tEnter = t1; normal = axis; }
+                tExit = Math.Min(tExit, t2);
+                if (tEnter > tExit) return false;
+            }
+            return true;
+        }
+    }
+}
