@@ -286,14 +286,19 @@ namespace Host
 			if (target == null) throw new ArgumentException("no object named '" + name + "'");
 			BusPlayer bus = (GameData.instance != null ? GameData.instance.curPlayer as BusPlayer : null) ?? UnityEngine.Object.FindObjectOfType<BusPlayer>();
 			if (bus == null) throw new InvalidOperationException("no bus in the game");
+			// The bus keeps its speed, turned to the new heading, as if it had driven there.
 			Rigidbody body = bus.GetComponent<Rigidbody>();
+			Quaternion turn = target.transform.rotation * Quaternion.Inverse(bus.transform.rotation);
 			if (body != null)
 			{
-				body.velocity = Vector3.zero;
+				body.velocity = turn * body.velocity;
 				body.angularVelocity = Vector3.zero;
 			}
 			bus.transform.position = target.transform.position;
 			bus.transform.rotation = target.transform.rotation;
+			// Driving there would have moved the active blocks along (WorldManager checks every 12 fixed steps).
+			if (GameData.instance != null && GameData.instance.GameStarted && WorldManager.instance != null && GameData.instance.curPlayer == bus)
+				WorldManager.instance.SetWorld();
 			Step();
 			Console.WriteLine("bus at " + Vec(bus.transform.position) + " (" + name + ")");
 		}
@@ -332,7 +337,8 @@ namespace Host
 			{
 				PassengerManager pm = gd.curPlayer.GetComponent<PassengerManager>();
 				if (pm != null) line += string.Format(CultureInfo.InvariantCulture, " (passengers {0:0.##})", pm.GlobalPassengerHappiness);
-				line += ", at " + Vec(gd.curPlayer.transform.position) + ", block " + (gd.curBlock != null ? gd.curBlock.name : "-");
+				line += ", at " + Vec(gd.curPlayer.transform.position) + ", block " + (gd.curBlock != null ? gd.curBlock.name : "-")
+					+ ", traffic " + UnityEngine.Object.FindObjectsOfType<NPC>().Length;
 			}
 			else line += ", not driving";
 			Console.WriteLine(line);

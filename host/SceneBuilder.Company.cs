@@ -44,7 +44,10 @@ namespace Host
 			}
 
 			EmpireManager em = Add<EmpireManager>("EmpireManager", Managers);
-			EmployeeManager emp = Add<EmployeeManager>("EmployeeManager", Managers);
+			// Start runs in creation order, and Account.Start (EmpireManager.PreLoad: overdue wages, employee
+			// count) needs the employees that EmployeeManager.Start loads: so it sits on the Managers root,
+			// made before the Account.
+			EmployeeManager emp = Managers.gameObject.AddComponent<EmployeeManager>();
 			JobManager jm = Add<JobManager>("JobManager", Managers);
 			MapManager mm = Add<MapManager>("MapManager", Managers);
 			CityDatabase cities = Add<CityDatabase>("CityDatabase", Managers);

@@ -582,18 +582,18 @@ namespace Host
 
 		/// <summary>
 		/// The driving tutorial's windows, one per tutState, with the button each one has: N = next window
-		/// (CloseAndNext), C = close and wait for the bus (CloseTutorialWindow), F = finish, - = none
-		/// (state 5 waits for the passengers and the doors).
+		/// (CloseAndNext), C = close and resume (CloseTutorialWindow; the bus, a stop or a trigger opens
+		/// the next one), F = finish, - = none (state 5 moves on by itself once everyone is in).
 		/// </summary>
 		static readonly (string text, char button)[] TutorialSteps =
 		{
 			("Welcome to the bus driving school!", 'N'),
 			("Drive to the bus stop ahead. Use the pedals and steer.", 'C'),
-			("You have reached the bus stop.", 'N'),
-			("The minimap shows the road around you.", 'N'),
+			("This is the bus stop. Open the doors with the door button, and close them when everyone is in.", 'C'),
+			("All passengers are in.", 'N'),
 			("Switch the view with the camera buttons.", 'N'),
-			("Open the doors with the door button and let the passengers in.", '-'),
-			("Everyone is in. Close the doors.", 'N'),
+			("Check that the doors are closed.", '-'),
+			("Close the doors before you drive on.", 'N'),
 			("Follow the GPS route on the minimap.", 'C'),
 			("Low on fuel? Stop at a gas station to refuel.", 'C'),
 			("Drive to the last stop and stop there.", 'C'),

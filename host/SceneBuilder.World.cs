@@ -277,6 +277,7 @@ namespace Host
 		/// <summary>A speed camera across the eastbound lane of the west arm, with its HUD flash, icons and fine text.</summary>
 		static void BuildSpeedingCamera(RoadBlock rb)
 		{
+			rb.SpeedLimit = 30;   // a 30 zone, so a bus at ordinary speed gets flashed
 			GameObject go = Make("SpeedingCamera", rb.transform, typeof(BoxCollider), typeof(AudioSource));
 			LanePose(go.transform, rb.transform.position, Vector3.left, 60);
 			BoxCollider b = go.GetComponent<BoxCollider>();

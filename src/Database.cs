@@ -55,7 +55,6 @@ public class Database : MonoBehaviour
             PlayerPrefs.SetInt("TruckTires" + i, stats.TiresUpgradeCounter);
             PlayerPrefs.SetInt("TruckExhaust" + i, stats.ExhaustUpgradeCounter);
         }
-        PlayerPrefs.Save();
     }
 
     /// <summary>
@@ -86,7 +85,6 @@ public class Database : MonoBehaviour
             PlayerPrefs.SetInt("DailyCooldownStartDay" + i, daily.cooldownStartDay);
             PlayerPrefs.SetInt("DailyCooldownStartTime" + i, daily.cooldownStartTime);
         }
-        PlayerPrefs.Save();
     }
 
     void LoadDailies()

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's physics: colliders, Rigidbody, trigger/collision messages and Raycast (Unity is not on this machine).
-// Plain: boxes overlap-tested as world-space axis-aligned boxes each fixed step; no gravity, no contact response.
+// Plain: boxes overlap-tested as world-space oriented boxes each fixed step; no gravity, no contact response.
 using System;
 using System.Collections.Generic;
 
@@ -35,6 +35,66 @@ namespace UnityEngine
                 }
                 return new Bounds((min + max) * 0.5f, max - min);
             }
+        }
+        /// <summary>The collider as a world-space oriented box.</summary>
+        internal Box WorldBox()
+        {
+            var t = transform; var q = t.rotation; var s = Vector3.Scale(LocalSize, t.lossyScale) * 0.5f;
+            return new Box
+            {
+                c = t.TransformPoint(LocalCenter),
+                u = new[] { q * Vector3.right, q * Vector3.up, q * Vector3.forward },
+                e = new[] { Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z) }
+            };
+        }
+    }
+
+    /// <summary>An oriented box: center, unit axes, half extents.</summary>
+    internal struct Box
+    {
+        public Vector3 c; public Vector3[] u; public float[] e;
+
+        /// <summary>Separating-axis test of two oriented boxes (touching is not overlapping).</summary>
+        public static bool Overlap(Box a, Box b)
+        {
+            var R = new float[3, 3]; var A = new float[3, 3]; var t = new float[3];
+            var d = b.c - a.c;
+            for (int i = 0; i < 3; i++)
+            {
+                t[i] = Vector3.Dot(d, a.u[i]);
+                for (int j = 0; j < 3; j++) { R[i, j] = Vector3.Dot(a.u[i], b.u[j]); A[i, j] = Math.Abs(R[i, j]) + 1e-6f; }
+            }
+            for (int i = 0; i < 3; i++)
+                if (Math.Abs(t[i]) >= a.e[i] + b.e[0] * A[i, 0] + b.e[1] * A[i, 1] + b.e[2] * A[i, 2]) return false;
+            for (int j = 0; j < 3; j++)
+                if (Math.Abs(t[0] * R[0, j] + t[1] * R[1, j] + t[2] * R[2, j]) >= a.e[0] * A[0, j] + a.e[1] * A[1, j] + a.e[2] * A[2, j] + b.e[j]) return false;
+            for (int i = 0; i < 3; i++)
+                for (int j = 0; j < 3; j++)
+                {
+                    int i1 = (i + 1) % 3, i2 = (i + 2) % 3, j1 = (j + 1) % 3, j2 = (j + 2) % 3;
+                    float ra = a.e[i1] * A[i2, j] + a.e[i2] * A[i1, j], rb = b.e[j1] * A[i, j2] + b.e[j2] * A[i, j1];
+                    if (Math.Abs(t[i2] * R[i1, j] - t[i1] * R[i2, j]) >= ra + rb) return false;
+                }
+            return true;
+        }
+
+        /// <summary>Distance along a unit ray to where it enters the box.</summary>
+        public bool Ray(Vector3 o, Vector3 dir, out float tEnter, out Vector3 normal)
+        {
+            tEnter = 0; normal = Vector3.zero;
+            float tExit = float.PositiveInfinity;
+            var p = o - c;
+            for (int i = 0; i < 3; i++)
+            {
+                float oi = Vector3.Dot(p, u[i]), di = Vector3.Dot(dir, u[i]);
+                if (Math.Abs(di) < 1e-9f) { if (oi < -e[i] || oi > e[i]) return false; continue; }
+                float t1 = (-e[i] - oi) / di, t2 = (e[i] - oi) / di;
+                if (t1 > t2) { var s = t1; t1 = t2; t2 = s; }
+                if (t1 > tEnter) { tEnter = t1; normal = di > 0 ? -u[i] : u[i]; }
+                tExit = Math.Min(tExit, t2);
+                if (tEnter > tExit) return false;
+            }
+            return tEnter > 0;   // a ray starting inside a box does not hit it, as in Unity
         }
     }
 
@@ -113,7 +173,7 @@ namespace UnityEngine
         internal static void Clear() { contacts = new Dictionary<(int, int), Contact>(); cached = new List<Collider>(); cachedFrame = -1; }
 
         static List<Collider> cached = new List<Collider>();
-        static List<Bounds> boxes = new List<Bounds>();
+        static List<Box> boxes = new List<Box>();
         static int cachedFrame = -1;
 
         /// <summary>Enabled colliders on active objects and their world boxes, taken once a frame (and at each physics step).</summary>
@@ -124,7 +184,7 @@ namespace UnityEngine
             foreach (var g in Engine.objects)
                 if (!g.destroyed && g.activeInHierarchy)
                     foreach (var c in g.comps) if (c is Collider col && col.enabled) cached.Add(col);
-            boxes = cached.ConvertAll(c => c.bounds);
+            boxes = cached.ConvertAll(c => c.WorldBox());
             cachedFrame = Time.frameCount;
             return cached;
         }
@@ -150,7 +210,7 @@ namespace UnityEngine
                     if (j == i || ra == rb || (rb != null && (j < i || !rb.detectCollisions))) continue;
                     bool trigger = cols[i].isTrigger || cols[j].isTrigger;
                     if (!trigger && ra.isKinematic && (rb == null || rb.isKinematic)) continue;
-                    if (!Overlap(boxes[i], boxes[j])) continue;
+                    if (!Box.Overlap(boxes[i], boxes[j])) continue;
                     var key = cols[i].id < cols[j].id ? (cols[i].id, cols[j].id) : (cols[j].id, cols[i].id);
                     now[key] = new Contact { a = cols[i], b = cols[j], trigger = trigger };
                 }
@@ -161,12 +221,6 @@ namespace UnityEngine
                 Send(kv.Value, before.ContainsKey(kv.Key) ? "Stay" : "Enter");
             foreach (var kv in before)
                 if (!now.ContainsKey(kv.Key) && Valid(kv.Value.a) && Valid(kv.Value.b)) Send(kv.Value, "Exit");
-        }
-
-        static bool Overlap(Bounds a, Bounds b)
-        {
-            Vector3 amin = a.min, amax = a.max, bmin = b.min, bmax = b.max;
-            return amin.x < bmax.x && bmin.x < amax.x && amin.y < bmax.y && bmin.y < amax.y && amin.z < bmax.z && bmin.z < amax.z;
         }
 
         static void Send(Contact k, string phase)
@@ -197,7 +251,7 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(origin, direction, out _, float.PositiveInfinity, DefaultRaycastLayers); }
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask = DefaultRaycastLayers) { return Raycast(origin, direction, out _, maxDistance, layerMask); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
-        /// <summary>Nearest enabled collider on a layer in <paramref name="layerMask"/> whose box the ray enters within maxDistance.</summary>
+        /// <summary>Nearest enabled collider on a layer in <paramref name="layerMask"/> whose box the ray meets within maxDistance.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = default(RaycastHit);
@@ -209,29 +263,11 @@ namespace UnityEngine
             {
                 var c = cols[i];
                 if (!c || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (!Slab(origin, d, boxes[i].min, boxes[i].max, out float t, out Vector3 n) || t > best) continue;
+                if (!boxes[i].Ray(origin, d, out float t, out Vector3 n) || t > best) continue;
                 best = t; hit = true;
                 hitInfo = new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c };
             }
             return hit;
-        }
-
-        static bool Slab(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float tEnter, out Vector3 normal)
-        {
-            tEnter = 0; normal = Vector3.zero;
-            float tExit = float.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                float oi = o[i], di = d[i];
-                if (Math.Abs(di) < 1e-9f) { if (oi < min[i] || oi > max[i]) return false; continue; }
-                float t1 = (min[i] - oi) / di, t2 = (max[i] - oi) / di;
-                var axis = Vector3.zero; axis[i] = di > 0 ? -1 : 1;
-                if (t1 > t2) { var s = t1; t1 = t2; t2 = s; }
-                if (t1 > tEnter) { tEnter = t1; normal = axis; }
-                tExit = Math.Min(tExit, t2);
-                if (tEnter > tExit) return false;
-            }
-            return true;
         }
     }
 }

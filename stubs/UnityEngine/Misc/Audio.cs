@@ -97,6 +97,7 @@ namespace UnityEngine
     public sealed class AnimationCurve
     {
         [SerializeField] Keyframe[] m_Keys;
+        public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public Keyframe[] keys
