@@ -55,6 +55,7 @@ namespace Host
 			// The first stack line outside the runtime's own code says where the game failed.
 			string[] lines = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
 			string first = lines.FirstOrDefault(l => !l.StartsWith("at System.")) ?? lines.FirstOrDefault() ?? "";
+			if (first.StartsWith("at Host.Commands.")) first = "";   // a bad command, not a game fault
 			Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message + (first.Length > 0 ? " (" + first + ")" : ""));
 		}
 

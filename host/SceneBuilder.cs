@@ -3,7 +3,7 @@
 //
 // Contract for the partial class (shared by SceneBuilder*.cs):
 //   public static void Build();        Engine.Reset(); Engine.BeginScene(); BuildManagers(); BuildWorld();
-//                                      BuildMenu(); BuildCompany(); Engine.EndScene();
+//                                      BuildMenu(); BuildCompany(); FillLeftovers(); Engine.EndScene();
 //   public static Transform Prefabs;   inactive parent; prefabs live under it and never run
 //   public static GameObject Make(string name, Transform parent = null, params Type[] components);
 //                                      active GameObject; a UI one (a UI component asked for, or a parent with a
@@ -13,6 +13,12 @@
 //                                      UnityEngine.Object field with a new child of the field's type named after
 //                                      the field; arrays/lists/counts are not filled (set them explicitly)
 //   public static T Find<T>(string name = null) where T : Component;   a component made so far (by object name)
+//   public static GameObject FindObject(string name);   an object made so far by name, active ones first
+//   public static T Blank<T>(string name);   a blank asset (Sprite, AudioClip, AnimationClip, Material)
+//   public static Text MakeText(name, parent, text); Button MakeButton(name, parent, label); AnimationCurve Curve(t0, v0, ...);
+//   public static void Set(object target, string field, object value);   sets a private/protected field
+//   Every still-null UnityEvent field of every MonoBehaviour made through Make is given an empty event at the end
+//   (Unity's serialiser never leaves one null).
 //   public static Transform Managers;   active root of the managers (made first; Account, GameData, Database,
 //                                      Constants, GameManager, ... UIManager, the shop); reach one with Find<T>()
 //   After BuildMenu/BuildCompany, FillLeftovers() fills the UI fields of UIManager (MainMenuWindow, EmployeesWindow,
@@ -43,6 +49,8 @@ namespace Host
 		/// <summary>Builds the whole scene afresh.</summary>
 		public static void Build()
 		{
+			// The player's device culture: the game formats money with "C" and strips the dollar sign.
+			System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("en-US");
 			Engine.Reset();
 			made.Clear();
 			Engine.BeginScene();
@@ -412,6 +420,8 @@ namespace Host
 			bus.moneyEffect.audioSource = go.GetComponent<AudioSource>();
 			bus.moneyEffect.clip = Blank<AudioClip>("Coins");
 			go.AddComponent<PassengerManager>();
+			// A crash at 10 m/s relative speed costs 5 × 100 / 75 ≈ 6.7 health.
+			go.AddComponent<Damage>().DamageCount = 5;
 			return bus;
 		}
 

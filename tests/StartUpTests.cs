@@ -10,8 +10,8 @@ namespace Tests
 		{
 			Start(("SoftCurrency", 1234), ("HardCurrency", 56), ("PlayerLevel", 3), ("licenseType", 1), ("TutorialCompleted", 1));
 			string screen = Run("show");
-			Assert.Contains("TopBar/SoftCurrency: ¤1.234", screen);
-			Assert.Contains("TopBar/HardCurrency: ¤56", screen);
+			Assert.Contains("TopBar/SoftCurrency: 1.234", screen);
+			Assert.Contains("TopBar/HardCurrency: 56", screen);
 			Assert.Contains("ClassB", screen);
 			Assert.Equal(3, Account.instance.PlayerLevel);
 		}
