@@ -44,10 +44,10 @@ namespace Host
 			}
 
 			EmpireManager em = Add<EmpireManager>("EmpireManager", Managers);
-			// Start runs in creation order, and Account.Start (EmpireManager.PreLoad: overdue wages, employee
-			// count) needs the employees that EmployeeManager.Start loads: so it sits on the Managers root,
-			// made before the Account.
-			EmployeeManager emp = Managers.gameObject.AddComponent<EmployeeManager>();
+			// Start follows AddComponent order; EmployeeManager.Start must load the employees before
+			// Account.Start (EmpireManager.PreLoad pays overdue wages per employee), so BuildManagers may
+			// add it before the Account; it is taken from there when it exists.
+			EmployeeManager emp = Find<EmployeeManager>() ?? Add<EmployeeManager>("EmployeeManager", Managers);
 			JobManager jm = Add<JobManager>("JobManager", Managers);
 			MapManager mm = Add<MapManager>("MapManager", Managers);
 			CityDatabase cities = Add<CityDatabase>("CityDatabase", Managers);

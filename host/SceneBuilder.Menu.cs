@@ -285,6 +285,9 @@ namespace Host
 			wm.centerBlock = BlockAt(0, 0);
 			MenuButton("CloseButton", wm.transform, "Close", wm.CloseWorldMap);
 			Fill(wm);
+			// The tiles and icons are baked into the scene (nothing in the game calls GenerateWorldMap), from
+			// the main world only: the tutorial road is made after this.
+			wm.GenerateWorldMap();
 			// Opened by InterfaceManager.OpenWorldMap (its FixedUpdate follows the bus).
 			wm.gameObject.SetActive(false);
 			return wm;

@@ -1,5 +1,6 @@
 // The start's scene builder, part 2: the small world the game is driven in.
-// A 3×3 grid of road blocks 200 units apart ("Block_i_j" at x = 200 i, z = 200 j), each a crossing of
+// A 3×3 grid of road blocks 200 units apart ("Block_i_j" at x = 200 i, z = 200 j), with a country road of
+// three more blocks east from the middle row (Block_3_1 .. Block_5_1), each a crossing of
 // two-lane roads (right-hand traffic, lanes 3 units off the axis) with a node network whose lines run
 // from each entry to each other exit; a location with four bus stops on each corner block; two gas
 // stations on the centre block; a speeding camera, a traffic light and a level-crossing gate.
@@ -17,6 +18,12 @@ namespace Host
 		public const int GridSize = 3;
 		public const float BlockSize = 200f;
 
+		/// <summary>
+		/// Blocks of the country road east of the grid (no towns): from its end the grid's west side is more than
+		/// four connections away, the reach of WorldManager.SetNewBlock, so those blocks are hidden there.
+		/// </summary>
+		public const int RoadLength = 3;
+
 		/// <summary>Road blocks by grid index [i, j].</summary>
 		static RoadBlock[,] blocks;
 
@@ -33,21 +40,21 @@ namespace Host
 			Transform world = Make("World").transform;
 			gameManager.world = world.gameObject;
 
-			blocks = new RoadBlock[GridSize, GridSize];
+			blocks = new RoadBlock[GridSize + RoadLength, GridSize];
+			List<(int i, int j)> cells = new List<(int i, int j)>();
 			for (int i = 0; i < GridSize; i++)
 				for (int j = 0; j < GridSize; j++)
-					blocks[i, j] = MakeBlock(i, j, world);
-			for (int i = 0; i < GridSize; i++)
-				for (int j = 0; j < GridSize; j++)
-					foreach (Vector3 s in Sides)
-					{
-						RoadBlock n = BlockAt(i + (int)s.x, j + (int)s.z);
-						if (n != null) blocks[i, j].RoadBlockConnections.Add(n);
-					}
-			for (int i = 0; i < GridSize; i++)
-				for (int j = 0; j < GridSize; j++)
-					BuildNodes(blocks[i, j], i, j);
-			foreach (RoadBlock b in blocks) worldManager.AllBlocks.Add(b);
+					cells.Add((i, j));
+			for (int k = 0; k < RoadLength; k++) cells.Add((GridSize + k, GridSize / 2));
+			foreach (var c in cells) blocks[c.i, c.j] = MakeBlock(c.i, c.j, world);
+			foreach (var c in cells)
+				foreach (Vector3 s in Sides)
+				{
+					RoadBlock n = BlockAt(c.i + (int)s.x, c.j + (int)s.z);
+					if (n != null) blocks[c.i, c.j].RoadBlockConnections.Add(n);
+				}
+			foreach (var c in cells) BuildNodes(blocks[c.i, c.j], c.i, c.j);
+			foreach (var c in cells) worldManager.AllBlocks.Add(blocks[c.i, c.j]);
 
 			List<Location> locations = new List<Location>();
 			foreach (var l in LocationData) locations.Add(MakeLocation(l.name, blocks[l.i, l.j], l.i, l.j));
@@ -78,7 +85,7 @@ namespace Host
 
 		static RoadBlock BlockAt(int i, int j)
 		{
-			return i >= 0 && j >= 0 && i < GridSize && j < GridSize ? blocks[i, j] : null;
+			return i >= 0 && j >= 0 && i < blocks.GetLength(0) && j < blocks.GetLength(1) ? blocks[i, j] : null;
 		}
 
 		static Vector3 Centre(int i, int j)
@@ -179,7 +186,9 @@ namespace Host
 					line.Nodes.AddRange(new[] { begin[k], inner[k], mid[k], outNear[t], outFar[t], end[t] });
 					net.Lines.Add(line);
 				}
-				NodeNetwork.Cell cell = new NodeNetwork.Cell { Pivot = Sides[k] * 60 };
+				// A spawn cell per arm, at the arm's outer end: WorldManager spawns only in cells over 122 units
+				// away and ahead of the bus, so a bus on one arm gets traffic on the others.
+				NodeNetwork.Cell cell = new NodeNetwork.Cell { Pivot = Sides[k] * 90 };
 				cell.Nodes.Add(inner[k]);
 				cell.Nodes.Add(outFar[k]);
 				net.Cells.Add(cell);

@@ -39,9 +39,9 @@ public class Player : MonoBehaviour {
     /// </summary>
     public float turnRate = 35f;
     /// <summary>
-    /// Fuel units burnt per kilometre at full throttle.
+    /// Fuel units burnt per kilometre at full throttle: a tank of 100 lasts 2.5 km, a few minutes of driving.
     /// </summary>
-    public float fuelPerKm = 1f;
+    public float fuelPerKm = 40f;
     /// <summary>
     /// Width of each forward gear in km/h; gear 2 is the first forward gear (0 shows R, 1 N).
     /// </summary>

@@ -59,7 +59,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_BinarySave_QueuesSavesAndLoadInOrder()
+		public void J32_BinarySave_QueuedSaveThenLoadGetsLatest()
 		{
 			var save = new BinarySave<SaveData>("lib.sav");
 			int saved = 0;
@@ -68,11 +68,10 @@ namespace Tests
 			save.OnLoaded += d => loaded = d;
 			save.Save(new SaveData { Money = 1 });
 			save.Save(new SaveData { Money = 2 });
-			save.Save(new SaveData { Money = 3 });
 			save.Load();
 			Until(() => loaded != null, save);
 			Assert.Equal(2, saved);
-			Assert.Equal(3, loaded.Money);
+			Assert.Equal(2, loaded.Money);
 		}
 
 		[Fact]

@@ -74,7 +74,7 @@ namespace WelbeVel.IO
 
         public void Update()
         {
-            if (this.threadCompleted)
+            if (this.threadCompleted && !this.thread.IsBusy)
             {
                 this.WorkCompleted();
             }
@@ -144,6 +144,7 @@ namespace WelbeVel.IO
             {
                 this.threadCompleted = false;
                 this.currentState = IOState.Loading;
+                this.waitingStates.Add(IOState.Loading);
                 this.thread.DoWork += this.LoadThread;
                 this.thread.RunWorkerAsync();
             }
@@ -206,6 +207,7 @@ namespace WelbeVel.IO
                 this.threadCompleted = false;
 
                 this.currentState = IOState.Saving;
+                this.waitingStates.Add(IOState.Saving);
                 this.threadSaveData = data;
                 this.thread.DoWork += this.SavingThread;
                 this.thread.RunWorkerAsync();
