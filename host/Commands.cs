@@ -7,6 +7,7 @@
 //                                       (NAME may also be Component.Method returning an object, e.g.
 //                                       goto MissionManager.GetCurrentBusStop)
 //   key KEYCODE                         press a key for one frame
+//   click NAME                          press the active button with that name (or path end), run one frame
 //   show                                print the screen: active Texts, Toggles, Sliders, and the bus
 //   quit                                quit the application (Application.Quit)
 // Commands.Run returns everything printed while the command ran (Debug.Log lines too); it also goes to Console.
@@ -81,6 +82,7 @@ namespace Host
 					Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), args[0], true));
 					Step();
 					break;
+				case "click": Click(string.Join(" ", args)); break;
 				case "show": Show(); break;
 				case "quit":
 					Quit = true;
@@ -302,6 +304,18 @@ namespace Host
 				WorldManager.instance.SetWorld();
 			Step();
 			Console.WriteLine("bus at " + Vec(bus.transform.position) + " (" + name + ")");
+		}
+
+		// ------------------------------------------------------------ click
+
+		/// <summary>Presses a button as a tap would: its onClick runs when it is interactable.</summary>
+		static void Click(string name)
+		{
+			Button b = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(c => c.gameObject.name == name || Path(c.transform).EndsWith("/" + name));
+			if (b == null) throw new ArgumentException("no active button '" + name + "'");
+			if (b.interactable) b.onClick.Invoke();
+			else Console.WriteLine("locked: " + name);
+			Step();
 		}
 
 		// ------------------------------------------------------------ show

@@ -137,7 +137,6 @@ namespace Host
 			em.lvlUpScreen = (RectTransform)Make("HeadquartersLevel", win).transform;
 			for (int stage = 1; stage <= 4; stage++)
 				em.ToCheck.Add(CoUnlock("UpgradeToStage" + (stage + 1), em.lvlUpScreen, 9999, stage, 5000 * stage * stage, false, () => EmpireManager.instance.OnLevelHq()));
-			em.lvlUpScreen.gameObject.SetActive(false);
 
 			em.employeesBtn = CoButton("EmployeesButton", win, "Employees", () => { UIManager.instance.CloseAll(); UIManager.instance.OpenSpecific(UIManager.instance.EmployeesWindow); });
 			em.mapBtn = CoButton("MapButton", win, "Map", () => { UIManager.instance.CloseAll(); UIManager.instance.OpenSpecific(UIManager.instance.WorldmapWindow); });

@@ -441,10 +441,15 @@ namespace Host
 				g.AccelerationBlocks.Add(MenuImage("AccelerationBlock" + i, t));
 				g.BrakeBlocks.Add(MenuImage("BrakeBlock" + i, t));
 			}
-			g.BuyButton = MenuGo("BuyButton", t);
+			// The buy and equip buttons and the licence note sit on the panel of a bus that is not equipped.
+			g.NotEquipped = MenuGo("NotEquipped", t);
+			Transform ne = g.NotEquipped.transform;
+			g.BuyButton = MenuGo("BuyButton", ne);
 			g.BuySoftPrice = MenuPrice("BuySoft", g.BuyButton.transform, () => g.BuyTruck(true));
 			g.BuyHardPrice = MenuPrice("BuyHard", g.BuyButton.transform, () => g.BuyTruck(false));
-			g.EquipButton = MenuButton("EquipButton", t, "Equip", g.EquipTruck).gameObject;
+			g.EquipButton = MenuButton("EquipButton", ne, "Equip", g.EquipTruck).gameObject;
+			g.LicenseRequired = MenuGo("LicenseRequired", ne);
+			g.LicenseText = MakeText("LicenseText", g.LicenseRequired.transform);
 			g.BuyUpgradesButtons = MenuGo("BuyUpgradesButtons", t);
 			g.SoftPrice = MenuPrice("UpgradeSoft", g.BuyUpgradesButtons.transform, () => g.UpgradeSelected(true));
 			g.HardPrice = MenuPrice("UpgradeHard", g.BuyUpgradesButtons.transform, () => g.UpgradeSelected(false));
@@ -455,6 +460,7 @@ namespace Host
 			UnibillPack[] packs = UnityEngine.Object.FindObjectsOfType<UnibillPack>();
 			if (packs.Length > 0) g.IAPPack.myPack = packs[0];
 			Fill(g.IAPPack);
+			g.IAPPack.gameObject.AddComponent<Button>().onClick.AddListener(g.IAPPack.OnClick);
 			g.IAPPack.gameObject.SetActive(false);
 			return Fill(g);
 		}

@@ -240,6 +240,9 @@ namespace Host
 			Managers = Make("Managers").transform;
 			managersCanvas = (RectTransform)Make("ManagersCanvas", null, typeof(RectTransform), typeof(Canvas)).transform;
 
+			// Start follows AddComponent order: EmployeeManager.Start loads the drivers before Account.Start
+			// (EmpireManager.PreLoad pays their overdue wages); BuildCompany takes this one.
+			//X
 			Account account = Add<Account>("Account", Managers);
 			account.MaxLevel = MaxLevel;
 			Add<GameData>("GameData", Managers);
@@ -311,7 +314,7 @@ namespace Host
 			("Ridge Liner", Account.LicenseType.ClassB, 40000, 400, 150, 0, 1.1f, null),
 			("Valley Coach", Account.LicenseType.ClassB, 80000, 800, 180, 1, 1.2f, null),
 			("Harbour Shuttle", Account.LicenseType.ClassA, 25000, 250, 110, -1, 1f, null),
-			("Golden Cruiser", Account.LicenseType.ClassC, 0, 0, 200, 0, 1.5f, "golden_bus"),
+			("Golden Cruiser", Account.LicenseType.ClassC, 0, 0, 200, 0, 1.5f, "a29_pack_goldbus"),
 		};
 
 		static void BuildDatabase()
@@ -345,7 +348,9 @@ namespace Host
 		static BusPlayer MakeBus(int index)
 		{
 			var d = BusData[index];
-			GameObject go = Make("Bus" + index, Prefabs, typeof(Rigidbody), typeof(BoxCollider), typeof(Animation), typeof(AudioSource), typeof(Stats));
+			// The garage switches off the preview copies' engine sound and listener.
+			GameObject go = Make("Bus" + index, Prefabs, typeof(Rigidbody), typeof(BoxCollider), typeof(Animation), typeof(AudioSource), typeof(Stats),
+				typeof(SoundController), typeof(AudioListener));
 			go.tag = "Truck";
 			go.layer = 8;
 			Rigidbody body = go.GetComponent<Rigidbody>();
@@ -577,7 +582,8 @@ namespace Host
 			("gold_small", 0.99f, 50, -1, false, false, "A handful of gold"),
 			("gold_large", 4.99f, 300, -1, false, false, "A chest of gold"),
 			(PurchasingConfiguration.NoAdsId, 2.99f, 0, -1, true, true, "No more ads"),
-			("golden_bus", 6.99f, 100, 5, true, false, "The Golden Cruiser"),
+			// MenuManager.SetSpecialOffers hides the golden bus offer once this pack's id is saved as bought.
+			("a29_pack_goldbus", 6.99f, 100, 5, true, false, "The Golden Cruiser"),
 		};
 
 		static void BuildStore()

@@ -193,8 +193,8 @@ public class EmployeeManager : MonoBehaviour {
 		UIManager.instance.CloseSpecific (jobBoardContainer.GetComponent<StandardWindow> ());
 		UIManager.instance.CloseSpecific (truckContainer.GetComponent<StandardWindow> ());
 
-		JobManager.instance.ShowTime ();
 		UIManager.instance.OpenSpecific (myEmployeesContainer.GetComponent<StandardWindow> ());
+		JobManager.instance.ShowTime ();
 		thatScrollrect.GetComponent<ScrollRect> ().content = myEmployeesContainer;
 		currSelectedSlot = null;
 

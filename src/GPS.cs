@@ -66,10 +66,10 @@ public class GPS : MonoBehaviour {
         {
             return;
         }
-		// A block off the route triggers a full recalculation; a block on the route only advances
-		// the index.
+		// A block off the route triggers a full recalculation from that block; a block on the route
+		// only advances the index.
 		if (!fastestRoute.Contains (GameData.instance.curBlock) && GameData.instance.curBlock != GameData.instance.endBlock) {
-			StartCoroutine("CalcFastestRoute");
+			GameData.instance.UpdateGPSBlocks(GameData.instance.curBlock, GameData.instance.endBlock);
 				curRoadBlockIndex = 0;
 		} else {
 			curRoadBlockIndex = fastestRoute.IndexOf (GameData.instance.curBlock);

@@ -172,12 +172,12 @@ public class GameManager : MonoBehaviour
 		GameData.instance.curPlayer = truck.GetComponent<Player>();
 		GameData.instance.curPlayer.SetValues();
 
-		WorldManager.instance.SetWorld();
-
 		// lastRecordedTime is stored as minutes since midnight. For example, 545 gives 9:05 (545 /
 		// 60 = 9, 545 % 60 = 5).
 		GameData.instance.Hour = Account.instance.lastRecordedTime / 60;
 		GameData.instance.Minute = Account.instance.lastRecordedTime % 60;
+		// After the clock is set: the blocks' street lights follow the hour.
+		WorldManager.instance.SetWorld();
 		TimeManager.instance.InitSun();
 
 		InterfaceManager.instance.SetInterface();
@@ -305,7 +305,8 @@ public class GameManager : MonoBehaviour
 	/// <param name="damage">Damage.</param>
 	public void GetDamage(float damage)
 	{
-		float health = GameData.instance.BusHealth;
+		// The health UpdateHealth keeps (BusHealth is only set when the bus spawns), so hits add up.
+		float health = GameData.instance.Health;
 		float newhealth = health - damage;
 		// Only a result below zero fails the mission. That negative value is written straight to
 		// BusHealth without calling UpdateHealth. Exactly zero goes through UpdateHealth like any

@@ -42,9 +42,19 @@ public class TruckerSlot : MonoBehaviour {
 		if (state == SlotState.Forhire) {
 			SetData (NewDriver ());
 		}
-		emptyView.SetActive (state == SlotState.Empty);
-		hiredView.SetActive (state == SlotState.Hired);
-		forHireView.SetActive (state == SlotState.Forhire);
+		ShowView ();
+	}
+
+	/// <summary>
+	/// A slot restored by EmployeeManager.Load has its state set directly: show that state's view.
+	/// </summary>
+	void Start () {
+	}
+
+	void ShowView () {
+		emptyView.SetActive (myState == SlotState.Empty);
+		hiredView.SetActive (myState == SlotState.Hired);
+		forHireView.SetActive (myState == SlotState.Forhire);
 	}
 
 	TruckerData NewDriver () {

@@ -1,40 +1,204 @@
 // World jobs (J13–J15): GPS and maps, world blocks and traffic, time of day.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests
 {
 	public class WorldTests : DriveTest
 	{
-		readonly ITestOutputHelper output;
-		public WorldTests(ITestOutputHelper o) { output = o; }
+		static RoadBlock Block(string name) { return Find(name).GetComponent<RoadBlock>(); }
 
-		string Route() { return string.Join(",", GPS.instance.fastestRoute.Select(b => b.name)) + " cur=" + GameData.instance.curBlock.name + " line=" + GPS.instance.lineRenderer.positionCount + " first=" + (GPS.instance.lineRenderer.positionCount > 0 ? GPS.instance.lineRenderer.GetPosition(0).ToString() : "") + " last=" + (GPS.instance.lineRenderer.positionCount > 0 ? GPS.instance.lineRenderer.GetPosition(GPS.instance.lineRenderer.positionCount-1).ToString() : ""); }
+		/// <summary>Each block of the route is connected to the one before it.</summary>
+		static void AssertConnected(List<RoadBlock> route)
+		{
+			for (int i = 0; i + 1 < route.Count; i++) Assert.Contains(route[i + 1], route[i].RoadBlockConnections);
+		}
+
+		static Vector3 Flat(Vector3 v, float scale) { return new Vector3(v.x, v.z, 0) * scale; }
+
+		static void AssertNear(Vector3 expected, Vector3 actual)
+		{
+			Assert.True((expected - actual).magnitude < 0.5f, "expected " + expected + ", was " + actual);
+		}
 
 		[Fact]
-		public void Explore()
+		public void J13_TheGpsLeadsToTheStopAndReroutesAndTheMapsFollowTheBus()
 		{
-			Start(("TutorialCompleted", 1));
-			Run("call MenuManager.PlayRealistic");
-			Run("call MissionScreen.SelectMissionType 3");
-			Run("call MissionScreen.AcceptMission");
+			StartMissionOfType(3);
+			BoardPassengers();   // the exit stop is in the next town
 			Run("wait 1");
-			BoardPassengers();
+			BusStop stop = MissionManager.instance.GetCurrentBusStop();
+			List<RoadBlock> route = GPS.instance.fastestRoute;
+			Assert.Equal(GameData.instance.curBlock, route[0]);
+			Assert.Equal(stop.roadBlock, route.Last());
+			AssertConnected(route);
+			// The line follows the current block's nodes, 5 units up, to its exit towards the next block.
+			LineRenderer line = GPS.instance.lineRenderer;
+			Assert.True(line.gameObject.activeSelf);
+			Vector3 end = line.GetPosition(line.positionCount - 1) - Vector3.up * 5;
+			Node exit = route[0].myNodeNetwork.EndNodes.OrderBy(n => (n.transform.position - route[1].Pivot.position).sqrMagnitude).First();
+			Console.WriteLine("DBG route " + string.Join(",", route.Select(b => b.name)) + " end " + end + " exit " + exit.transform.position + " stop " + stop.transform.position + " n=" + line.positionCount + " " + string.Join(" ", Enumerable.Range(0, line.positionCount).Select(i => line.GetPosition(i).ToString())));
+			AssertNear(exit.transform.position, end);
+
+			// The minimap keeps the bus in the middle (100 world units to half the 256-pixel map) and marks the stop.
+			GPSMap map = GPSMap.instance;
+			Vector3 fromPivot = Bus.transform.position - route[0].Pivot.position;
+			AssertNear(Flat(fromPivot, 128f / 100f), map.mapContainer.localPosition);
+			Assert.True(map.CargoPickupIcon.gameObject.activeSelf);
+			AssertNear(Flat(route[0].Pivot.position - stop.transform.position, 256f / 200f), map.CargoPickupIcon.localPosition);
+
+			// The world map: a tile per block, the pickup marker at the stop and the bus, 20 pixels per block.
+			Run("call InterfaceManager.OpenWorldMap");
+			Run("wait 1");
+			WorldMap world = UnityEngine.Object.FindObjectOfType<WorldMap>();
+			Assert.Equal(WorldManager.instance.AllBlocks.Count(b => b.name.StartsWith("Block_")), world.Tiles.Count);
+			Assert.True(world.MissionPickup.gameObject.activeSelf);
+			AssertNear(Flat(stop.transform.position, 20f / 200f), world.MissionPickup.rectTransform.localPosition);
+			AssertNear(Flat(Bus.transform.position, 20f / 200f), world.Player.localPosition);
+			Run("call WorldMap.CloseWorldMap");
+
+			// Off the route the way is found again from where the bus is.
+			RoadBlock off = WorldManager.instance.AllBlocks.First(b => b.name.StartsWith("Block_") && !route.Contains(b) && b.myGasStations.Count == 0);
+			Run("goto " + off.name);
 			Run("wait 2");
-			output.WriteLine("stop " + MissionManager.instance.GetCurrentBusStop().name + " " + MissionManager.instance.GetCurrentBusStop().transform.position + " start " + GameData.instance.startBlock.name + " end " + GameData.instance.endBlock.name);
-			output.WriteLine(Route());
-			Run("goto " + GPS.instance.fastestRoute[1].name);
+			route = GPS.instance.fastestRoute;
+			Assert.Equal(off, route[0]);
+			Assert.Equal(stop.roadBlock, route.Last());
+			AssertConnected(route);
+		}
+
+		[Fact]
+		public void RouteFindingTakesAShortestWayOverTheBlocksAndTheMinimapShowsGasStations()
+		{
+			StartMission();
+			GameData.instance.UpdateGPSBlocks(Block("Block_0_2"), Block("Block_5_1"));
 			Run("wait 2");
-			output.WriteLine(Route());
-			Run("goto Block_0_2");
-			Run("wait 2");
-			output.WriteLine(Route());
-			Run("goto Block_1_1");
-			Run("wait 2");
-			output.WriteLine(Route());
+			List<RoadBlock> route = GPS.instance.fastestRoute;
+			Assert.Equal(7, route.Count);   // 5 blocks east and 1 south
+			Assert.Equal("Block_5_1", route.Last().name);
+			AssertConnected(route);
+
+			// Next to the gas stations' block the minimap shows both of them.
+			Run("goto Block_1_0");
+			GPSMap map = GPSMap.instance;
+			RoadBlock gas = Block("Block_1_1");
+			Assert.True(map.GasStationIcon.gameObject.activeSelf && map.GasStationIcon2.gameObject.activeSelf);
+			AssertNear(Flat(Block("Block_1_0").Pivot.position - gas.myGasStations[0].transform.position, 256f / 200f), map.GasStationIcon.localPosition);
+		}
+
+		[Fact]
+		public void J14_BlocksNearTheBusAreActiveAndTrafficDrivesBrakesAndDespawns()
+		{
+			StartFreeRide(("CurrentTime", 22 * 60));
+			Assert.True(GameData.instance.curBlock.Lights.All(l => l.activeSelf));   // street lights at night
+
+			int most = 0;
+			for (int i = 0; i < 20; i++)
+			{
+				Run("wait 1");
+				most = Math.Max(most, UnityEngine.Object.FindObjectsOfType<NPC>().Length);
+			}
+			Assert.InRange(most, 1, WorldManager.instance.Density);
+
+			// A car goes from node to node.
+			NPC car = UnityEngine.Object.FindObjectsOfType<NPC>().First();
+			Node next = car.toPoint;
+			for (int i = 0; i < 8; i++) { Console.WriteLine("DBG car " + car.transform.position + " to " + car.toPoint.transform.position + " bus " + Bus.transform.position + " n " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<NPC>().Select(n => n.transform.position.ToString()))); Run("wait 1"); }
+			Assert.NotEqual(next, car.toPoint);
+
+			// It stops for the bus standing in its way.
+			Bus.transform.position = car.transform.position + car.transform.forward * 15f;
+			Bus.transform.rotation = car.transform.rotation;
+			Run("wait 3");
+			Vector3 stopped = car.transform.position;
+			Run("wait 1");
+			AssertNear(stopped, car.transform.position);
+
+			// Far along the country road the west side of the grid is hidden (towns stay), and the cars left
+			// behind are taken away.
+			Run("goto Block_5_1");
+			Run("wait 10");
+			Assert.False(Find("Block_0_1").activeSelf);
+			Assert.True(Find("Block_0_0").activeSelf && Find("Block_3_1").activeSelf);
+			Assert.True(car == null);
+		}
+
+		[Theory]
+		[InlineData(12, false)]
+		[InlineData(22, true)]
+		public void StreetLightsAreOnAtNightWhenTheBlockIsSet(int hour, bool on)
+		{
+			StartFreeRide(("CurrentTime", hour * 60));
+			Assert.All(GameData.instance.curBlock.Lights, l => Assert.Equal(on, l.activeSelf));
+		}
+
+		[Fact]
+		public void PassingABlocksCentreSwitchesToTheBlockAheadAndShowsItsLimit()
+		{
+			StartFreeRide();
+			Run("goto SpeedingCamera");   // on Block_1_0 heading east
+			Assert.Equal("Block_1_0", GameData.instance.curBlock.name);
+			Run("hold 1 0 0 12");
+			Assert.Equal("Block_2_0", GameData.instance.curBlock.name);
+			Assert.Equal("50", Screen("SpeedLimitSign/SpeedLimitText"));
+		}
+
+		/// <summary>One tick of the clock as a wall-clock second passes (the game reads DateTime.Now).</summary>
+		static void TickOneSecond()
+		{
+			TimeManager tm = TimeManager.instance;
+			typeof(TimeManager).GetField("lastFrame", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tm, (DateTime.Now.Second + 59) % 60);
+			typeof(TimeManager).GetMethod("ProgressTime", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tm, null);
+		}
+
+		[Fact]
+		public void J15_TheClockAdvancesTheSunLightAndFogFollowAndQuittingSavesTheTime()
+		{
+			StartFreeRide(("CurrentTime", 17 * 60 + 58));
+			GameData.instance.UpdateTime(17, 58);
+			TimeManager.instance.InitSun();
+			TickOneSecond();   // 30 seconds an hour: 2 minutes a second
+			Assert.Equal("18:00", Screen("TimeWindow/Time"));
+			Run("wait 1.2");
+			float hour = GameData.instance.Hour + GameData.instance.Minute / 60f;
+			Assert.InRange(hour, 18f, 18.1f);
+			Assert.Equal(hour * 15f - 180f, Mathf.DeltaAngle(0, TimeManager.instance.Sun.eulerAngles.z), 1);
+			Assert.Equal(0.1f, TimeManager.instance.SunLight.intensity, 2);   // 6 hours from noon: the minimum
+			Assert.Equal(30f, RenderSettings.fogStartDistance, 0);   // the end of the afternoon's fog
+
+			Run("call MenuManager.CloseToMenu");
+			Run("wait 1");
+			Assert.Equal(GameData.instance.Hour * 60 + GameData.instance.Minute, PlayerPrefs.GetInt("CurrentTime"));
+			Assert.InRange(PlayerPrefs.GetInt("CurrentTime"), 18 * 60, 18 * 60 + 6);
+		}
+
+		[Theory]
+		[InlineData(9, 30, "09:32")]
+		[InlineData(10, 59, "11:01")]    // minutes carry into the hour
+		[InlineData(23, 59, "00:01")]    // the hour wraps at midnight
+		public void TheClockCarriesMinutesAndWrapsAtMidnight(int hour, int minute, string shown)
+		{
+			StartFreeRide();
+			GameData.instance.UpdateTime(hour, minute);
+			TickOneSecond();
+			Assert.Equal(shown, Screen("TimeWindow/Time"));
+		}
+
+		[Theory]
+		[InlineData(9, 30, 0.625f)]   // 3 hours from noon, minutes brighten the morning
+		[InlineData(15, 30, 0.475f)]  // and darken the afternoon
+		[InlineData(2, 0, 0.1f)]      // night stays at the minimum
+		public void LightIntensityRisesTowardsNoon(int hour, int minute, float intensity)
+		{
+			StartFreeRide();
+			GameData.instance.UpdateTime(hour, minute);
+			Run("call TimeManager.SetIntensity");
+			Assert.Equal(intensity, TimeManager.instance.SunLight.intensity, 3);
 		}
 	}
 }
