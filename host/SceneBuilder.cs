@@ -242,7 +242,7 @@ namespace Host
 
 			// Start follows AddComponent order: EmployeeManager.Start loads the drivers before Account.Start
 			// (EmpireManager.PreLoad pays their overdue wages); BuildCompany takes this one.
-			//X
+			Add<EmployeeManager>("EmployeeManager", Managers);
 			Account account = Add<Account>("Account", Managers);
 			account.MaxLevel = MaxLevel;
 			Add<GameData>("GameData", Managers);
@@ -307,12 +307,13 @@ namespace Host
 
 		// ---------------------------------------------------------------- database: buses, passengers, dailies
 
-		/// <summary>Invented bus line-up: name, licence, soft cost, hard cost, fuel, horn, gold multiplier, IAP pack.</summary>
+		/// <summary>Invented bus line-up: name, licence, soft cost, hard cost, fuel, horn, gold multiplier, IAP pack. Gold multipliers are
+		/// exact binary fractions, so the end screen's "n% More cash!" (float.ToString) reads whole.</summary>
 		static readonly (string name, Account.LicenseType lic, int soft, int hard, float fuel, int horn, float gold, string iap)[] BusData = {
 			("City Hopper", Account.LicenseType.ClassA, 0, 0, 100, 0, 1f, null),
 			("Metro Twin", Account.LicenseType.ClassA, 15000, 150, 120, 1, 1f, null),
-			("Ridge Liner", Account.LicenseType.ClassB, 40000, 400, 150, 0, 1.1f, null),
-			("Valley Coach", Account.LicenseType.ClassB, 80000, 800, 180, 1, 1.2f, null),
+			("Ridge Liner", Account.LicenseType.ClassB, 40000, 400, 150, 0, 1.25f, null),
+			("Valley Coach", Account.LicenseType.ClassB, 80000, 800, 180, 1, 1.5f, null),
 			("Harbour Shuttle", Account.LicenseType.ClassA, 25000, 250, 110, -1, 1f, null),
 			("Golden Cruiser", Account.LicenseType.ClassC, 0, 0, 200, 0, 1.5f, "a29_pack_goldbus"),
 		};
@@ -614,6 +615,8 @@ namespace Host
 			FreeGoldPopup fg = Add<FreeGoldPopup>("FreeGoldPopup", managersCanvas);
 			fg.Canvas = Make("FreeGoldCanvas", fg.transform, typeof(RectTransform));
 			MakeText("Title", fg.Canvas.transform, "Free gold! Watch a video for 10 gold");
+			MenuButton("WatchButton", fg.Canvas.transform, "Watch", fg.ShowVideo);
+			MenuButton("CloseButton", fg.Canvas.transform, "No thanks", fg.Close);
 			fg.Canvas.SetActive(false);
 		}
 

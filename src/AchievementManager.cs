@@ -49,11 +49,8 @@ public class AchievementManager : MonoBehaviour {
             return;
         }
         ach.curAmount += amount;
+        // PlayTime arrives in minutes (MissionManager.EndMission), as its goals and card count.
         int amount2 = ach.curAmount;
-        if (ach.achievementType == AchievementType.PlayTime) {
-            // PlayTime goals are compared in minutes; 150 seconds gives 2.
-            amount2 = amount2 / 60;
-        }
         // curStage must be below Goals.Count; Completed stops further calls once the last goal is
         // met.
         if (ach.Goals[ach.curStage] <= amount2) {

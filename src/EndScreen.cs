@@ -53,6 +53,9 @@ public class EndScreen : MonoBehaviour {
         // Reward / 100 runs before the multiply; if Reward is an integer this truncates, so a 250
         // reward at BreachFee 20 gives 2 * 20 = 40, not 50.
         int breachPenalty = Mathf.RoundToInt(GameData.instance.curMission.Reward / 100 * GameData.instance.curMission.BreachFee);
+        // Only the panel for this outcome shows, with its own video button.
+        Success.SetActive(GameData.instance.curMission.Completed);
+        Failed.SetActive(!GameData.instance.curMission.Completed);
 
 
         if (GameData.instance.curMission.Completed)

@@ -29,9 +29,8 @@ public class LevelUpScreen : MonoBehaviour
         // At max level there is no further experience threshold to check.
         if (Account.instance.PlayerLevel < Account.instance.MaxLevel)
         {
-            // ExperienceRequired is indexed by level minus one. For example, level 3 reads entry
-            // 2.
-            int maxExpNextLevel = Constants.instance.ExperienceRequired[Account.instance.PlayerLevel - 1];
+            // ExperienceRequired is indexed by level, as in MenuManager.CheckLevelUp and the top bar.
+            int maxExpNextLevel = Constants.instance.ExperienceRequired[Account.instance.PlayerLevel];
             Account.instance.CheckExperience(maxExpNextLevel);
         }
         MenuManager.instance.topBar.UpdateTopBar();

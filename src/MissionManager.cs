@@ -270,7 +270,7 @@ public class MissionManager : MonoBehaviour {
 		// Route length in metres: start location to first stop, between stops, then last stop to
 		// end location, rounded.
 		totalDist += ( mission.startLocation.transform.position - mission.busInfoList[ 0 ].busStop.transform.position ).magnitude;
-		for ( int i = 1; i < mission.busInfoList.Count - 1; i++ ) {
+		for ( int i = 0; i < mission.busInfoList.Count - 1; i++ ) {
 			totalDist += ( mission.busInfoList[ i ].busStop.transform.position - mission.busInfoList[ i + 1 ].busStop.transform.position ).magnitude;
 		}
 		totalDist += ( mission.busInfoList[ mission.busInfoList.Count - 1 ].busStop.transform.position - mission.endLocation.transform.position ).magnitude;

@@ -232,7 +232,7 @@ public class MissionScreen : MonoBehaviour
         if ((int)selectedCategory == 0 && isDay) return;
         if (selectedCategory == MissionManager.MissionCategory.CityBusNight && !isDay) return;
 
-        if (Account.instance.License == Account.LicenseType.ClassB)
+        if (Account.instance.License < Account.LicenseType.ClassC)
         {
             if (selectedCategory == MissionManager.MissionCategory.IntercityBus || selectedCategory == MissionManager.MissionCategory.IntercityBusNight)
                 return;

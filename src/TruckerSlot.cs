@@ -49,6 +49,7 @@ public class TruckerSlot : MonoBehaviour {
 	/// A slot restored by EmployeeManager.Load has its state set directly: show that state's view.
 	/// </summary>
 	void Start () {
+		ShowView ();
 	}
 
 	void ShowView () {

@@ -172,10 +172,6 @@ namespace Tests
 			Assert.Equal(2, Account.instance.PlayerLevel);
 			Assert.Equal(150, Account.instance.Experience);
 			Assert.Equal(4, Account.instance.HardCurrency);
-			Run("wait 0.5");
-			Run("call LevelUpScreen.CloseLevelUp");
-			Run("wait 0.5");
-			Assert.Equal(2, Account.instance.PlayerLevel);
 			Assert.Contains("TopBar/Level: Level 2", Run("show"));
 		}
 

@@ -29,7 +29,7 @@ namespace Tests
 		[Fact]
 		public void J13_TheGpsLeadsToTheStopAndReroutesAndTheMapsFollowTheBus()
 		{
-			StartMissionOfType(3);
+			StartMissionOfType(3, ("licenseType", 2));   // intercity needs the C licence
 			BoardPassengers();   // the exit stop is in the next town
 			Run("wait 1");
 			BusStop stop = MissionManager.instance.GetCurrentBusStop();
@@ -48,6 +48,7 @@ namespace Tests
 			// The minimap keeps the bus in the middle (100 world units to half the 256-pixel map) and marks the stop.
 			GPSMap map = GPSMap.instance;
 			Vector3 fromPivot = Bus.transform.position - route[0].Pivot.position;
+			Console.WriteLine("DBG map " + fromPivot + " " + map.mapContainer.localPosition + " cur " + GameData.instance.curBlock.name + " bus " + Bus.transform.position);
 			AssertNear(Flat(fromPivot, 128f / 100f), map.mapContainer.localPosition);
 			Assert.True(map.CargoPickupIcon.gameObject.activeSelf);
 			AssertNear(Flat(route[0].Pivot.position - stop.transform.position, 256f / 200f), map.CargoPickupIcon.localPosition);
@@ -108,7 +109,7 @@ namespace Tests
 			// A car goes from node to node.
 			NPC car = UnityEngine.Object.FindObjectsOfType<NPC>().First();
 			Node next = car.toPoint;
-			for (int i = 0; i < 8; i++) { Console.WriteLine("DBG car " + car.transform.position + " to " + car.toPoint.transform.position + " bus " + Bus.transform.position + " n " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<NPC>().Select(n => n.transform.position.ToString()))); Run("wait 1"); }
+			Run("wait 8");
 			Assert.NotEqual(next, car.toPoint);
 
 			// It stops for the bus standing in its way.

@@ -113,7 +113,7 @@ namespace UnityEngine
             for (int i = 0; i < n; i++) Step();
         }
 
-        /// <summary>One frame: Start, FixedUpdate and physics, Update, coroutines, Invoke, LateUpdate, end of frame, destroys.</summary>
+        /// <summary>One frame: Start, FixedUpdate and physics, Update, coroutines, Invoke, LateUpdate, render, OnGUI, end of frame, destroys.</summary>
         public static void Step()
         {
             Time.frameCount++;
@@ -149,6 +149,8 @@ namespace UnityEngine
                 && (!(c.wait is AsyncOperation a) || a.isDone));
             RunInvokes();
             Broadcast("LateUpdate");
+            Camera.Render();
+            Broadcast("OnGUI");
             endOfFrame = true;
             Resume(c => c.wait is WaitForEndOfFrame && c.frame <= Time.frameCount);
             endOfFrame = false;

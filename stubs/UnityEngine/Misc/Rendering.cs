@@ -37,8 +37,48 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The camera now rendering; nothing renders here, so none.</summary>
+        /// <summary>The camera now rendering (set during the frame's render pass only).</summary>
         public static Camera current { get; private set; }
+
+        // Unity's defaults for a perspective camera: a renderer's position must lie in this view to be seen.
+        const float FieldOfView = 60f, Near = 0.3f, Far = 1000f;
+        static readonly HashSet<Renderer> visible = new HashSet<Renderer>();
+        static Camera() { Engine.OnReset += visible.Clear; }
+
+        bool Sees(Vector3 p)
+        {
+            Vector3 l = transform.InverseTransformPoint(p);
+            if (l.z < Near || l.z > Far) return false;
+            float h = l.z * (float)Math.Tan(FieldOfView * 0.5f * Math.PI / 180.0);
+            return Mathf.Abs(l.y) <= h && Mathf.Abs(l.x) <= h * aspect;
+        }
+
+        /// <summary>The frame's render: each enabled camera renders the enabled renderers it sees (OnWillRenderObject,
+        /// with current set); a renderer that starts or stops being seen by any camera gets OnBecameVisible/OnBecameInvisible.</summary>
+        internal static void Render()
+        {
+            Renderer[] renderers = Object.FindObjectsOfType<Renderer>();
+            var seen = new HashSet<Renderer>();
+            foreach (Camera cam in Object.FindObjectsOfType<Camera>())
+            {
+                if (!cam.enabled) continue;
+                current = cam;
+                foreach (Renderer r in renderers)
+                    if (r.enabled && !r.destroyed && cam.Sees(r.transform.position)) { seen.Add(r); Send(r, "OnWillRenderObject"); }
+            }
+            current = null;
+            foreach (Renderer r in new List<Renderer>(visible))
+                if (!seen.Contains(r)) { visible.Remove(r); Send(r, "OnBecameInvisible"); }
+            foreach (Renderer r in seen)
+                if (visible.Add(r)) Send(r, "OnBecameVisible");
+        }
+
+        static void Send(Renderer r, string message)
+        {
+            if (r.destroyed || r.go == null) return;
+            foreach (Component c in r.go.comps.ToArray())
+                if (c is MonoBehaviour mb && mb.live) Engine.Call(mb, message, null);
+        }
     }
 
     public sealed class Light : Behaviour
@@ -139,11 +179,22 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Immediate-mode GUI: nothing is drawn or clicked here.</summary>
+    /// <summary>Immediate-mode GUI: nothing is drawn; a button is clicked by a touch beginning inside it
+    /// (touches stand for the mouse; GUI's y runs down from the top of the screen).</summary>
     public static class GUI
     {
-        public static bool Button(Rect position, Texture image) => false;
-        public static bool Button(Rect position, string text) => false;
+        public static bool Button(Rect position, Texture image) => Clicked(position);
+        public static bool Button(Rect position, string text) => Clicked(position);
+        static bool Clicked(Rect r)
+        {
+            for (int i = 0; i < Input.touchCount; i++)
+            {
+                Touch t = Input.GetTouch(i);
+                float y = Screen.height - t.position.y;
+                if (t.phase == TouchPhase.Began && t.position.x >= r.x && t.position.x <= r.x + r.width && y >= r.y && y <= r.y + r.height) return true;
+            }
+            return false;
+        }
     }
 
     /// <summary>Mesh batching for rendering; nothing renders here, so there is nothing to batch.</summary>

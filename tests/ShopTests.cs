@@ -1,0 +1,277 @@
+// J20–J24: achievements, shop and in-app packs, free gold by video, loading screen and ads,
+// sound, rating and social buttons, driven through the calls the menu's buttons make.
+// Purchases stay unpaid; only a test's own UnityPurchasing.ApproveNextPurchaseForTest() pays one.
+using System;
+using Host;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	public class ShopTests : GameTest
+	{
+		static AchievementManager.Achievement Achievement(AchievementManager.AchievementType t)
+		{
+			return AchievementManager.instance.Achievements.Find(a => a.achievementType == t);
+		}
+
+		static GameObject Object(string name) { return SceneBuilder.FindObject(name); }
+		static bool Active(string name) { return Object(name).activeInHierarchy; }
+
+		void OpenShop()
+		{
+			Run("call TopBar.OpenShop");
+			Run("wait 0.5");
+		}
+
+		// ---------------------------------------------------------------- J20 achievements
+
+		[Fact]
+		public void J20_BuyingABusFinishesAStageWhoseRewardIsClaimedOnce()
+		{
+			Start(("TutorialCompleted", 1), ("SoftCurrency", 15000));
+			Run("call TopBar.OpenGarage");
+			Run("call Garage.ChangeTruck 1");
+			Run("call Garage.BuyTruck true");
+			Run("wait 0.5");
+			Run("call ConfirmPurchase.ProcessPayment");
+			Run("wait 0.5");
+			Assert.True(Active("AchievementPopup"));
+
+			Run("call MenuManager.OpenAchievementMenu");   // the popup's button
+			Run("wait 0.5");
+			string screen = Run("show");
+			Assert.Contains("AchievementCard3/Title: BuyTruck I", screen);
+			Assert.Contains("AchievementCard3/RewardPanel/Reward: 5", screen);
+			Run("call AchievementCard3/AchievementCard.Claim");
+			Run("call AchievementCard3/AchievementCard.Claim");
+			Assert.Equal(5, Account.instance.SoftCurrency);
+			screen = Run("show");
+			Assert.Contains("AchievementCard3/Title: BuyTruck II", screen);
+			Assert.Contains("AchievementCard3/Amount: 1/5", screen);
+		}
+
+		[Fact]
+		public void Achievement_AdvancesOneStagePerCallAndPaysEachStageOnce()
+		{
+			// DriveDistance goals 1.000, 5.000 and 20.000 pay 5, 10 and 25.
+			Start(("TutorialCompleted", 1), ("SoftCurrency", 0));
+			Run("call AchievementManager.IncrementAchievement DriveDistance 25000");
+			AchievementManager.Achievement a = Achievement(AchievementManager.AchievementType.DriveDistance);
+			Assert.Equal(1, a.curStage);
+			Run("call MenuManager.OpenAchievementMenu");
+			for (int i = 0; i < 4; i++) Run("call AchievementCard0/AchievementCard.Claim");
+			Assert.Equal(40, Account.instance.SoftCurrency);
+			Assert.True(a.Completed);
+			Run("call AchievementManager.IncrementAchievement DriveDistance 1000");
+			Assert.Equal(25000, a.curAmount);
+			Restart();
+			Assert.True(Achievement(AchievementManager.AchievementType.DriveDistance).Completed);
+			Assert.Equal(40, Account.instance.SoftCurrency);
+		}
+
+		[Fact]
+		public void Achievement_PlayTimeCountsTheMinutesAMissionLasted()
+		{
+			// MissionManager.EndMission passes the mission's minutes; the first goal is 10 minutes.
+			Start(("TutorialCompleted", 1));
+			Run("call AchievementManager.IncrementAchievement PlayTime 10");
+			Assert.True(Achievement(AchievementManager.AchievementType.PlayTime).UnclaimedReward);
+		}
+
+		// ---------------------------------------------------------------- J21 shop and packs
+
+		[Fact]
+		public void J21_APackIsUnpaidUntilTheStoreApprovesIt()
+		{
+			Start(("TutorialCompleted", 1), ("HardCurrency", 0));
+			OpenShop();
+			string screen = Run("show");
+			Assert.Contains("Pack gold_small/Price: 0.99", screen);
+			Assert.Contains("Pack gold_small/Reward: 50", screen);
+
+			Assert.Contains("not paid", Run("call \"Pack gold_small/UnibillMenuItem.OnClick\""));
+			Run("wait 0.5");
+			Assert.Equal(0, Account.instance.HardCurrency);
+
+			UnityPurchasing.ApproveNextPurchaseForTest();
+			Run("call \"Pack gold_small/UnibillMenuItem.OnClick\"");
+			Run("wait 0.5");
+			Assert.Equal(50, Account.instance.HardCurrency);
+			Assert.Equal(50, PlayerPrefs.GetInt("HardCurrency"));
+			Assert.Contains("TopBar/HardCurrency: 50", Run("show"));
+			Assert.Equal(1, Achievement(AchievementManager.AchievementType.BuyIAP).curAmount);
+		}
+
+		[Fact]
+		public void NoAdsPack_BoughtThroughItsButton_StopsInterstitials()
+		{
+			Start(("TutorialCompleted", 1));
+			OpenShop();
+			Assert.Contains("not paid", Run("call NoAdsButton.BuyNoAds"));
+			Run("wait 0.5");
+			Assert.Equal(0, Account.instance.NoAds);
+
+			UnityPurchasing.ApproveNextPurchaseForTest();
+			Run("call NoAdsButton.BuyNoAds");
+			Run("wait 0.5");
+			Assert.Equal(1, Account.instance.NoAds);
+			Run("call MenuManager.CloseShop");
+			Run("wait 0.5");
+			Run("call MenuManager.OpenGarage");   // the first garage visit goes through the loading screen's ad
+			string output = Run("wait 1");
+			Assert.DoesNotContain("Ad shown: interstitial", output);
+			Assert.True(Active("Garage"));
+		}
+
+		[Fact]
+		public void BusPack_Approved_UnlocksAndEquipsItsBusFullyUpgraded()
+		{
+			Start(("TutorialCompleted", 1), ("HardCurrency", 0));
+			OpenShop();
+			Assert.True(Active("GoldenTruckOffer"));
+			UnityPurchasing.ApproveNextPurchaseForTest();
+			Run("call \"Pack a29_pack_goldbus/UnibillMenuItem.OnClick\"");
+			Run("wait 1");
+			Stats bus = Database.instance.AllTrucks[5].myStats;
+			Assert.True(bus.Unlocked);
+			Assert.Equal(5, Account.instance.CurrentTruck);
+			Assert.Equal(4, bus.EngineUpgradeCounter);
+			Assert.Equal(100, Account.instance.HardCurrency);
+			Assert.Contains("Garage/Name: Golden Cruiser", Run("show"));
+			Assert.False(Active("GoldenTruckOffer"));
+			Restart();
+			Assert.True(Database.instance.AllTrucks[5].myStats.Unlocked);
+		}
+
+		// ---------------------------------------------------------------- J22 free gold
+
+		[Fact]
+		public void J22_ShopVideoPaysFiveGoldThreeTimesThenLocks()
+		{
+			Start(("TutorialCompleted", 1), ("HardCurrency", 0));
+			OpenShop();
+			for (int i = 0; i < 3; i++)
+			{
+				Assert.True(Object("VideoRewardButton").GetComponent<Button>().interactable);
+				Run("call UnibillManager.WatchVideoForGold");
+				Run("wait 0.1");
+			}
+			Assert.Equal(15, Account.instance.HardCurrency);
+			Assert.False(Object("VideoRewardButton").GetComponent<Button>().interactable);
+			Assert.Matches(@"VideoRewardDisabled/LockedTime: [23]:\d\d:\d\d", Run("show"));
+			Restart();
+			Assert.False(Object("VideoRewardButton").GetComponent<Button>().interactable);
+		}
+
+		[Theory]
+		[InlineData(0, false)]
+		[InlineData(3 * 3600, true)]
+		public void VideoLock_LiftsThreeHoursAfterTheFirstVideo(int secondsAgo, bool open)
+		{
+			DateTime now = DateTime.Now;
+			Start(("TutorialCompleted", 1), ("cooldownStarted", 1), ("clicksPerHourCounter", 3), ("cooldownStartDay", now.DayOfYear),
+				("cooldownStartTime", now.Hour * 3600 + now.Minute * 60 + now.Second - secondsAgo));
+			Assert.Equal(open, Object("VideoRewardButton").GetComponent<Button>().interactable);
+		}
+
+		[Fact]
+		public void J22_DailyPopupOffersTenGoldOnceADayFromTheSecondLaunch()
+		{
+			Start(("TutorialCompleted", 1), ("HardCurrency", 0));
+			Assert.False(Active("FreeGoldCanvas"));
+			Restart();
+			Assert.True(Active("FreeGoldCanvas"));
+			Run("call FreeGoldPopup.ShowVideo");
+			Run("wait 0.1");
+			Assert.Equal(10, Account.instance.HardCurrency);
+			Assert.False(Active("FreeGoldCanvas"));
+			Restart();
+			Assert.False(Active("FreeGoldCanvas"));
+		}
+
+		// ---------------------------------------------------------------- J23 loading screen and ads
+
+		[Fact]
+		public void J23_LoadingScreenShowsAnAdThenOpensTheGarage()
+		{
+			Start(("TutorialCompleted", 1));
+			Run("call MenuManager.OpenGarage");
+			Run("wait 0.04");
+			Assert.True(Active("OverLay"));
+			Assert.False(Active("Garage"));
+			Assert.Contains("Ad shown: interstitial", Run("wait 1"));
+			Assert.True(Active("Garage"));
+			Assert.False(Active("OverLay"));
+		}
+
+		[Fact]
+		public void LoadingScreen_HoldsASceneLoadAtNinetyPercentUntilTheAdHasClosed()
+		{
+			Start(("TutorialCompleted", 1));
+			Run("call LoadingScreen.Load Game");
+			Assert.Contains("Ad shown: interstitial", Run("wait 0.02"));
+			Image bar = Object("LoadingBar").GetComponent<Image>();
+			Assert.Equal(0.9f, bar.fillAmount);
+			Run("wait 0.1");   // the ad has closed; the scene shows after SceneDelay (0.2 s)
+			Assert.Equal(0.9f, bar.fillAmount);
+			Assert.True(Active("BlackOverLay"));
+			Run("wait 1");
+			Assert.Equal(1f, bar.fillAmount);
+			Assert.False(Active("OverLay"));
+		}
+
+		// ---------------------------------------------------------------- J24 sound, rate, social
+
+		[Fact]
+		public void J24_MuteIsSavedAndAppliedOnTheNextStart()
+		{
+			Start(("TutorialCompleted", 1));
+			Run("call TopBar.MutePressed true");
+			Assert.True(AudioListener.pause);
+			Restart();
+			Assert.Equal(1, Account.instance.SoundMuted);
+			Assert.True(AudioListener.pause);
+			Assert.Contains("TopBar/MuteMusic: [x]", Run("show"));
+			Run("call TopBar.MutePressed false");
+			Assert.False(AudioListener.pause);
+			Assert.Equal(0, PlayerPrefs.GetInt("SoundMuted"));
+		}
+
+		[Fact]
+		public void Rate_AfterAPurchaseOpensTheStorePageOnce()
+		{
+			Start(("TutorialCompleted", 1), ("SoftCurrency", 20000));
+			for (int visit = 0; visit < 2; visit++)
+			{
+				Run("call TopBar.OpenGarage");
+				Run("call Garage.UpgradeSelected true");
+				Run("wait 0.5");
+				Run("call ConfirmPurchase.ProcessPayment");
+				Run("wait 0.5");
+				Run("call TopBar.Back");
+				Run("wait 0.5");
+				Assert.Equal(visit == 0, Active("RateScreen"));
+				if (visit == 0)
+					Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=", Run("call MenuManager.Rate"));
+				Run("wait 0.5");
+			}
+			Assert.Equal(1, PlayerPrefs.GetInt("NoRate"));
+		}
+
+		[Theory]
+		[InlineData("Facebook", "https://www.facebook.com/")]
+		[InlineData("Instagram", "https://instagram.com/")]
+		public void Social_PaysTwoGoldOnceAndHidesItsButton(string network, string url)
+		{
+			Start(("TutorialCompleted", 1), ("HardCurrency", 0));
+			Assert.Contains("OpenURL: " + url, Run("call MenuManager." + network));
+			Assert.Equal(2, Account.instance.HardCurrency);
+			Restart();
+			Assert.False(Active(network + "Button"));
+			Assert.Equal(2, Account.instance.HardCurrency);
+		}
+	}
+}
