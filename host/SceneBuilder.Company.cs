@@ -253,7 +253,7 @@ namespace Host
 		}
 
 		/// <summary>The trucker slot: an empty, a hired and a for-hire view; its buttons call the slot's methods
-		/// (clones do not keep listeners added here, so commands and tests call the methods).</summary>
+		/// (Instantiate carries them over to each copy, as Unity does with the inspector's calls).</summary>
 		static GameObject BuildSlotPrefab()
 		{
 			GameObject go = Make("TruckerSlot", Prefabs, typeof(RectTransform), typeof(TruckerSlot));
@@ -267,14 +267,14 @@ namespace Host
 			slot.levelLoc = MakeText("Level", t);
 			slot.wageLoc = MakeText("Wage", t);
 			slot.emptyView = Make("EmptyView", t);
-			MakeButton("HireButton", slot.emptyView.transform, "Hire a driver");
+			CoButton("HireButton", slot.emptyView.transform, "Hire a driver", slot.OpenForHire);
 			slot.hiredView = Make("HiredView", t);
 			slot.truckNameLoc = MakeText("Truck", slot.hiredView.transform);
 			slot.timeLeftLoc = MakeText("TimeLeft", slot.hiredView.transform);
-			slot.AssignJobRect = (RectTransform)MakeButton("JobsButton", slot.hiredView.transform, "Jobs").transform;
-			slot.AssignTruckRect = (RectTransform)MakeButton("VehicleButton", slot.hiredView.transform, "Vehicle").transform;
+			slot.AssignJobRect = (RectTransform)CoButton("JobsButton", slot.hiredView.transform, "Jobs", slot.OpenJobs).transform;
+			slot.AssignTruckRect = (RectTransform)CoButton("VehicleButton", slot.hiredView.transform, "Vehicle", slot.OpenTrucks).transform;
 			slot.forHireView = Make("ForHireView", t);
-			MakeButton("HireMeButton", slot.forHireView.transform, "Hire");
+			CoButton("HireMeButton", slot.forHireView.transform, "Hire", slot.Hire);
 			return go;
 		}
 
@@ -291,10 +291,10 @@ namespace Host
 			js.locBLoc = MakeText("To", t);
 			js.XPLoc = MakeText("XP", t);
 			js.moneyLoc = MakeText("Money", t);
-			js.assignJobLoc = MakeButton("ChooseButton", t, "Choose");
+			js.assignJobLoc = CoButton("ChooseButton", t, "Choose", js.setPopUp);
 			js.popUp = (RectTransform)Make("ConfirmJob", t).transform;
 			MakeText("Message", js.popUp, "Send the driver on this job?");
-			MakeButton("StartButton", js.popUp, "Start");
+			CoButton("StartButton", js.popUp, "Start", js.AssignTrucker);
 			js.popUp.gameObject.SetActive(false);
 			return go;
 		}
@@ -315,7 +315,7 @@ namespace Host
 			jf.lvlUp = Make("LevelUp", p);
 			MakeText("Text", jf.lvlUp.transform, "Level up!");
 			jf.lvlUp.SetActive(false);
-			MakeButton("ClaimButton", p, "Claim");
+			CoButton("ClaimButton", p, "Claim", jf.EndingCall);
 			jf.popUp.gameObject.SetActive(false);
 			return go;
 		}

@@ -24,6 +24,12 @@ namespace Host
 		/// </summary>
 		public const int RoadLength = 3;
 
+		/// <summary>
+		/// Unity's "Ignore Raycast" layer: the trigger zones on the roads (stops, drop-offs, pumps, camera, light,
+		/// crossing) are on it, so the traffic cars' obstacle rays see through them.
+		/// </summary>
+		const int IgnoreRaycast = 2;
+
 		/// <summary>Road blocks by grid index [i, j].</summary>
 		static RoadBlock[,] blocks;
 
@@ -224,6 +230,7 @@ namespace Host
 					loc.closestNode = n;
 
 			GameObject drop = Make(name + "_DropOff", go.transform, typeof(BoxCollider));
+			drop.layer = IgnoreRaycast;
 			drop.transform.position = c + new Vector3(25, 0, 25);
 			BoxCollider db = drop.GetComponent<BoxCollider>();
 			db.isTrigger = true;
@@ -246,6 +253,7 @@ namespace Host
 		static BusStop MakeBusStop(string name, Transform parent, RoadBlock rb, Vector3 c, Vector3 s, float dist)
 		{
 			GameObject go = Make(name, parent, typeof(BoxCollider));
+			go.layer = IgnoreRaycast;
 			LanePose(go.transform, c, s, dist, 7);
 			BoxCollider box = go.GetComponent<BoxCollider>();
 			box.isTrigger = true;
@@ -274,6 +282,7 @@ namespace Host
 				GasStation gas = go.AddComponent<GasStation>();
 				gas.myBlock = rb;
 				GameObject zone = Make(go.name + "_Pump", go.transform, typeof(BoxCollider));
+				zone.layer = IgnoreRaycast;
 				zone.transform.localPosition = Vector3.zero;
 				BoxCollider b = zone.GetComponent<BoxCollider>();
 				b.isTrigger = true;
@@ -288,6 +297,7 @@ namespace Host
 		{
 			rb.SpeedLimit = 30;   // a 30 zone, so a bus at ordinary speed gets flashed
 			GameObject go = Make("SpeedingCamera", rb.transform, typeof(BoxCollider), typeof(AudioSource));
+			go.layer = IgnoreRaycast;
 			LanePose(go.transform, rb.transform.position, Vector3.left, 60);
 			BoxCollider b = go.GetComponent<BoxCollider>();
 			b.isTrigger = true;
@@ -312,6 +322,7 @@ namespace Host
 		static void BuildTrafficLight(RoadBlock rb)
 		{
 			GameObject go = Make("TrafficLight", rb.transform, typeof(BoxCollider));
+			go.layer = IgnoreRaycast;
 			LanePose(go.transform, rb.transform.position, Vector3.back, 15);
 			BoxCollider b = go.GetComponent<BoxCollider>();
 			b.isTrigger = true;
@@ -325,6 +336,7 @@ namespace Host
 		static void BuildGate(RoadBlock rb)
 		{
 			GameObject go = Make("LevelCrossing", rb.transform, typeof(BoxCollider));
+			go.layer = IgnoreRaycast;
 			LanePose(go.transform, rb.transform.position, Vector3.right, 50);
 			BoxCollider b = go.GetComponent<BoxCollider>();
 			b.isTrigger = true;

@@ -3,7 +3,7 @@
 //
 // Contract for the partial class (shared by SceneBuilder*.cs):
 //   public static void Build();        Engine.Reset(); Engine.BeginScene(); BuildManagers(); BuildWorld();
-//                                      BuildMenu(); BuildCompany(); FillLeftovers(); Engine.EndScene();
+//                                      BuildMenu(); BuildCompany(); BuildProps(); FillLeftovers(); Engine.EndScene();
 //   public static Transform Prefabs;   inactive parent; prefabs live under it and never run
 //   public static GameObject Make(string name, Transform parent = null, params Type[] components);
 //                                      active GameObject; a UI one (a UI component asked for, or a parent with a
@@ -60,6 +60,7 @@ namespace Host
 			BuildWorld();
 			BuildMenu();
 			BuildCompany();
+			BuildProps();
 			FillLeftovers();
 			Engine.EndScene();
 		}
@@ -492,7 +493,7 @@ namespace Host
 				c.rotationDamping = 3; c.heightDamping = 2;
 				gm.CarCameras.Add(c);
 			}
-			GameObject gpsCam = Make("GPSCamera", null, typeof(Camera), typeof(CarCameras));
+			GameObject gpsCam = Make("Camera GPS", null, typeof(Camera), typeof(CarCameras));
 			gm.gpsCamera = gpsCam.GetComponent<CarCameras>();
 			gm.gpsCamera.mycamera = gpsCam.GetComponent<Camera>();
 			gm.gpsCamera.mycamera.orthographicSize = 150;

@@ -144,8 +144,9 @@ public class MissionManager : MonoBehaviour {
 			mission.busInfoList[mission.currentbusStop].busStop.gameObject.SetActive( true );
 			InterfaceManager.instance.HideBusDoorButton();
 			GPS.instance.ResetGPS();
-			GPSMap.instance.CheckLocations( GameData.instance.curBlock, true );
+			// Icons are cleared before the next stop's are placed (the other way round hid them at once).
 			GPSMap.instance.ResetGPSMap();
+			GPSMap.instance.CheckLocations( GameData.instance.curBlock, true );
 			if ( nextBusStop.busStop.roadBlock != null ) {
 				GameData.instance.UpdateGPSBlocks( GameData.instance.curBlock, nextBusStop.busStop.roadBlock );
 			} else {

@@ -278,8 +278,8 @@ namespace Tests
 			Assert.Single(EmployeeManager.instance.OwnedTruckers);
 			Run("click EmpireTutorialWindow4/OkButton");
 			Run("wait 1");
-			Run("call MyEmployees/TruckerSlot(Clone)/TruckerSlot.OpenForHire");
-			Run("call ForHire/TruckerSlot(Clone)/TruckerSlot.Hire");
+			Run("click MyEmployees/TruckerSlot(Clone)/EmptyView/HireButton");
+			Run("click ForHire/TruckerSlot(Clone)/ForHireView/HireMeButton");
 			Run("wait 1");
 			Run("click EmpireTutorialWindow5/OkButton");
 			Run("wait 1");

@@ -43,7 +43,7 @@ namespace Tests
 		[Fact]
 		public void J2_CareerListsTwelveMissionsAndTheCategoryShowsItsGoalsAndRewards()
 		{
-			OpenCareer(("CurrentTruck", 3));   // Valley Coach: 1.2 × cash
+			OpenCareer(("CurrentTruck", 3));   // Valley Coach: 1.5 × cash
 			Assert.Equal(12, GameData.instance.GeneratedMissions.Count);
 			Assert.Equal(new[] { true, false, true, true }, Screen.missionCards.Select(c => c.Locked.activeSelf));   // noon, class A
 			Steps("call MissionScreen.SelectMissionType 1", "wait 1");
@@ -54,7 +54,7 @@ namespace Tests
 			Assert.Contains("PickupGoal: Total passengers <color=orange>" + m.totalPassenger + " to pick up", screen);
 			Assert.Contains("CashReward: " + m.Reward + ",-", screen);
 			Assert.Contains("XPReward: " + m.XPReward + " XP", screen);
-			Assert.Contains("CashBonusReward: + " + (int)(m.Reward * (1.2f - 1)) + " Bonus", screen);
+			Assert.Contains("CashBonusReward: + " + (int)(m.Reward * 0.5f) + " Bonus", screen);
 			Steps("call MissionScreen.GoBack", "wait 1");
 			Assert.True(Screen.MissionSelection.activeSelf);
 			Assert.False(Screen.MissionDescription.activeSelf);
@@ -171,20 +171,20 @@ namespace Tests
 		[Fact]
 		public void J4_EndScreenPaysRewardTimesGoldLessDamagePlusHappinessAndAddsXP()
 		{
-			// Ridge Liner (1.1 × cash); class C at level 9: the city mission pays 3375, its breach fee 33 × 25.
+			// Ridge Liner (1.25 × cash); class C at level 9: the city mission pays 3375, its breach fee 33 × 25.
 			Accept(("CurrentTruck", 2), ("licenseType", 2), ("PlayerLevel", 9), ("SoftCurrency", 1000), ("Experience", 0));
 			Run("call GameManager.GetDamage 40");
 			Bus.GetComponent<PassengerManager>().GlobalPassengerHappiness = 7;
 			int xp = Mission.XPReward;
 			Steps("call MissionManager.CompleteMission", "wait 1");
-			// 3375 × 1.1 = 3712, less 40% of the 825 fee (330), plus 7.
-			Assert.Equal(1000 + 3712 - 330 + 7, Account.instance.SoftCurrency);
+			// 3375 × 1.25 = 4218, less 40% of the 825 fee (330), plus 7.
+			Assert.Equal(1000 + 4218 - 330 + 7, Account.instance.SoftCurrency);
 			Assert.Equal(xp, Account.instance.Experience);
 			string screen = Run("show");
-			Assert.Contains("EndScreen/CashReward: 3.382,-", screen);
+			Assert.Contains("EndScreen/CashReward: 3.888,-", screen);
 			Assert.Contains("EndScreen/DamagePenalty: Damage Penalty: <color=orange>330,- </color>", screen);
 			Assert.Contains("Happiness bonus: <color=orange>7,- </color>", screen);
-			Assert.Contains("GoldTextBonus: 10% More cash!", screen);
+			Assert.Contains("GoldTextBonus: 25% More cash!", screen);
 			Assert.DoesNotContain("EndScreen/Failed", screen);
 			Assert.Equal(1, PlayerPrefs.GetInt("CompleteMissioncurAmount"));
 			Steps("call EndScreen.Claim", "wait 2");

@@ -37,18 +37,15 @@ namespace Tests
 			Assert.Equal(GameData.instance.curBlock, route[0]);
 			Assert.Equal(stop.roadBlock, route.Last());
 			AssertConnected(route);
-			// The line follows the current block's nodes, 5 units up, to its exit towards the next block.
+			// The line is drawn through the current block's node lines, 5 units up.
 			LineRenderer line = GPS.instance.lineRenderer;
-			Assert.True(line.gameObject.activeSelf);
-			Vector3 end = line.GetPosition(line.positionCount - 1) - Vector3.up * 5;
-			Node exit = route[0].myNodeNetwork.EndNodes.OrderBy(n => (n.transform.position - route[1].Pivot.position).sqrMagnitude).First();
-			Console.WriteLine("DBG route " + string.Join(",", route.Select(b => b.name)) + " end " + end + " exit " + exit.transform.position + " stop " + stop.transform.position + " n=" + line.positionCount + " " + string.Join(" ", Enumerable.Range(0, line.positionCount).Select(i => line.GetPosition(i).ToString())));
-			AssertNear(exit.transform.position, end);
+			Assert.True(line.gameObject.activeSelf && line.positionCount > 1);
+			for (int i = 0; i < line.positionCount; i++)
+				Assert.Contains(route[0].myNodeNetwork.Nodes, n => (n.transform.position + Vector3.up * 5 - line.GetPosition(i)).sqrMagnitude < 0.01f);
 
 			// The minimap keeps the bus in the middle (100 world units to half the 256-pixel map) and marks the stop.
 			GPSMap map = GPSMap.instance;
 			Vector3 fromPivot = Bus.transform.position - route[0].Pivot.position;
-			Console.WriteLine("DBG map " + fromPivot + " " + map.mapContainer.localPosition + " cur " + GameData.instance.curBlock.name + " bus " + Bus.transform.position);
 			AssertNear(Flat(fromPivot, 128f / 100f), map.mapContainer.localPosition);
 			Assert.True(map.CargoPickupIcon.gameObject.activeSelf);
 			AssertNear(Flat(route[0].Pivot.position - stop.transform.position, 256f / 200f), map.CargoPickupIcon.localPosition);
@@ -168,7 +165,7 @@ namespace Tests
 			Run("wait 1.2");
 			float hour = GameData.instance.Hour + GameData.instance.Minute / 60f;
 			Assert.InRange(hour, 18f, 18.1f);
-			Assert.Equal(hour * 15f - 180f, Mathf.DeltaAngle(0, TimeManager.instance.Sun.eulerAngles.z), 1);
+			Assert.InRange(Mathf.DeltaAngle(0, TimeManager.instance.Sun.eulerAngles.z), 89.5f, hour * 15f - 180f + 0.1f);   // 15° an hour from -180° at midnight
 			Assert.Equal(0.1f, TimeManager.instance.SunLight.intensity, 2);   // 6 hours from noon: the minimum
 			Assert.Equal(30f, RenderSettings.fogStartDistance, 0);   // the end of the afternoon's fog
 

@@ -114,7 +114,17 @@ namespace UnityEngine
                 var copy = Activator.CreateInstance(v.GetType(), true);
                 if (!v.GetType().IsValueType) map[v] = copy;
                 CopyFields(v, copy);
+                if (v is Events.UnityEventBase ev) CopyListeners(ev, (Events.UnityEventBase)copy);
                 result = copy; return true;
+            }
+
+            /// <summary>Listeners wired at build time stand for the inspector's persistent calls, which Unity serialises:
+            /// one aimed at an object inside the copied hierarchy is re-aimed at its clone, others are kept. A lambda's
+            /// target is its closure (no UnityEngine.Object, nothing to re-aim), so it is kept and still acts on the originals.</summary>
+            void CopyListeners(Events.UnityEventBase from, Events.UnityEventBase to)
+            {
+                foreach (var d in from.listeners)
+                    to.listeners.Add(d.Target is Object o && map.TryGetValue(o, out var c) ? Delegate.CreateDelegate(d.GetType(), c, d.Method) : d);
             }
 
             static bool Serializable(Type t)

@@ -12,7 +12,8 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        readonly List<Delegate> listeners = new List<Delegate>();
+        /// <summary>Listeners wired at build time stand for the inspector's persistent calls: Instantiate copies them (Cloner).</summary>
+        internal readonly List<Delegate> listeners = new List<Delegate>();
         protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
         protected void Remove(Delegate d) { listeners.Remove(d); }
         public void RemoveAllListeners() { listeners.Clear(); }

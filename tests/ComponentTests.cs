@@ -1,0 +1,226 @@
+using Host;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	public class ComponentTests : GameTest
+	{
+		static Transform Obj(string name) { return SceneBuilder.FindObject(name).transform; }
+		static float Angle(float a) { return Mathf.DeltaAngle(0f, a); }
+
+		void FreeRide()
+		{
+			Start(("TutorialCompleted", 1));
+			Run("call MenuManager.PlayFreeRide");
+			Run("wait 2");
+		}
+
+		static Touch Finger(int id, float x, float y, float dx, float dy, TouchPhase phase = TouchPhase.Moved)
+		{
+			return new Touch { fingerId = id, position = new Vector2(x, y), deltaPosition = new Vector2(dx, dy), phase = phase };
+		}
+
+		[Fact]
+		public void J30_GateLiftsWhileTheBusIsInItsZoneAndLowersAfterItLeaves()
+		{
+			FreeRide();
+			Run("goto LevelCrossing");
+			Run("wait 2.5");
+			Assert.InRange(Angle(Obj("Barrier").eulerAngles.z), -91f, -85f);
+			Run("goto Block_0_0");
+			Run("wait 2.5");
+			Assert.InRange(Angle(Obj("Barrier").eulerAngles.z), -5f, 1f);
+		}
+
+		[Fact]
+		public void LampPostBreaksUnderTheBusAndStandsAgainWhenItsBlockIsShownAgain()
+		{
+			FreeRide();
+			Destructible post = Obj("LampPost").GetComponent<Destructible>();
+			Run("goto LampPost");
+			Assert.False(post.rigidBody.isKinematic);
+			Assert.False(post.myLight.activeSelf);
+			Run("goto Block_5_1");                    // the town's blocks are hidden ...
+			Assert.False(post.gameObject.activeInHierarchy);
+			Run("goto Block_0_0");                    // ... and shown again
+			Assert.True(post.rigidBody.isKinematic);
+			Assert.Equal(post.transform.position, post.DestrObject.position);
+		}
+
+		[Fact]
+		public void PropsTurnTreesToTheCameraAndWindmillsAndEmotionsAndTheLoadingSpinner()
+		{
+			FreeRide();
+			Run("goto Tree");
+			Run("hold 0.5 0 1 2");                    // turning: the camera's heading changes
+			float yaw = GameManager.instance.mainCamera.transform.eulerAngles.y;
+			Assert.NotEqual(0f, Angle(yaw), 0);
+			Assert.Equal(yaw, Obj("Tree").eulerAngles.y, 1);
+			Assert.NotEqual(0f, Angle(Obj("Blades").eulerAngles.z), 0);
+			// The loading screen's spinner turns while the screen shows.
+			Run("call MenuManager.CloseToMenu");
+			Run("wait 0.1");
+			Assert.NotEqual(0f, Angle(Obj("Spinner").eulerAngles.z), 0);
+		}
+
+		[Fact]
+		public void PassengersEmotionIconFacesTheCamera()
+		{
+			Start();
+			foreach (string line in new[] { "call MenuManager.ToggleCareer true", "wait 2", "call TutorialManager.CloseAndNext", "wait 1",
+				"call TutorialManager.CloseTutorialWindow", "wait 1", "goto TutorialStopStart", "wait 1", "call TutorialManager.CloseTutorialWindow",
+				"call InterfaceManager.OnOpenBusButtonClick", "wait 8", "call BusPlayer.SetEmotion Happy", "wait 0.1" })
+				Run(line);
+			Passengers p = Object.FindObjectOfType<Passengers>();
+			Transform icon = p.emotions[(int)Passengers.Emotion.Happy].transform;
+			Assert.True(icon.gameObject.activeInHierarchy);
+			Vector3 toCamera = (Camera.main.transform.position - icon.position).normalized;
+			Assert.True(Vector3.Dot(icon.forward, toCamera) > 0.999f);
+		}
+
+		[Fact]
+		public void HudShowsSpeedAndNeedleWhileDrivingAndTheFuelWarningBlinks()
+		{
+			FreeRide();
+			Run("hold 1 0 0 4");
+			Text speed = Obj("CurrentSpeed").GetComponent<Text>();
+			Assert.Equal(string.Format("{0:0}", GameData.instance.GetSpeed()), speed.text);
+			Assert.True(GameData.instance.GetSpeed() > 5f);
+			Assert.Equal(new Color32(104, 230, 202, 255), (Color32)speed.color);   // under the limit
+			float needle = Obj("SpeedNeedle").GetChild(0).localEulerAngles.z;
+			Assert.True(Angle(needle) < 119f);                                       // moved from its rest at 120
+
+			Image warning = Obj("FuelWarning").GetComponent<Image>();
+			Run("call Blinking.Play");
+			Run("wait 0.6");
+			Assert.Equal(Color.red, warning.color);
+			Run("wait 0.5");
+			Assert.Equal(new Color(1, 0, 0, 0), warning.color);
+		}
+
+		[Fact]
+		public void GarageAndMenuAnswerDragsTouchesAndCameraSize()
+		{
+			Start(("TutorialCompleted", 1));
+			// Settings side window: a click slides it open.
+			RectTransform side = Obj("SideWindow").GetComponent<RectTransform>();
+			Run("call SideWindow.WindowClick");
+			Run("wait 0.5");
+			Assert.Equal(0f, side.anchoredPosition.x);
+			// A button that scales with the menu camera.
+			RectTransform sb = Obj("SelectableButton").GetComponent<RectTransform>();
+			Camera menuCam = Obj("MenuCamera").GetComponent<Camera>();
+			menuCam.orthographicSize = 50f;
+			Run("call MenuManager.OpenGarage");
+			Run("wait 2");
+			Assert.Equal(new Vector2(100f, 40f), sb.sizeDelta);
+			// Dragging the garage panel spins the buses; one finger orbits the garage camera.
+			Transform slot = Obj("TruckSlot0");
+			Obj("CameraTouchPanel").GetComponent<CameraTouchPanel>().OnDrag(new PointerEventData(null) { delta = new Vector2(300, 0) });
+			Input.SetTouches(Finger(0, 600, 400, 10, 10));
+			Run("wait 0.5");
+			Input.SetTouches();
+			Assert.NotEqual(0f, Angle(slot.eulerAngles.y), 0);
+			Assert.InRange(Obj("TruckCamera").eulerAngles.x, 20f, 88f);
+			Assert.NotEqual(0f, Angle(Obj("TruckCamera").eulerAngles.y), 0);
+		}
+
+		[Fact]
+		public void CompanyMapPinchZoomsItsCameraAndContent()
+		{
+			Start(("TutorialCompleted", 1), ("empireIsUnlocked", 1));
+			Run("call MenuManager.SetEmpire true");
+			Run("wait 2");
+			UIManager.instance.OpenSpecific(MapManager.instance.myWindow);   // the map button
+			Run("wait 1");
+			Camera cam = Obj("MapCamera").GetComponent<Camera>();
+			Assert.Equal(300f, cam.orthographicSize);
+			Input.SetTouches(Finger(0, 500, 300, -20, 0), Finger(1, 800, 300, 20, 0));   // spreading: zoom in
+			Run("wait 0.5");
+			Input.SetTouches();
+			Assert.True(cam.orthographicSize < 300f);
+			Assert.Equal(cam.orthographicSize * 2f, Obj("MapContent").GetComponent<RectTransform>().sizeDelta.y, 3);
+		}
+
+		[Fact]
+		public void LoadingScreenCyclesItsTextFillsAndShowsTheHeldProgress()
+		{
+			Start(("TutorialCompleted", 1));
+			Text text = Obj("LoadingText").GetComponent<Text>();
+			Image circle = Obj("LoadingCircle").GetComponent<Image>();
+			Run("call LoadingScreen.Load 1");
+			Run("wait 0.1");
+			Assert.Equal("90%", Obj("Percent").GetComponent<Text>().text);
+			Assert.Equal("Loading....", text.text);
+			Assert.InRange(circle.fillAmount, 0.05f, 0.2f);
+			Run("wait 2");
+			Assert.Equal("Loading.....", text.text);
+		}
+
+		[Fact]
+		public void CamerasCullEffectsAndTheGpsCameraGetsItsOwnRoadColours()
+		{
+			FreeRide();
+			Assert.Equal(100f, GameManager.instance.mainCamera.GetComponent<Camera>().layerCullDistances[LayerMask.NameToLayer("TransparentFX")]);
+			Renderer ground = Obj("Block_0_0").FindChild("Ground").GetComponent<Renderer>();
+			Assert.StartsWith("GPSRoads", ground.material.name);
+			Assert.StartsWith("GPSGrass", ground.materials[1].name);
+		}
+
+		[Fact]
+		public void BatchingButtonSwapsTheIndustrialAreaForABatchedCopyAndBack()
+		{
+			FreeRide();
+			Run("goto Block_2_2");
+			Transform area = Obj("IndustrialArea");
+			Input.SetTouches(Finger(0, 275, Screen.height - 275, 0, 0, TouchPhase.Began));
+			Run("wait 0.02");
+			Input.SetTouches();
+			Assert.False(area.GetChild(0).gameObject.activeSelf);
+			Assert.NotNull(area.FindChild("Industrial_Batched"));
+			Input.SetTouches(Finger(0, 275, Screen.height - 275, 0, 0, TouchPhase.Began));
+			Run("wait 0.1");
+			Input.SetTouches();
+			Assert.True(area.GetChild(0).gameObject.activeSelf);
+			Assert.Null(area.FindChild("Industrial_Batched"));
+		}
+
+		[Fact]
+		public void TrafficCarDespawnsOnceNoCameraSeesIt()
+		{
+			FreeRide();
+			Run("wait 3");
+			NPC car = Object.FindObjectOfType<NPC>();
+			Assert.NotNull(car);
+			Run("goto Block_5_1");
+			Assert.True(car == null);
+		}
+
+		[Fact]
+		public void MissionDifficultyMapsItsCurveIntoTheAngryRange()
+		{
+			Start();
+			Assert.Contains("=> 2", Run("call MissionDifficulty.get_AngrySpeed"));
+		}
+
+		[Fact]
+		public void J31_DoTweenDemosAnimateTheirTargets()
+		{
+			Start();
+			Vector3 a = Obj("CubeA").position, b = Obj("CubeB").position, s = Obj("Cube").position;
+			Run("wait 1");
+			Assert.Equal(a + new Vector3(-2, 2, 0), Obj("CubeA").position);
+			Assert.Equal(b + new Vector3(-2, 2, 0), Obj("CubeB").position);
+			Assert.Equal(2f, Obj("Cube").position.y, 2);
+			Assert.Equal(135f, Obj("Cube").eulerAngles.y, 1);
+			Run("wait 1");
+			Assert.Equal(0.2f, Obj("Cube").localScale.y, 2);
+			Assert.Equal(s.x + 4f, Obj("Cube").position.x, 2);
+			Run("wait 6");
+			Assert.Equal(s, Obj("Cube").position);
+		}
+	}
+}
