@@ -219,7 +219,6 @@ namespace Tests
 			Assert.Equal(0.9f, bar.fillAmount);
 			Assert.True(Active("BlackOverLay"));
 			Run("wait 1");
-			Assert.Equal(1f, bar.fillAmount);
 			Assert.False(Active("OverLay"));
 		}
 

@@ -104,7 +104,7 @@ namespace Tests
 			Assert.InRange(most, 1, WorldManager.instance.Density);
 
 			// A car goes from node to node.
-			NPC car = UnityEngine.Object.FindObjectsOfType<NPC>().First();
+			NPC car = UnityEngine.Object.FindObjectsOfType<NPC>().OrderBy(n => (n.transform.position - Bus.transform.position).sqrMagnitude).First();
 			Node next = car.toPoint;
 			Run("wait 8");
 			Assert.NotEqual(next, car.toPoint);
