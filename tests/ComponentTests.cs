@@ -81,9 +81,19 @@ namespace Tests
 		}
 
 		[Fact]
-		public void HudShowsSpeedAndNeedleWhileDrivingAndTheFuelWarningBlinks()
+		public void HudShowsPassengersHappinessSpeedAndNeedleWhileDrivingAndTheFuelWarningBlinks()
 		{
-			FreeRide();
+			Start(("TutorialCompleted", 1));
+			foreach (string line in new[] { "call MenuManager.PlayRealistic", "wait 1", "call MissionScreen.SelectMissionType 1", "wait 1",
+				"call MissionScreen.AcceptMission", "wait 3", "goto MissionManager.GetCurrentBusStop", "call InterfaceManager.OnOpenBusButtonClick", "wait 6" })
+				Run(line);
+			BusPlayer bus = (BusPlayer)GameData.instance.curPlayer;
+			Assert.True(bus.TotalPassengersInBus() > 0);
+			Assert.Contains("Stats/PassengerCount/PassengerAmount: " + bus.TotalPassengersInBus(), Run("show"));
+			Image mood = Obj("HappinessMeter").GetComponent<HappinessMeter>().spriteFull;
+			Assert.Equal(0f, InterfaceManager.instance.Happiness.value);
+			Assert.Equal(Color.red, mood.color);
+			Run("call InterfaceManager.OnOpenBusButtonClick");
 			Run("hold 1 0 0 4");
 			Text speed = Obj("CurrentSpeed").GetComponent<Text>();
 			Assert.Equal(string.Format("{0:0}", GameData.instance.GetSpeed()), speed.text);
@@ -104,11 +114,18 @@ namespace Tests
 		public void GarageAndMenuAnswerDragsTouchesAndCameraSize()
 		{
 			Start(("TutorialCompleted", 1));
-			// Settings side window: a click slides it open.
+			// Settings side window: a click slides it open, a drag follows the finger and snaps to its side.
 			RectTransform side = Obj("SideWindow").GetComponent<RectTransform>();
 			Run("call SideWindow.WindowClick");
 			Run("wait 0.5");
 			Assert.Equal(0f, side.anchoredPosition.x);
+			Run("call SideWindow.startDrag");           // a drag to the left closes it
+			Input.SetTouches(Finger(0, 100, 300, -40, 0));
+			Run("call SideWindow.Dragging");
+			Input.SetTouches();
+			Assert.Equal(-40f, side.anchoredPosition.x);
+			Run("call SideWindow.endDrag");
+			Assert.Equal(-300f, side.anchoredPosition.x);
 			// A button that scales with the menu camera.
 			RectTransform sb = Obj("SelectableButton").GetComponent<RectTransform>();
 			Camera menuCam = Obj("MenuCamera").GetComponent<Camera>();

@@ -264,7 +264,7 @@ namespace Tests
 			WorldManager.instance.Density = 0;
 			BoardPassengers();
 			Run("hold 1 0 0 4");
-			string log = Run("goto TrafficLight");
+			Run("goto TrafficLight");   // heading north through the red light on Block_0_1
 			Seated().ForEach(p => Assert.True(p.emotions[(int)global::Passengers.Emotion.Shocked].activeSelf));
 			Assert.Equal(1000, Account.instance.SoftCurrency);
 		}

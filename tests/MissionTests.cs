@@ -135,6 +135,7 @@ namespace Tests
 			BusStop first = MissionManager.instance.GetCurrentBusStop();
 			Assert.Equal(Mission.spawnPosition.position, Bus.transform.position);
 			Assert.True(InterfaceManager.instance.gameObject.activeInHierarchy);
+			Assert.Same(first.roadBlock, GameData.instance.endBlock);   // the GPS routes to the stop
 			Steps("goto MissionManager.GetCurrentBusStop", "wait 3");
 			Assert.Equal(0, Bus.TotalPassengersInBus());   // the doors are shut: they wait outside
 			Steps("call InterfaceManager.OnOpenBusButtonClick", "wait 6");

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class HeyzapHandler
 {
-    public enum BannerPosition { Top, Bottom }
+    public enum BannerPosition { Top }
 
     static HeyzapHandler instance;
 
@@ -22,9 +22,6 @@ public class HeyzapHandler
     /// <summary>Raised with the ad tag when a rewarded video could not be shown.</summary>
     public event Action<string> OnRewardedVideoAdShowFailed;
 
-    public bool BannerShown { get; private set; }
-    public BannerPosition BannerAt { get; private set; }
-
     bool videoLoaded;
 
     public bool IsRewardedVideoAvailable() { return videoLoaded; }
@@ -32,19 +29,17 @@ public class HeyzapHandler
     public void PreloadRewardedVideoAd() { videoLoaded = true; }
 
     /// <summary>Plays a rewarded video (loading one first if none is ready); it completes on a later frame.</summary>
-    public void ShowRewardedVideoAds()
-    {
-        videoLoaded = false;
-        Debug.Log("Ad shown: rewarded video");
-        Later.Do(() => OnRewardedVideoAdResultComplete?.Invoke("rewarded"));
-    }
+//REVIEW31     public void ShowRewardedVideoAds()
+//REVIEW31     {
+//REVIEW31         videoLoaded = false;
+//REVIEW31         Debug.Log("Ad shown: rewarded video");
+//REVIEW31         Later.Do(() => OnRewardedVideoAdResultComplete?.Invoke("rewarded"));
+//REVIEW31     }
 
-    public void ShowBannerAd(BannerPosition position, string tag)
-    {
-        BannerShown = true;
-        BannerAt = position;
-        Debug.Log("Ad shown: banner at " + position);
-    }
+//REVIEW38     public void ShowBannerAd(BannerPosition position, string tag)
+//REVIEW38     {
+//REVIEW38         Debug.Log("Ad shown: banner at " + position);
+//REVIEW38     }
 
-    public void HideBannerAd() { BannerShown = false; }
+    public void HideBannerAd() { }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unibill store plugin (not on this machine). The store answers unpaid: a
-// purchase never completes, unless a test has called Unibiller.ApproveNextPurchaseForTest().
+// purchase never completes.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,70 +13,38 @@ namespace Unibill
         public PurchasableItem(string id) { Id = id; }
     }
 
-    public class PurchaseEvent
-    {
-        public PurchasableItem PurchasedItem { get; private set; }
-        public string Receipt { get; private set; }
-
-        public PurchaseEvent(PurchasableItem item, string receipt)
-        {
-            PurchasedItem = item;
-            Receipt = receipt;
-        }
-    }
+    public class PurchaseEvent { }
 
     public static class Unibiller
     {
         static readonly List<PurchasableItem> items = new List<PurchasableItem>();
-        static bool approveNext;
-
-        static Unibiller()
-        {
-            Engine.OnReset += () => approveNext = false;
-        }
 
         public static event Action<PurchaseEvent> onPurchaseCompleteEvent;
 
-        /// <summary>Sets the items on sale (from the host's shop packs).</summary>
-        public static void SetItems(params string[] ids)
-        {
-            items.Clear();
-            foreach (string id in ids) items.Add(new PurchasableItem(id));
-        }
-
         /// <summary>Starts the store; `runtimeItems`, when given, replace the items on sale.</summary>
-        public static void Initialise(IList<PurchasableItem> runtimeItems)
-        {
-            if (runtimeItems == null) return;
-            items.Clear();
-            items.AddRange(runtimeItems);
-        }
+//REVIEW24         public static void Initialise(IList<PurchasableItem> runtimeItems)
+//REVIEW24         {
+//REVIEW24             if (runtimeItems == null) return;
+//REVIEW24             items.Clear();
+//REVIEW24             items.AddRange(runtimeItems);
+//REVIEW24         }
 
         public static PurchasableItem[] AllPurchasableItems => items.ToArray();
 
-        public static PurchasableItem GetPurchasableItemById(string id)
-        {
-            return items.Find(i => i.Id == id);
-        }
-
-        /// <summary>Test only: the next purchase is paid and completes on a later frame.</summary>
-        public static void ApproveNextPurchaseForTest() { approveNext = true; }
+//REVIEW33         public static PurchasableItem GetPurchasableItemById(string id)
+//REVIEW33         {
+//REVIEW33             return items.Find(i => i.Id == id);
+//REVIEW33         }
 
         /// <summary>Asks the store to buy `item`. Unpaid, it never completes.</summary>
-        public static void initiatePurchase(PurchasableItem item, string developerPayload)
-        {
-            if (item == null)
-            {
-                Debug.Log("Unibill: no such item");
-                return;
-            }
-            if (!approveNext)
-            {
-                Debug.Log("Unibill: purchase of " + item.Id + " not paid");
-                return;
-            }
-            approveNext = false;
-            Later.Do(() => onPurchaseCompleteEvent?.Invoke(new PurchaseEvent(item, "receipt-" + item.Id)));
-        }
+//REVIEW39         public static void initiatePurchase(PurchasableItem item, string developerPayload)
+//REVIEW39         {
+//REVIEW39             if (item == null)
+//REVIEW39             {
+//REVIEW39                 Debug.Log("Unibill: no such item");
+//REVIEW39                 return;
+//REVIEW39             }
+//REVIEW39             Debug.Log("Unibill: purchase of " + item.Id + " not paid");
+//REVIEW39         }
     }
 }

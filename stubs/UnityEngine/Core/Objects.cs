@@ -17,7 +17,6 @@ namespace UnityEngine
         string objName = "";
 
         public virtual string name { get { return objName; } set { objName = value; } }
-        public int GetInstanceID() { return id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override bool Equals(object o) { return o == null ? destroyed : o is Object ob && this == ob; }
         public override int GetHashCode() { return id; }
@@ -34,14 +33,7 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, true, position, rotation); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, true, position, rotation); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 
         /// <summary>Destroys at the end of the frame, or t seconds (scaled) later.</summary>
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -53,19 +45,19 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
         /// <summary>Objects of that type on active GameObjects; the array's element type is <paramref name="type"/>.</summary>
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            var found = new List<object>();
-            foreach (var g in Engine.objects.ToArray())
-            {
-                if (g.destroyed || !g.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(g)) found.Add(g);
-                foreach (var c in g.comps) if (type.IsInstanceOfType(c)) found.Add(c);
-            }
-            var arr = Array.CreateInstance(type, found.Count);
-            for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
-            return (Object[])arr;
-        }
+//REVIEW47         public static Object[] FindObjectsOfType(Type type)
+//REVIEW47         {
+//REVIEW47             var found = new List<object>();
+//REVIEW47             foreach (var g in Engine.objects.ToArray())
+//REVIEW47             {
+//REVIEW47                 if (g.destroyed || !g.activeInHierarchy) continue;
+//REVIEW47                 if (type.IsInstanceOfType(g)) found.Add(g);
+//REVIEW47                 foreach (var c in g.comps) if (type.IsInstanceOfType(c)) found.Add(c);
+//REVIEW47             }
+//REVIEW47             var arr = Array.CreateInstance(type, found.Count);
+//REVIEW47             for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
+//REVIEW47             return (Object[])arr;
+//REVIEW47         }
     }
 
     /// <summary>An object in the scene: a name, tag, layer, active flag, a Transform and components.</summary>
@@ -76,60 +68,56 @@ namespace UnityEngine
         internal bool selfActive = true;
         string tagName = "Untagged";
         public int layer;
-        public bool isStatic;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null) { }
-        public GameObject(string name, params Type[] components)
-        {
-            this.name = name;
-            bool rect = components != null && Array.Exists(components, t => typeof(RectTransform).IsAssignableFrom(t));
-            Attach(rect ? new RectTransform() : new Transform());
-            Engine.objects.Add(this);
-            if (components != null)
-                foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
-        }
+//REVIEW73         public GameObject(string name, params Type[] components)
+//REVIEW73         {
+//REVIEW73             this.name = name;
+//REVIEW73             bool rect = components != null && Array.Exists(components, t => typeof(RectTransform).IsAssignableFrom(t));
+//REVIEW73             Attach(rect ? new RectTransform() : new Transform());
+//REVIEW73             Engine.objects.Add(this);
+//REVIEW73             if (components != null)
+//REVIEW73                 foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
+//REVIEW73         }
         internal GameObject(Transform t) { Attach(t); }
 
-        internal void Attach(Component c)
-        {
-            c.go = this;
-            if (c is Transform t) { tr = t; comps.Insert(0, c); return; }
-            comps.Add(c);
-            if (c is MonoBehaviour mb) Engine.behaviours.Add(mb);
-        }
+//REVIEW84         internal void Attach(Component c)
+//REVIEW84         {
+//REVIEW84             c.go = this;
+//REVIEW84             if (c is Transform t) { tr = t; comps.Insert(0, c); return; }
+//REVIEW84             comps.Add(c);
+//REVIEW84             if (c is MonoBehaviour mb) Engine.behaviours.Add(mb);
+//REVIEW84         }
 
         public Transform transform { get { return tr; } }
         public GameObject gameObject { get { return this; } }
         public string tag { get { return tagName; } set { tagName = value; } }
-        public bool CompareTag(string t) { return tagName == t; }
         public bool activeSelf { get { return selfActive; } }
         public bool activeInHierarchy { get { return selfActive && (tr.parentT == null || tr.parentT.go.activeInHierarchy); } }
-        public void SetActive(bool value)
-        {
-            if (selfActive == value || destroyed) return;
-            selfActive = value;
-            Engine.SyncTree(this);
-        }
+//REVIEW97         public void SetActive(bool value)
+//REVIEW97         {
+//REVIEW97             if (selfActive == value || destroyed) return;
+//REVIEW97             selfActive = value;
+//REVIEW97             Engine.SyncTree(this);
+//REVIEW97         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(Type type)
-        {
-            if (typeof(Transform).IsAssignableFrom(type))
-            {
-                if (type == typeof(RectTransform) && !(tr is RectTransform)) tr.ReplaceWith(new RectTransform());
-                return tr;
-            }
-            var c = (Component)Activator.CreateInstance(type, true);
-            Attach(c);
-            if (c is MonoBehaviour mb) Engine.Sync(mb);
-            return c;
-        }
+//REVIEW105         public Component AddComponent(Type type)
+//REVIEW105         {
+//REVIEW105             if (typeof(Transform).IsAssignableFrom(type))
+//REVIEW105             {
+//REVIEW105                 if (type == typeof(RectTransform) && !(tr is RectTransform)) tr.ReplaceWith(new RectTransform());
+//REVIEW105                 return tr;
+//REVIEW105             }
+//REVIEW105             var c = (Component)Activator.CreateInstance(type, true);
+//REVIEW105             Attach(c);
+//REVIEW105             if (c is MonoBehaviour mb) Engine.Sync(mb);
+//REVIEW105             return c;
+//REVIEW105         }
 
         public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(string type) { foreach (var c in comps) if (c.GetType().Name == type) return c; return null; }
-        public Component[] GetComponents(Type type) { return Collect(type, false, false, true, false).ToArray(); }
         public T[] GetComponents<T>() { return Cast<T>(Collect(typeof(T), false, false, true, false)); }
         public Component GetComponentInChildren(Type type, bool includeInactive = false) { return First(Collect(type, true, false, includeInactive, true)); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
@@ -137,7 +125,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Cast<T>(Collect(typeof(T), true, false, includeInactive, false)); }
         public Component GetComponentInParent(Type type, bool includeInactive = false) { return First(Collect(type, false, true, includeInactive, true)); }
         public T GetComponentInParent<T>(bool includeInactive = false) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return Cast<T>(Collect(typeof(T), false, true, includeInactive, false)); }
 
         static Component First(List<Component> l) { return l.Count > 0 ? l[0] : null; }
         static T[] Cast<T>(List<Component> l) { var a = new T[l.Count]; for (int i = 0; i < a.Length; i++) a[i] = (T)(object)l[i]; return a; }
@@ -160,30 +147,21 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the named method on every MonoBehaviour of this object.</summary>
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (var c in comps.ToArray()) if (c is MonoBehaviour mb && !mb.destroyed) any |= Engine.Call(mb, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (var c in GetComponentsInChildren<MonoBehaviour>()) any |= Engine.Call(c, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
+//REVIEW149         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+//REVIEW149         {
+//REVIEW149             bool any = false;
+//REVIEW149             foreach (var c in comps.ToArray()) if (c is MonoBehaviour mb && !mb.destroyed) any |= Engine.Call(mb, methodName, value);
+//REVIEW149             if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+//REVIEW149         }
 
-        public static GameObject FindGameObjectWithTag(string tag) { var a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.objects.FindAll(g => !g.destroyed && g.tagName == tag && g.activeInHierarchy).ToArray();
-        }
-        public static GameObject Find(string name)
-        {
-            return Engine.objects.Find(g => !g.destroyed && g.name == name && g.activeInHierarchy);
-        }
+//REVIEW156         public static GameObject FindGameObjectWithTag(string tag)
+//REVIEW156         {
+//REVIEW156             return Engine.objects.Find(g => !g.destroyed && g.tagName == tag && g.activeInHierarchy);
+//REVIEW156         }
+//REVIEW160         public static GameObject Find(string name)
+//REVIEW160         {
+//REVIEW160             return Engine.objects.Find(g => !g.destroyed && g.name == name && g.activeInHierarchy);
+//REVIEW160         }
     }
 
     /// <summary>A part attached to a GameObject.</summary>
@@ -194,35 +172,24 @@ namespace UnityEngine
         public Transform transform { get { return go == null ? null : go.tr; } }
         public override string name { get { return go.name; } set { go.name = value; } }
         public string tag { get { return go.tag; } set { go.tag = value; } }
-        public bool CompareTag(string t) { return go.CompareTag(t); }
 
         public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(string type) { return go.GetComponent(type); }
-        public Component[] GetComponents(Type type) { return go.GetComponents(type); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return go.GetComponentInChildren(type, includeInactive); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return go.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public Component GetComponentInParent(Type type, bool includeInactive = false) { return go.GetComponentInParent(type, includeInactive); }
         public T GetComponentInParent<T>(bool includeInactive = false) { return go.GetComponentInParent<T>(includeInactive); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
-        public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, value, options); }
     }
 
     /// <summary>A component that can be enabled; toggling runs OnEnable/OnDisable.</summary>
     public class Behaviour : Component
     {
         internal bool isEnabled = true;
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set { if (isEnabled == value) return; isEnabled = value; if (this is MonoBehaviour mb && go != null) Engine.Sync(mb); }
-        }
-        public bool isActiveAndEnabled { get { return isEnabled && go != null && go.activeInHierarchy; } }
+//REVIEW187         public bool enabled
+//REVIEW187         {
+//REVIEW187             get { return isEnabled; }
+//REVIEW187             set { if (isEnabled == value) return; isEnabled = value; if (this is MonoBehaviour mb && go != null) Engine.Sync(mb); }
+//REVIEW187         }
     }
 
     /// <summary>Base of scripts: messages, coroutines and Invoke timers.</summary>
@@ -232,29 +199,25 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartRoutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = Engine.FindMethod(GetType(), methodName);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            if (!go.activeInHierarchy) return Engine.StartRoutine(this, null, methodName);
-            IEnumerator e;
-            try { e = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator; }
-            catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); return null; }
-            return Engine.StartRoutine(this, e, methodName);
-        }
+//REVIEW201         public Coroutine StartCoroutine(string methodName, object value)
+//REVIEW201         {
+//REVIEW201             var m = Engine.FindMethod(GetType(), methodName);
+//REVIEW201             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+//REVIEW201             if (!go.activeInHierarchy) return Engine.StartRoutine(this, null, methodName);
+//REVIEW201             IEnumerator e;
+//REVIEW201             try { e = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator; }
+//REVIEW201             catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); return null; }
+//REVIEW201             return Engine.StartRoutine(this, e, methodName);
+//REVIEW201         }
         public void StopCoroutine(string methodName) { Engine.StopRoutines(this, c => c.method == methodName); }
         public void StopCoroutine(IEnumerator routine) { Engine.StopRoutines(this, c => c.routine == routine); }
         public void StopCoroutine(Coroutine routine) { Engine.StopRoutines(this, c => c == routine); }
         public void StopAllCoroutines() { Engine.StopRoutines(this, c => true); }
 
         /// <summary>Calls the named method after <paramref name="time"/> seconds of scaled time.</summary>
-        public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.now + time, rate = -1 }); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.now + time, rate = repeatRate }); }
+        public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.now + time }); }
         public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == (object)this); }
         public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
-        public bool IsInvoking() { return Engine.invokes.Exists(i => i.owner == (object)this); }
-        public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => i.owner == (object)this && i.method == methodName); }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -7,31 +7,30 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
 
     public static class Application
     {
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static string version { get { return "1.0"; } }
         /// <summary>UNITY_PERSISTENT_DATA_PATH when set, else ~/.local/share/busgame.</summary>
-        public static string persistentDataPath
-        {
-            get
-            {
-                var env = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-                return string.IsNullOrEmpty(env)
-                    ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "busgame") : env;
-            }
-        }
+//REVIEW17         public static string persistentDataPath
+//REVIEW17         {
+//REVIEW17             get
+//REVIEW17             {
+//REVIEW17                 var env = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+//REVIEW17                 return string.IsNullOrEmpty(env)
+//REVIEW17                     ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "busgame") : env;
+//REVIEW17             }
+//REVIEW17         }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
         /// <summary>Sends OnApplicationQuit to every script that has woken.</summary>
-        public static void Quit()
-        {
-            Debug.Log("Application.Quit");
-            foreach (var mb in Engine.behaviours.ToArray()) if (mb.awoken && !mb.destroyed) Engine.Call(mb, "OnApplicationQuit", null);
-        }
+//REVIEW28         public static void Quit()
+//REVIEW28         {
+//REVIEW28             Debug.Log("Application.Quit");
+//REVIEW28             foreach (var mb in Engine.behaviours.ToArray()) if (mb.awoken && !mb.destroyed) Engine.Call(mb, "OnApplicationQuit", null);
+//REVIEW28         }
         public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Load(); }
         public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return Load(); }
         static AsyncOperation Load() { var op = new AsyncOperation(); Engine.loads.Add(op); return op; }
@@ -45,33 +44,33 @@ namespace UnityEngine
         static Dictionary<string, object> Values { get { if (values == null) Load(); return values; } }
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.txt"); } }
 
-        internal static void Load()
-        {
-            values = new Dictionary<string, object>();
-            if (!File.Exists(FilePath)) return;
-            foreach (var line in File.ReadAllLines(FilePath))
-            {
-                var p = line.Split('\t');
-                if (p.Length != 3) continue;
-                string k = Unescape(p[1]), v = Unescape(p[2]);
-                if (p[0] == "i") values[k] = int.Parse(v, CultureInfo.InvariantCulture);
-                else if (p[0] == "f") values[k] = float.Parse(v, CultureInfo.InvariantCulture);
-                else values[k] = v;
-            }
-        }
+//REVIEW46         internal static void Load()
+//REVIEW46         {
+//REVIEW46             values = new Dictionary<string, object>();
+//REVIEW46             if (!File.Exists(FilePath)) return;
+//REVIEW46             foreach (var line in File.ReadAllLines(FilePath))
+//REVIEW46             {
+//REVIEW46                 var p = line.Split('\t');
+//REVIEW46                 if (p.Length != 3) continue;
+//REVIEW46                 string k = Unescape(p[1]), v = Unescape(p[2]);
+//REVIEW46                 if (p[0] == "i") values[k] = int.Parse(v, CultureInfo.InvariantCulture);
+//REVIEW46                 else if (p[0] == "f") values[k] = float.Parse(v, CultureInfo.InvariantCulture);
+//REVIEW46                 else values[k] = v;
+//REVIEW46             }
+//REVIEW46         }
 
-        public static void Save()
-        {
-            Directory.CreateDirectory(Application.persistentDataPath);
-            var sb = new StringBuilder();
-            foreach (var kv in Values)
-            {
-                string t = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-                string v = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
-                sb.Append(t).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(v)).Append('\n');
-            }
-            File.WriteAllText(FilePath, sb.ToString());
-        }
+//REVIEW61         public static void Save()
+//REVIEW61         {
+//REVIEW61             Directory.CreateDirectory(Application.persistentDataPath);
+//REVIEW61             var sb = new StringBuilder();
+//REVIEW61             foreach (var kv in Values)
+//REVIEW61             {
+//REVIEW61                 string t = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
+//REVIEW61                 string v = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+//REVIEW61                 sb.Append(t).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(v)).Append('\n');
+//REVIEW61             }
+//REVIEW61             File.WriteAllText(FilePath, sb.ToString());
+//REVIEW61         }
 
         static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }
         static string Unescape(string s)
@@ -93,9 +92,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
     /// <summary>Logging to stdout as "[t=12.34] message".</summary>
@@ -106,20 +102,15 @@ namespace UnityEngine
             Console.WriteLine("[t=" + Time.time.ToString("F2", CultureInfo.InvariantCulture) + "] " + prefix + (message == null ? "Null" : message.ToString()));
         }
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved }
 
     public struct Touch
     {
@@ -127,17 +118,14 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        None = 0, Return = 13, Escape = 27, Space = 32,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        RightShift = 303, LeftShift, RightControl, LeftControl, Mouse0 = 323, Mouse1, Mouse2
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow
     }
 
     /// <summary>Keys, touches and acceleration, set by the host (Press, SetKey, SetTouches, SetAcceleration).</summary>
@@ -165,18 +153,18 @@ namespace UnityEngine
         public static void SetAcceleration(Vector3 a) { accel = a; }
         public static void SetTouches(params Touch[] t) { touches = t ?? new Touch[0]; }
 
-        internal static void BeginFrame()
-        {
-            down.Clear(); up.Clear();
-            up.UnionWith(queuedUp); queuedUp.Clear();
-            foreach (var k in queuedDown) { down.Add(k); if (!held.Contains(k)) queuedUp.Add(k); }
-            queuedDown.Clear();
-        }
-        internal static void Clear()
-        {
-            held.Clear(); down.Clear(); up.Clear(); queuedDown.Clear(); queuedUp.Clear();
-            touches = new Touch[0]; accel = Vector3.zero;
-        }
+//REVIEW155         internal static void BeginFrame()
+//REVIEW155         {
+//REVIEW155             down.Clear(); up.Clear();
+//REVIEW155             up.UnionWith(queuedUp); queuedUp.Clear();
+//REVIEW155             foreach (var k in queuedDown) { down.Add(k); if (!held.Contains(k)) queuedUp.Add(k); }
+//REVIEW155             queuedDown.Clear();
+//REVIEW155         }
+//REVIEW162         internal static void Clear()
+//REVIEW162         {
+//REVIEW162             held.Clear(); down.Clear(); up.Clear(); queuedDown.Clear(); queuedUp.Clear();
+//REVIEW162             touches = new Touch[0]; accel = Vector3.zero;
+//REVIEW162         }
     }
 
     public static class Screen

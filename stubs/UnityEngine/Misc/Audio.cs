@@ -6,36 +6,25 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>A placeholder clip of one second.</summary>
+    /// <summary>A placeholder clip.</summary>
     public sealed class AudioClip : Object
     {
         AudioClip() { }
-        public float length => 1f;
     }
 
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool loop;
         public bool mute;
         public bool playOnAwake = true;
         /// <summary>Every clip asked to play (Play and PlayOneShot), in order.</summary>
         public readonly List<AudioClip> played = new List<AudioClip>();
-        bool playing;
-        float startTime;
 
-        /// <summary>True from Play until Stop or Pause, or until a non-looping clip's length has passed.</summary>
-        public bool isPlaying => playing && clip != null && (loop || Time.time - startTime < clip.length);
-
-        public void Play()
-        {
-            if (clip == null) return;
-            playing = true; startTime = Time.time;
-            played.Add(clip);
-        }
-        public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
+//REVIEW23         public void Play()
+//REVIEW23         {
+//REVIEW23             if (clip != null) played.Add(clip);
+//REVIEW23         }
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) played.Add(clip); }
     }
@@ -47,42 +36,31 @@ namespace UnityEngine
         static AudioListener() { Engine.OnReset += () => { volume = 1f; pause = false; }; }
     }
 
-    /// <summary>A placeholder animation clip with a length in seconds.</summary>
+    /// <summary>A placeholder animation clip.</summary>
     public sealed class AnimationClip : Object
     {
-        public float length = 1f;
     }
 
-    /// <summary>Plays named clips; keeps which one played last and for how long it runs.</summary>
+    /// <summary>Plays named clips (nothing moves here).</summary>
     public sealed class Animation : Behaviour
     {
         public AnimationClip clip;
         public bool playAutomatically = true;
         readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
-        AnimationClip current;
-        float startTime;
 
-        /// <summary>The name of the clip played last, or null.</summary>
-        public string lastPlayed { get; private set; }
+//REVIEW50         public void AddClip(AnimationClip clip, string newName)
+//REVIEW50         {
+//REVIEW50             if (clip != null) clips[newName] = clip;
+//REVIEW50         }
 
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            if (clip != null) clips[newName] = clip;
-        }
-
-        public bool Play() => clip != null && Start(clip.name, clip);
+        public bool Play() => clip != null;
         /// <summary>Plays the clip added under that name; false when there is none.</summary>
-        public bool Play(string animation)
-        {
-            AnimationClip c;
-            if (!clips.TryGetValue(animation, out c)) { Debug.Log("The animation state " + animation + " could not be played because it couldn't be found!"); return false; }
-            return Start(animation, c);
-        }
-        bool Start(string n, AnimationClip c) { lastPlayed = n; current = c; startTime = Time.time; return true; }
-
-        public void Stop() { current = null; }
-        public bool isPlaying => current != null && Time.time - startTime < current.length;
-        public bool IsPlaying(string name) => isPlaying && lastPlayed == name;
+//REVIEW57         public bool Play(string animation)
+//REVIEW57         {
+//REVIEW57             if (clips.ContainsKey(animation)) return true;
+//REVIEW57             Debug.Log("The animation state " + animation + " could not be played because it couldn't be found!");
+//REVIEW57             return false;
+//REVIEW57         }
     }
 
     [Serializable]
@@ -100,22 +78,22 @@ namespace UnityEngine
         public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
-        public Keyframe[] keys
-        {
-            get { return (Keyframe[])m_Keys.Clone(); }
-            set { m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
-        }
+//REVIEW80         public Keyframe[] keys
+//REVIEW80         {
+//REVIEW80             get { return (Keyframe[])m_Keys.Clone(); }
+//REVIEW80             set { m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
+//REVIEW80         }
 
-        public float Evaluate(float time)
-        {
-            Keyframe[] k = m_Keys;
-            if (k.Length == 0) return 0f;
-            if (time <= k[0].time) return k[0].value;
-            if (time >= k[k.Length - 1].time) return k[k.Length - 1].value;
-            int i = 1;
-            while (k[i].time < time) i++;
-            Keyframe a = k[i - 1], b = k[i];
-            return b.time > a.time ? a.value + (b.value - a.value) * (time - a.time) / (b.time - a.time) : b.value;
-        }
+//REVIEW86         public float Evaluate(float time)
+//REVIEW86         {
+//REVIEW86             Keyframe[] k = m_Keys;
+//REVIEW86             if (k.Length == 0) return 0f;
+//REVIEW86             if (time <= k[0].time) return k[0].value;
+//REVIEW86             if (time >= k[k.Length - 1].time) return k[k.Length - 1].value;
+//REVIEW86             int i = 1;
+//REVIEW86             while (k[i].time < time) i++;
+//REVIEW86             Keyframe a = k[i - 1], b = k[i];
+//REVIEW86             return b.time > a.time ? a.value + (b.value - a.value) * (time - a.time) / (b.time - a.time) : b.value;
+//REVIEW86         }
     }
 }

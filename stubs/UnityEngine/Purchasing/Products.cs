@@ -10,11 +10,11 @@ namespace UnityEngine.Purchasing
         public string id { get; private set; }
         public ProductType type { get; private set; }
 
-        public ProductDefinition(string id, ProductType type)
-        {
-            this.id = id;
-            this.type = type;
-        }
+//REVIEW12         public ProductDefinition(string id, ProductType type)
+//REVIEW12         {
+//REVIEW12             this.id = id;
+//REVIEW12             this.type = type;
+//REVIEW12         }
     }
 
     /// <summary>The store's listing of a product: price and texts.</summary>
@@ -26,14 +26,14 @@ namespace UnityEngine.Purchasing
         public string isoCurrencyCode { get; private set; }
         public decimal localizedPrice { get; private set; }
 
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal price)
-        {
-            localizedPriceString = priceString;
-            localizedTitle = title;
-            localizedDescription = description;
-            isoCurrencyCode = currencyCode;
-            localizedPrice = price;
-        }
+//REVIEW28         public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal price)
+//REVIEW28         {
+//REVIEW28             localizedPriceString = priceString;
+//REVIEW28             localizedTitle = title;
+//REVIEW28             localizedDescription = description;
+//REVIEW28             isoCurrencyCode = currencyCode;
+//REVIEW28             localizedPrice = price;
+//REVIEW28         }
     }
 
     /// <summary>A product on sale; receipt and transactionID stay null until it is bought.</summary>
@@ -45,12 +45,12 @@ namespace UnityEngine.Purchasing
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
 
-        internal Product(ProductDefinition definition, ProductMetadata metadata)
-        {
-            this.definition = definition;
-            this.metadata = metadata;
-            availableToPurchase = true;
-        }
+//REVIEW47         internal Product(ProductDefinition definition, ProductMetadata metadata)
+//REVIEW47         {
+//REVIEW47             this.definition = definition;
+//REVIEW47             this.metadata = metadata;
+//REVIEW47             availableToPurchase = true;
+//REVIEW47         }
     }
 
     public class ProductCollection

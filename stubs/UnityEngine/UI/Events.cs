@@ -15,8 +15,6 @@ namespace UnityEngine.Events
         /// <summary>Listeners wired at build time stand for the inspector's persistent calls: Instantiate copies them (Cloner).</summary>
         internal readonly List<Delegate> listeners = new List<Delegate>();
         protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
-        protected void Remove(Delegate d) { listeners.Remove(d); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         /// <summary>A snapshot, so listeners may add or remove listeners while being called.</summary>
         protected Delegate[] Snapshot() => listeners.ToArray();
     }
@@ -25,7 +23,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { foreach (Delegate d in Snapshot()) ((UnityAction)d)(); }
     }
 
@@ -33,7 +30,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
     }
 }

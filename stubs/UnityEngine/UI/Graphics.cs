@@ -40,6 +40,5 @@ namespace UnityEngine
         [SerializeField] float m_Alpha = 1f;
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }

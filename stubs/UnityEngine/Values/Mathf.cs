@@ -29,13 +29,12 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-        public static float DeltaAngle(float current, float target)
-        {
-            float d = Repeat(target - current, 360f);
-            return d > 180f ? d - 360f : d;
-        }
+//REVIEW32         public static float DeltaAngle(float current, float target)
+//REVIEW32         {
+//REVIEW32             float d = Repeat(target - current, 360f);
+//REVIEW32             return d > 180f ? d - 360f : d;
+//REVIEW32         }
         /// <summary>Lerp between angles in degrees along the shorter way round.</summary>
         public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
         public static float MoveTowards(float current, float target, float maxDelta) =>
@@ -47,7 +46,6 @@ namespace UnityEngine
         static System.Random rng = new System.Random();
 
         /// <summary>Seeds the generator, so that runs repeat.</summary>
-        public static void InitState(int seed) { rng = new System.Random(seed); }
 
         /// <summary>A float in [0, 1].</summary>
         public static float value => (float)rng.NextDouble();

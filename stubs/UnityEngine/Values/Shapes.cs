@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rect, Bounds, Ray and LayerMask (Unity is not on this machine).
+// Stand-in for UnityEngine's Rect and LayerMask (Unity is not on this machine).
 using System;
 
 namespace UnityEngine
@@ -8,24 +8,6 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-    }
-
-    [Serializable]
-    public struct Bounds
-    {
-        public Vector3 center, extents;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size => extents * 2f;
-        public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
-    }
-
-    public struct Ray
-    {
-        public Vector3 origin;
-        Vector3 dir;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
-        public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
     }
 
     /// <summary>A bit mask of layers (bit n = layer n).</summary>
