@@ -9,22 +9,22 @@ namespace DG.Tweening
     public static class DOTween
     {
         /// <summary>Makes sure the updater exists; the options only matter to the real library.</summary>
-//REVIEW11         public static void Init(bool recycleAllByDefault, bool useSafeMode, LogBehaviour logBehaviour)
-//REVIEW11         {
-//REVIEW11             TweenManager.EnsureUpdater();
-//REVIEW11         }
+        public static void Init(bool recycleAllByDefault, bool useSafeMode, LogBehaviour logBehaviour)
+        {
+            TweenManager.EnsureUpdater();
+        }
 
         public static Sequence Sequence() { return TweenManager.Add(new Sequence()); }
 
-//REVIEW18         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-//REVIEW18         {
-//REVIEW18             return TweenManager.Add(new Tweener(null, duration, tw =>
-//REVIEW18             {
-//REVIEW18                 Vector3 from = getter();
-//REVIEW18                 Vector3 to = tw.isRelative ? from + endValue : endValue;
-//REVIEW18                 return e => setter(from + (to - from) * e);
-//REVIEW18             }));
-//REVIEW18         }
+        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
+        {
+            return TweenManager.Add(new Tweener(null, duration, tw =>
+            {
+                Vector3 from = getter();
+                Vector3 to = tw.isRelative ? from + endValue : endValue;
+                return e => setter(from + (to - from) * e);
+            }));
+        }
     }
 
     internal static class TweenManager
@@ -37,21 +37,21 @@ namespace DG.Tweening
             Engine.OnReset += () => { tweens.Clear(); updater = null; };
         }
 
-//REVIEW39         internal static T Add<T>(T t) where T : Tween
-//REVIEW39         {
-//REVIEW39             EnsureUpdater();
-//REVIEW39             tweens.Add(t);
-//REVIEW39             return t;
-//REVIEW39         }
+        internal static T Add<T>(T t) where T : Tween
+        {
+            EnsureUpdater();
+            tweens.Add(t);
+            return t;
+        }
 
         internal static void Remove(Tween t) { tweens.Remove(t); }
 
-//REVIEW48         internal static void EnsureUpdater()
-//REVIEW48         {
-//REVIEW48             if (updater != null) return;
-//REVIEW48             var go = new GameObject("[DOTween]");
-//REVIEW48             updater = go.AddComponent<TweenUpdater>();
-//REVIEW48         }
+        internal static void EnsureUpdater()
+        {
+            if (updater != null) return;
+            var go = new GameObject("[DOTween]");
+            updater = go.AddComponent<TweenUpdater>();
+        }
 
         internal static void Update(float dt)
         {

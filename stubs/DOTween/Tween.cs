@@ -12,7 +12,7 @@ namespace DG.Tweening
 
     public enum Ease { InSine, OutQuad, OutElastic }
     public enum LoopType { Restart, Yoyo }
-    public enum LogBehaviour { Default, Verbose, ErrorsOnly }
+    public enum LogBehaviour { ErrorsOnly }
 
     public abstract class Tween
     {
@@ -37,44 +37,44 @@ namespace DG.Tweening
         internal float Span => loops < 0 ? float.PositiveInfinity : delay + duration * loops;
 
         /// <summary>Plays `dt` more seconds; false once the tween has ended.</summary>
-//REVIEW39         internal bool Advance(float dt)
-//REVIEW39         {
-//REVIEW39             if (!active) return false;
-//REVIEW39             if (TargetGone) { active = false; return false; }
-//REVIEW39             if (!started && elapsed + dt < delay) { elapsed += dt; return true; }
-//REVIEW39             return GotoTime(elapsed + dt, true);
-//REVIEW39         }
+        internal bool Advance(float dt)
+        {
+            if (!active) return false;
+            if (TargetGone) { active = false; return false; }
+            if (!started && elapsed + dt < delay) { elapsed += dt; return true; }
+            return GotoTime(elapsed + dt, true);
+        }
 
         /// <summary>Moves to time `t` (delay included). Fires step/complete callbacks when `callbacks`.</summary>
-//REVIEW48         internal bool GotoTime(float t, bool callbacks)
-//REVIEW48         {
-//REVIEW48             float before = elapsed - delay;
-//REVIEW48             elapsed = t;
-//REVIEW48             float played = t - delay;
-//REVIEW48             if (played < 0f) { if (started) Render(0f); return true; }
-//REVIEW48             if (!started) { started = true; Startup(); }
-//REVIEW48             if (duration <= 0f)
-//REVIEW48             {
-//REVIEW48                 Render(1f);
-//REVIEW48                 if (callbacks) Finish();
-//REVIEW48                 return false;
-//REVIEW48             }
-//REVIEW48             int passesBefore = before <= 0f ? 0 : (int)(before / duration);
-//REVIEW48             int passes = (int)(played / duration);
-//REVIEW48             bool ended = loops >= 0 && passes >= loops;
-//REVIEW48             if (ended)
-//REVIEW48             {
-//REVIEW48                 passes = loops;
-//REVIEW48                 RenderPass(loops - 1, 1f);
-//REVIEW48             }
-//REVIEW48             else RenderPass(passes, (played - passes * duration) / duration);
-//REVIEW48             if (callbacks)
-//REVIEW48             {
-//REVIEW48                 for (int i = passesBefore; i < passes; i++) onStepComplete?.Invoke();
-//REVIEW48                 if (ended) Finish();
-//REVIEW48             }
-//REVIEW48             return !ended;
-//REVIEW48         }
+        internal bool GotoTime(float t, bool callbacks)
+        {
+            float before = elapsed - delay;
+            elapsed = t;
+            float played = t - delay;
+            if (played < 0f) { if (started) Render(0f); return true; }
+            if (!started) { started = true; Startup(); }
+            if (duration <= 0f)
+            {
+                Render(1f);
+                if (callbacks) Finish();
+                return false;
+            }
+            int passesBefore = before <= 0f ? 0 : (int)(before / duration);
+            int passes = (int)(played / duration);
+            bool ended = loops >= 0 && passes >= loops;
+            if (ended)
+            {
+                passes = loops;
+                RenderPass(loops - 1, 1f);
+            }
+            else RenderPass(passes, (played - passes * duration) / duration);
+            if (callbacks)
+            {
+                for (int i = passesBefore; i < passes; i++) onStepComplete?.Invoke();
+                if (ended) Finish();
+            }
+            return !ended;
+        }
 
         void RenderPass(int pass, float f)
         {
@@ -89,25 +89,25 @@ namespace DG.Tweening
             onComplete?.Invoke();
         }
 
-//REVIEW91         internal void KillTween(bool completeFirst)
-//REVIEW91         {
-//REVIEW91             if (!active) return;
-//REVIEW91             if (completeFirst && loops >= 0) { GotoTime(Span, false); complete = true; active = false; onComplete?.Invoke(); }
-//REVIEW91             active = false;
-//REVIEW91         }
+        internal void KillTween(bool completeFirst)
+        {
+            if (!active) return;
+            if (completeFirst && loops >= 0) { GotoTime(Span, false); complete = true; active = false; onComplete?.Invoke(); }
+            active = false;
+        }
 
-//REVIEW98         internal static float Eased(Ease e, float t)
-//REVIEW98         {
-//REVIEW98             switch (e)
-//REVIEW98             {
-//REVIEW98                 case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-//REVIEW98                 case Ease.OutElastic:
-//REVIEW98                     if (t <= 0f || t >= 1f) return t;
-//REVIEW98                     const float p = 0.3f;
-//REVIEW98                     return (float)(Math.Pow(2, -10 * t) * Math.Sin((t - p / 4) * 2 * Math.PI / p) + 1);
-//REVIEW98                 default: return -t * (t - 2f);
-//REVIEW98             }
-//REVIEW98         }
+        internal static float Eased(Ease e, float t)
+        {
+            switch (e)
+            {
+                case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
+                case Ease.OutElastic:
+                    if (t <= 0f || t >= 1f) return t;
+                    const float p = 0.3f;
+                    return (float)(Math.Pow(2, -10 * t) * Math.Sin((t - p / 4) * 2 * Math.PI / p) + 1);
+                default: return -t * (t - 2f);
+            }
+        }
     }
 
     /// <summary>A tween of one value: reads the start, applies start..end by the eased fraction.</summary>
@@ -116,12 +116,12 @@ namespace DG.Tweening
         readonly Func<Tweener, Action<float>> setup;
         Action<float> apply;
 
-//REVIEW118         internal Tweener(UnityEngine.Object target, float duration, Func<Tweener, Action<float>> setup)
-//REVIEW118         {
-//REVIEW118             this.target = target;
-//REVIEW118             this.duration = duration;
-//REVIEW118             this.setup = setup;
-//REVIEW118         }
+        internal Tweener(UnityEngine.Object target, float duration, Func<Tweener, Action<float>> setup)
+        {
+            this.target = target;
+            this.duration = duration;
+            this.setup = setup;
+        }
 
         internal override void Startup() { apply = setup(this); }
 
@@ -144,16 +144,16 @@ namespace DG.Tweening
 
         public Sequence Join(Tween t) { return Insert(lastStart, t); }
 
-//REVIEW146         public Sequence Insert(float atPosition, Tween t)
-//REVIEW146         {
-//REVIEW146             if (t == null) return this;
-//REVIEW146             TweenManager.Remove(t);
-//REVIEW146             t.parent = this;
-//REVIEW146             items.Add(new KeyValuePair<float, Tween>(atPosition, t));
-//REVIEW146             lastStart = atPosition;
-//REVIEW146             duration = Math.Max(duration, atPosition + t.Span);
-//REVIEW146             return this;
-//REVIEW146         }
+        public Sequence Insert(float atPosition, Tween t)
+        {
+            if (t == null) return this;
+            TweenManager.Remove(t);
+            t.parent = this;
+            items.Add(new KeyValuePair<float, Tween>(atPosition, t));
+            lastStart = atPosition;
+            duration = Math.Max(duration, atPosition + t.Span);
+            return this;
+        }
 
         internal override void Startup() { }
 

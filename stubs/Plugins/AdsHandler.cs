@@ -27,11 +27,11 @@ public class AdsHandler
 
     /// <summary>Shows an interstitial and returns the network that shows it; the handlers set
     /// by then are called on a later frame.</summary>
-//REVIEW29     public AdType LoadAd()
-//REVIEW29     {
-//REVIEW29         AdType type = NoAds ? AdType.None : AdType.AdMob;
-//REVIEW29         if (type != AdType.None) Debug.Log("Ad shown: interstitial (" + type + ")");
-//REVIEW29         Later.Do(() => onContinue?.Invoke());
-//REVIEW29         return type;
-//REVIEW29     }
+    public AdType LoadAd()
+    {
+        AdType type = NoAds ? AdType.None : AdType.AdMob;
+        if (type != AdType.None) Debug.Log("Ad shown: interstitial (" + type + ")");
+        Later.Do(() => onContinue?.Invoke());
+        return type;
+    }
 }

@@ -5,33 +5,33 @@ using UnityEngine;
 public static class DebugExtension
 {
     /// <summary>A line from `position` along `direction` with a two-stroke head at its tip.</summary>
-//REVIEW7     public static void DrawArrow(Vector3 position, Vector3 direction, Color color)
-//REVIEW7     {
-//REVIEW7         Vector3 tip = position + direction;
-//REVIEW7         Debug.DrawLine(position, tip, color);
-//REVIEW7         Vector3 side = Vector3.Cross(direction, Vector3.up);
-//REVIEW7         if (side.sqrMagnitude < 1e-6f) side = Vector3.Cross(direction, Vector3.right);
-//REVIEW7         side = side.normalized * direction.magnitude * 0.25f;
-//REVIEW7         Debug.DrawLine(tip, tip - direction * 0.25f + side, color);
-//REVIEW7         Debug.DrawLine(tip, tip - direction * 0.25f - side, color);
-//REVIEW7     }
+    public static void DrawArrow(Vector3 position, Vector3 direction, Color color)
+    {
+        Vector3 tip = position + direction;
+        Debug.DrawLine(position, tip, color);
+        Vector3 side = Vector3.Cross(direction, Vector3.up);
+        if (side.sqrMagnitude < 1e-6f) side = Vector3.Cross(direction, Vector3.right);
+        side = side.normalized * direction.magnitude * 0.25f;
+        Debug.DrawLine(tip, tip - direction * 0.25f + side, color);
+        Debug.DrawLine(tip, tip - direction * 0.25f - side, color);
+    }
 
-//REVIEW18     public static void DrawArrow(Vector3 position, Vector3 direction)
-//REVIEW18     {
-//REVIEW18         DrawArrow(position, direction, Color.white);
-//REVIEW18     }
+    public static void DrawArrow(Vector3 position, Vector3 direction)
+    {
+        DrawArrow(position, direction, Color.white);
+    }
 
     /// <summary>The box of `size` centred on `center` in `transform`'s space.</summary>
-//REVIEW24     public static void DebugLocalCube(Transform transform, Vector3 size, Vector3 center)
-//REVIEW24     {
-//REVIEW24         DrawBox(p => transform.TransformPoint(center + p), size, Color.white);
-//REVIEW24     }
+    public static void DebugLocalCube(Transform transform, Vector3 size, Vector3 center)
+    {
+        DrawBox(p => transform.TransformPoint(center + p), size, Color.white);
+    }
 
     /// <summary>The box of `size` centred on the origin of `space`.</summary>
-//REVIEW30     public static void DebugLocalCube(Matrix4x4 space, Vector3 size, Color color)
-//REVIEW30     {
-//REVIEW30         DrawBox(p => space.MultiplyPoint3x4(p), size, color);
-//REVIEW30     }
+    public static void DebugLocalCube(Matrix4x4 space, Vector3 size, Color color)
+    {
+        DrawBox(p => space.MultiplyPoint3x4(p), size, color);
+    }
 
     static void DrawBox(System.Func<Vector3, Vector3> toWorld, Vector3 size, Color color)
     {

@@ -8,18 +8,18 @@ public class GoogleAnalyticsV4 : MonoBehaviour
 
     void Awake() { instance = this; }
 
-//REVIEW10     public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value)
-//REVIEW10     {
-//REVIEW10         Debug.Log("GA event: " + eventCategory + " / " + eventAction + " / " + eventLabel + " / " + value);
-//REVIEW10     }
+    public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value)
+    {
+        Debug.Log("GA event: " + eventCategory + " / " + eventAction + " / " + eventLabel + " / " + value);
+    }
 
-//REVIEW15     public void LogTransaction(string transID, string affiliation, double revenue, double tax, double shipping, string currencyCode)
-//REVIEW15     {
-//REVIEW15         Debug.Log("GA transaction: " + transID + " " + revenue + " " + currencyCode);
-//REVIEW15     }
+    public void LogTransaction(string transID, string affiliation, double revenue, double tax, double shipping, string currencyCode)
+    {
+        Debug.Log("GA transaction: " + transID + " " + revenue + " " + currencyCode);
+    }
 
-//REVIEW20     public void LogScreen(string title)
-//REVIEW20     {
-//REVIEW20         Debug.Log("GA screen: " + title);
-//REVIEW20     }
+    public void LogScreen(string title)
+    {
+        Debug.Log("GA screen: " + title);
+    }
 }

@@ -29,17 +29,17 @@ public class HeyzapHandler
     public void PreloadRewardedVideoAd() { videoLoaded = true; }
 
     /// <summary>Plays a rewarded video (loading one first if none is ready); it completes on a later frame.</summary>
-//REVIEW31     public void ShowRewardedVideoAds()
-//REVIEW31     {
-//REVIEW31         videoLoaded = false;
-//REVIEW31         Debug.Log("Ad shown: rewarded video");
-//REVIEW31         Later.Do(() => OnRewardedVideoAdResultComplete?.Invoke("rewarded"));
-//REVIEW31     }
+    public void ShowRewardedVideoAds()
+    {
+        videoLoaded = false;
+        Debug.Log("Ad shown: rewarded video");
+        Later.Do(() => OnRewardedVideoAdResultComplete?.Invoke("rewarded"));
+    }
 
-//REVIEW38     public void ShowBannerAd(BannerPosition position, string tag)
-//REVIEW38     {
-//REVIEW38         Debug.Log("Ad shown: banner at " + position);
-//REVIEW38     }
+    public void ShowBannerAd(BannerPosition position, string tag)
+    {
+        Debug.Log("Ad shown: banner at " + position);
+    }
 
     public void HideBannerAd() { }
 }

@@ -16,18 +16,18 @@ internal static class Later
     }
 
     /// <summary>Runs `action` in the first frame that begins after this call.</summary>
-//REVIEW18     internal static void Do(Action action)
-//REVIEW18     {
-//REVIEW18         if (runner == null) runner = new GameObject("[Plugins]").AddComponent<LaterRunner>();
-//REVIEW18         pending.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-//REVIEW18     }
+    internal static void Do(Action action)
+    {
+        if (runner == null) runner = new GameObject("[Plugins]").AddComponent<LaterRunner>();
+        pending.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
+    }
 
-//REVIEW24     internal static void RunDue()
-//REVIEW24     {
-//REVIEW24         var due = pending.FindAll(p => p.Key < Time.frameCount);
-//REVIEW24         pending.RemoveAll(p => p.Key < Time.frameCount);
-//REVIEW24         foreach (var p in due) p.Value();
-//REVIEW24     }
+    internal static void RunDue()
+    {
+        var due = pending.FindAll(p => p.Key < Time.frameCount);
+        pending.RemoveAll(p => p.Key < Time.frameCount);
+        foreach (var p in due) p.Value();
+    }
 }
 
 internal class LaterRunner : MonoBehaviour

@@ -13,12 +13,12 @@ public static class Math3D
     }
 
     /// <summary>The point of segment a..b nearest `point`.</summary>
-//REVIEW15     public static Vector3 ProjectPointOnLineClamp(Vector3 a, Vector3 b, Vector3 point)
-//REVIEW15     {
-//REVIEW15         Vector3 ab = b - a;
-//REVIEW15         float len2 = ab.sqrMagnitude;
-//REVIEW15         if (len2 <= 0f) return a;
-//REVIEW15         float t = Mathf.Clamp01(Vector3.Dot(point - a, ab) / len2);
-//REVIEW15         return a + ab * t;
-//REVIEW15     }
+    public static Vector3 ProjectPointOnLineClamp(Vector3 a, Vector3 b, Vector3 point)
+    {
+        Vector3 ab = b - a;
+        float len2 = ab.sqrMagnitude;
+        if (len2 <= 0f) return a;
+        float t = Mathf.Clamp01(Vector3.Dot(point - a, ab) / len2);
+        return a + ab * t;
+    }
 }

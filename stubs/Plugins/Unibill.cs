@@ -22,29 +22,29 @@ namespace Unibill
         public static event Action<PurchaseEvent> onPurchaseCompleteEvent;
 
         /// <summary>Starts the store; `runtimeItems`, when given, replace the items on sale.</summary>
-//REVIEW24         public static void Initialise(IList<PurchasableItem> runtimeItems)
-//REVIEW24         {
-//REVIEW24             if (runtimeItems == null) return;
-//REVIEW24             items.Clear();
-//REVIEW24             items.AddRange(runtimeItems);
-//REVIEW24         }
+        public static void Initialise(IList<PurchasableItem> runtimeItems)
+        {
+            if (runtimeItems == null) return;
+            items.Clear();
+            items.AddRange(runtimeItems);
+        }
 
         public static PurchasableItem[] AllPurchasableItems => items.ToArray();
 
-//REVIEW33         public static PurchasableItem GetPurchasableItemById(string id)
-//REVIEW33         {
-//REVIEW33             return items.Find(i => i.Id == id);
-//REVIEW33         }
+        public static PurchasableItem GetPurchasableItemById(string id)
+        {
+            return items.Find(i => i.Id == id);
+        }
 
         /// <summary>Asks the store to buy `item`. Unpaid, it never completes.</summary>
-//REVIEW39         public static void initiatePurchase(PurchasableItem item, string developerPayload)
-//REVIEW39         {
-//REVIEW39             if (item == null)
-//REVIEW39             {
-//REVIEW39                 Debug.Log("Unibill: no such item");
-//REVIEW39                 return;
-//REVIEW39             }
-//REVIEW39             Debug.Log("Unibill: purchase of " + item.Id + " not paid");
-//REVIEW39         }
+        public static void initiatePurchase(PurchasableItem item, string developerPayload)
+        {
+            if (item == null)
+            {
+                Debug.Log("Unibill: no such item");
+                return;
+            }
+            Debug.Log("Unibill: purchase of " + item.Id + " not paid");
+        }
     }
 }

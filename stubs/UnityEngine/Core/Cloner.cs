@@ -52,40 +52,40 @@ namespace UnityEngine
             internal readonly List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
             internal readonly List<GameObject> order = new List<GameObject>();
 
-//REVIEW54             internal GameObject MakeTree(GameObject src)
-//REVIEW54             {
-//REVIEW54                 var t = (Transform)Activator.CreateInstance(src.tr.GetType(), true);
-//REVIEW54                 var g = new GameObject(t) { name = src.name, tag = src.tag, layer = src.layer };
-//REVIEW54                 g.selfActive = src.selfActive;
-//REVIEW54                 t.lpos = src.tr.lpos; t.lrot = src.tr.lrot; t.lscale = src.tr.lscale;
-//REVIEW54                 map[src] = g; map[src.tr] = t;
-//REVIEW54                 pairs.Add(new KeyValuePair<Component, Component>(src.tr, t));
-//REVIEW54                 order.Add(g);
-//REVIEW54                 foreach (var c in src.comps)
-//REVIEW54                 {
-//REVIEW54                     if (c is Transform) continue;
-//REVIEW54                     var nc = (Component)Activator.CreateInstance(c.GetType(), true);
-//REVIEW54                     g.Attach(nc);
-//REVIEW54                     map[c] = nc;
-//REVIEW54                     pairs.Add(new KeyValuePair<Component, Component>(c, nc));
-//REVIEW54                 }
-//REVIEW54                 foreach (var ch in src.tr.children)
-//REVIEW54                 {
-//REVIEW54                     var cg = MakeTree(ch.go);
-//REVIEW54                     cg.tr.parentT = t; t.children.Add(cg.tr);
-//REVIEW54                 }
-//REVIEW54                 return g;
-//REVIEW54             }
+            internal GameObject MakeTree(GameObject src)
+            {
+                var t = (Transform)Activator.CreateInstance(src.tr.GetType(), true);
+                var g = new GameObject(t) { name = src.name, tag = src.tag, layer = src.layer };
+                g.selfActive = src.selfActive;
+                t.lpos = src.tr.lpos; t.lrot = src.tr.lrot; t.lscale = src.tr.lscale;
+                map[src] = g; map[src.tr] = t;
+                pairs.Add(new KeyValuePair<Component, Component>(src.tr, t));
+                order.Add(g);
+                foreach (var c in src.comps)
+                {
+                    if (c is Transform) continue;
+                    var nc = (Component)Activator.CreateInstance(c.GetType(), true);
+                    g.Attach(nc);
+                    map[c] = nc;
+                    pairs.Add(new KeyValuePair<Component, Component>(c, nc));
+                }
+                foreach (var ch in src.tr.children)
+                {
+                    var cg = MakeTree(ch.go);
+                    cg.tr.parentT = t; t.children.Add(cg.tr);
+                }
+                return g;
+            }
 
-//REVIEW79             internal void CopyFields(object from, object to)
-//REVIEW79             {
-//REVIEW79                 foreach (var f in Fields(from.GetType()))
-//REVIEW79                 {
-//REVIEW79                     var v = f.GetValue(from);
-//REVIEW79                     if (Copy(f.FieldType, v, out var nv)) f.SetValue(to, nv);
-//REVIEW79                 }
-//REVIEW79                 if (from is Behaviour b) ((Behaviour)to).isEnabled = b.isEnabled;
-//REVIEW79             }
+            internal void CopyFields(object from, object to)
+            {
+                foreach (var f in Fields(from.GetType()))
+                {
+                    var v = f.GetValue(from);
+                    if (Copy(f.FieldType, v, out var nv)) f.SetValue(to, nv);
+                }
+                if (from is Behaviour b) ((Behaviour)to).isEnabled = b.isEnabled;
+            }
 
             /// <summary>Copies one serialized value; false when the type is not serialized (the clone keeps its initialiser).</summary>
             bool Copy(Type type, object v, out object result)

@@ -23,11 +23,11 @@ namespace UnityEngine
         public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
         public static int frameCount { get; internal set; }
 
-//REVIEW25         internal static void Clear()
-//REVIEW25         {
-//REVIEW25             now = unscaledNow = 0; frameDelta = unscaledFrameDelta = Frame; inFixed = false;
-//REVIEW25             scale = 1f; fixedDeltaTime = Frame; frameCount = 0;
-//REVIEW25         }
+        internal static void Clear()
+        {
+            now = unscaledNow = 0; frameDelta = unscaledFrameDelta = Frame; inFixed = false;
+            scale = 1f; fixedDeltaTime = Frame; frameCount = 0;
+        }
     }
 
     public class YieldInstruction { }
@@ -162,106 +162,106 @@ namespace UnityEngine
         }
 
         // ---- messages ----
-//REVIEW164         internal static MethodInfo FindMethod(Type type, string name)
-//REVIEW164         {
-//REVIEW164             var key = (type, name);
-//REVIEW164             if (methods.TryGetValue(key, out var found)) return found;
-//REVIEW164             for (var t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-//REVIEW164                 foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-//REVIEW164                     if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length <= 1) { found = m; break; }
-//REVIEW164             methods[key] = found;
-//REVIEW164             return found;
-//REVIEW164         }
+        internal static MethodInfo FindMethod(Type type, string name)
+        {
+            var key = (type, name);
+            if (methods.TryGetValue(key, out var found)) return found;
+            for (var t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length <= 1) { found = m; break; }
+            methods[key] = found;
+            return found;
+        }
 
         /// <summary>Calls a message by name (with its one argument if it takes one); an IEnumerator result runs as a coroutine.</summary>
-//REVIEW176         internal static bool Call(MonoBehaviour mb, string name, object arg)
-//REVIEW176         {
-//REVIEW176             var m = FindMethod(mb.GetType(), name);
-//REVIEW176             if (m == null) return false;
-//REVIEW176             try
-//REVIEW176             {
-//REVIEW176                 var r = m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null);
-//REVIEW176                 if (r is IEnumerator e) mb.StartCoroutine(e);
-//REVIEW176             }
-//REVIEW176             catch (Exception ex) { Debug.LogException(ex is TargetInvocationException t ? t.InnerException : ex); }
-//REVIEW176             return true;
-//REVIEW176         }
+        internal static bool Call(MonoBehaviour mb, string name, object arg)
+        {
+            var m = FindMethod(mb.GetType(), name);
+            if (m == null) return false;
+            try
+            {
+                var r = m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null);
+                if (r is IEnumerator e) mb.StartCoroutine(e);
+            }
+            catch (Exception ex) { Debug.LogException(ex is TargetInvocationException t ? t.InnerException : ex); }
+            return true;
+        }
 
-//REVIEW189         internal static void SyncTree(GameObject g)
-//REVIEW189         {
-//REVIEW189             foreach (var c in g.comps.ToArray()) if (c is MonoBehaviour mb) Sync(mb);
-//REVIEW189             foreach (var ch in g.tr.children.ToArray()) SyncTree(ch.go);
-//REVIEW189         }
+        internal static void SyncTree(GameObject g)
+        {
+            foreach (var c in g.comps.ToArray()) if (c is MonoBehaviour mb) Sync(mb);
+            foreach (var ch in g.tr.children.ToArray()) SyncTree(ch.go);
+        }
 
         /// <summary>Brings a script's messages up to date with its active/enabled state (Awake, OnEnable, OnDisable).</summary>
-//REVIEW196         internal static void Sync(MonoBehaviour mb)
-//REVIEW196         {
-//REVIEW196             if (mb.destroyed || mb.go == null) return;
-//REVIEW196             if (!mb.go.activeInHierarchy)
-//REVIEW196             {
-//REVIEW196                 if (mb.live) { mb.live = false; Call(mb, "OnDisable", null); }
-//REVIEW196                 StopRoutines(mb, c => true);
-//REVIEW196                 return;
-//REVIEW196             }
-//REVIEW196             if (!mb.awoken)
-//REVIEW196             {
-//REVIEW196                 if (deferring) return;
-//REVIEW196                 mb.awoken = true;
-//REVIEW196                 Call(mb, "Awake", null);
-//REVIEW196                 if (mb.destroyed || !mb.go.activeInHierarchy) return;
-//REVIEW196             }
-//REVIEW196             if (mb.isEnabled && !mb.live) { mb.live = true; Call(mb, "OnEnable", null); }
-//REVIEW196             else if (!mb.isEnabled && mb.live) { mb.live = false; Call(mb, "OnDisable", null); }
-//REVIEW196         }
+        internal static void Sync(MonoBehaviour mb)
+        {
+            if (mb.destroyed || mb.go == null) return;
+            if (!mb.go.activeInHierarchy)
+            {
+                if (mb.live) { mb.live = false; Call(mb, "OnDisable", null); }
+                StopRoutines(mb, c => true);
+                return;
+            }
+            if (!mb.awoken)
+            {
+                if (deferring) return;
+                mb.awoken = true;
+                Call(mb, "Awake", null);
+                if (mb.destroyed || !mb.go.activeInHierarchy) return;
+            }
+            if (mb.isEnabled && !mb.live) { mb.live = true; Call(mb, "OnEnable", null); }
+            else if (!mb.isEnabled && mb.live) { mb.live = false; Call(mb, "OnDisable", null); }
+        }
 
-//REVIEW216         internal static void DestroyNow(Object o, bool immediate)
-//REVIEW216         {
-//REVIEW216             if ((object)o == null || o.destroyed) return;
-//REVIEW216             if (o is GameObject g)
-//REVIEW216             {
-//REVIEW216                 foreach (var ch in g.tr.children.ToArray()) DestroyNow(ch.go, immediate);
-//REVIEW216                 for (int i = g.comps.Count - 1; i >= 0; i--) if (!(g.comps[i] is Transform)) DestroyNow(g.comps[i], immediate);
-//REVIEW216                 if (g.tr.parentT != null) g.tr.parentT.children.Remove(g.tr);
-//REVIEW216                 g.tr.destroyed = true;
-//REVIEW216                 g.destroyed = true;
-//REVIEW216                 objects.Remove(g);
-//REVIEW216             }
-//REVIEW216             else if (o is Transform) Debug.LogError("Destroying the transform component is not allowed.");
-//REVIEW216             else if (o is Component c)
-//REVIEW216             {
-//REVIEW216                 if (c is MonoBehaviour mb)
-//REVIEW216                 {
-//REVIEW216                     if (mb.live) { mb.live = false; Call(mb, "OnDisable", null); }
-//REVIEW216                     if (mb.awoken) Call(mb, "OnDestroy", null);
-//REVIEW216                     StopRoutines(mb, r => true);
-//REVIEW216                     invokes.RemoveAll(i => i.owner == (object)mb);
-//REVIEW216                 }
-//REVIEW216                 c.go.comps.Remove(c);
-//REVIEW216                 c.destroyed = true;
-//REVIEW216             }
-//REVIEW216             else o.destroyed = true;
-//REVIEW216         }
+        internal static void DestroyNow(Object o, bool immediate)
+        {
+            if ((object)o == null || o.destroyed) return;
+            if (o is GameObject g)
+            {
+                foreach (var ch in g.tr.children.ToArray()) DestroyNow(ch.go, immediate);
+                for (int i = g.comps.Count - 1; i >= 0; i--) if (!(g.comps[i] is Transform)) DestroyNow(g.comps[i], immediate);
+                if (g.tr.parentT != null) g.tr.parentT.children.Remove(g.tr);
+                g.tr.destroyed = true;
+                g.destroyed = true;
+                objects.Remove(g);
+            }
+            else if (o is Transform) Debug.LogError("Destroying the transform component is not allowed.");
+            else if (o is Component c)
+            {
+                if (c is MonoBehaviour mb)
+                {
+                    if (mb.live) { mb.live = false; Call(mb, "OnDisable", null); }
+                    if (mb.awoken) Call(mb, "OnDestroy", null);
+                    StopRoutines(mb, r => true);
+                    invokes.RemoveAll(i => i.owner == (object)mb);
+                }
+                c.go.comps.Remove(c);
+                c.destroyed = true;
+            }
+            else o.destroyed = true;
+        }
 
         // ---- coroutines ----
-//REVIEW245         internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine, string method)
-//REVIEW245         {
-//REVIEW245             if (owner.go == null || !owner.go.activeInHierarchy)
-//REVIEW245             {
-//REVIEW245                 Debug.LogError("Coroutine couldn't be started because the game object '" + (owner.go == null ? "?" : owner.go.name) + "' is inactive!");
-//REVIEW245                 return null;
-//REVIEW245             }
-//REVIEW245             var c = new Coroutine { owner = owner, routine = routine, method = method };
-//REVIEW245             if (routine == null) { c.done = true; return c; }
-//REVIEW245             routines.Add(c);
-//REVIEW245             Advance(c);
-//REVIEW245             return c;
-//REVIEW245         }
+        internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine, string method)
+        {
+            if (owner.go == null || !owner.go.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + (owner.go == null ? "?" : owner.go.name) + "' is inactive!");
+                return null;
+            }
+            var c = new Coroutine { owner = owner, routine = routine, method = method };
+            if (routine == null) { c.done = true; return c; }
+            routines.Add(c);
+            Advance(c);
+            return c;
+        }
 
-//REVIEW259         internal static void StopRoutines(MonoBehaviour owner, Predicate<Coroutine> which)
-//REVIEW259         {
-//REVIEW259             foreach (var c in routines.ToArray())
-//REVIEW259                 if (c.owner == (object)owner && which(c)) { c.done = true; routines.Remove(c); }
-//REVIEW259         }
+        internal static void StopRoutines(MonoBehaviour owner, Predicate<Coroutine> which)
+        {
+            foreach (var c in routines.ToArray())
+                if (c.owner == (object)owner && which(c)) { c.done = true; routines.Remove(c); }
+        }
 
         static void Resume(Func<Coroutine, bool> ready)
         {

@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum SendMessageOptions { RequireReceiver }
 
     /// <summary>Base of every engine object. A destroyed object equals null and converts to false.</summary>
     public class Object
@@ -45,19 +45,19 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
         /// <summary>Objects of that type on active GameObjects; the array's element type is <paramref name="type"/>.</summary>
-//REVIEW47         public static Object[] FindObjectsOfType(Type type)
-//REVIEW47         {
-//REVIEW47             var found = new List<object>();
-//REVIEW47             foreach (var g in Engine.objects.ToArray())
-//REVIEW47             {
-//REVIEW47                 if (g.destroyed || !g.activeInHierarchy) continue;
-//REVIEW47                 if (type.IsInstanceOfType(g)) found.Add(g);
-//REVIEW47                 foreach (var c in g.comps) if (type.IsInstanceOfType(c)) found.Add(c);
-//REVIEW47             }
-//REVIEW47             var arr = Array.CreateInstance(type, found.Count);
-//REVIEW47             for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
-//REVIEW47             return (Object[])arr;
-//REVIEW47         }
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var found = new List<object>();
+            foreach (var g in Engine.objects.ToArray())
+            {
+                if (g.destroyed || !g.activeInHierarchy) continue;
+                if (type.IsInstanceOfType(g)) found.Add(g);
+                foreach (var c in g.comps) if (type.IsInstanceOfType(c)) found.Add(c);
+            }
+            var arr = Array.CreateInstance(type, found.Count);
+            for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
+            return (Object[])arr;
+        }
     }
 
     /// <summary>An object in the scene: a name, tag, layer, active flag, a Transform and components.</summary>
@@ -71,50 +71,50 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null) { }
-//REVIEW73         public GameObject(string name, params Type[] components)
-//REVIEW73         {
-//REVIEW73             this.name = name;
-//REVIEW73             bool rect = components != null && Array.Exists(components, t => typeof(RectTransform).IsAssignableFrom(t));
-//REVIEW73             Attach(rect ? new RectTransform() : new Transform());
-//REVIEW73             Engine.objects.Add(this);
-//REVIEW73             if (components != null)
-//REVIEW73                 foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
-//REVIEW73         }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            bool rect = components != null && Array.Exists(components, t => typeof(RectTransform).IsAssignableFrom(t));
+            Attach(rect ? new RectTransform() : new Transform());
+            Engine.objects.Add(this);
+            if (components != null)
+                foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
+        }
         internal GameObject(Transform t) { Attach(t); }
 
-//REVIEW84         internal void Attach(Component c)
-//REVIEW84         {
-//REVIEW84             c.go = this;
-//REVIEW84             if (c is Transform t) { tr = t; comps.Insert(0, c); return; }
-//REVIEW84             comps.Add(c);
-//REVIEW84             if (c is MonoBehaviour mb) Engine.behaviours.Add(mb);
-//REVIEW84         }
+        internal void Attach(Component c)
+        {
+            c.go = this;
+            if (c is Transform t) { tr = t; comps.Insert(0, c); return; }
+            comps.Add(c);
+            if (c is MonoBehaviour mb) Engine.behaviours.Add(mb);
+        }
 
         public Transform transform { get { return tr; } }
         public GameObject gameObject { get { return this; } }
         public string tag { get { return tagName; } set { tagName = value; } }
         public bool activeSelf { get { return selfActive; } }
         public bool activeInHierarchy { get { return selfActive && (tr.parentT == null || tr.parentT.go.activeInHierarchy); } }
-//REVIEW97         public void SetActive(bool value)
-//REVIEW97         {
-//REVIEW97             if (selfActive == value || destroyed) return;
-//REVIEW97             selfActive = value;
-//REVIEW97             Engine.SyncTree(this);
-//REVIEW97         }
+        public void SetActive(bool value)
+        {
+            if (selfActive == value || destroyed) return;
+            selfActive = value;
+            Engine.SyncTree(this);
+        }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-//REVIEW105         public Component AddComponent(Type type)
-//REVIEW105         {
-//REVIEW105             if (typeof(Transform).IsAssignableFrom(type))
-//REVIEW105             {
-//REVIEW105                 if (type == typeof(RectTransform) && !(tr is RectTransform)) tr.ReplaceWith(new RectTransform());
-//REVIEW105                 return tr;
-//REVIEW105             }
-//REVIEW105             var c = (Component)Activator.CreateInstance(type, true);
-//REVIEW105             Attach(c);
-//REVIEW105             if (c is MonoBehaviour mb) Engine.Sync(mb);
-//REVIEW105             return c;
-//REVIEW105         }
+        public Component AddComponent(Type type)
+        {
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                if (type == typeof(RectTransform) && !(tr is RectTransform)) tr.ReplaceWith(new RectTransform());
+                return tr;
+            }
+            var c = (Component)Activator.CreateInstance(type, true);
+            Attach(c);
+            if (c is MonoBehaviour mb) Engine.Sync(mb);
+            return c;
+        }
 
         public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -147,21 +147,21 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the named method on every MonoBehaviour of this object.</summary>
-//REVIEW149         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-//REVIEW149         {
-//REVIEW149             bool any = false;
-//REVIEW149             foreach (var c in comps.ToArray()) if (c is MonoBehaviour mb && !mb.destroyed) any |= Engine.Call(mb, methodName, value);
-//REVIEW149             if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-//REVIEW149         }
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool any = false;
+            foreach (var c in comps.ToArray()) if (c is MonoBehaviour mb && !mb.destroyed) any |= Engine.Call(mb, methodName, value);
+            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
 
-//REVIEW156         public static GameObject FindGameObjectWithTag(string tag)
-//REVIEW156         {
-//REVIEW156             return Engine.objects.Find(g => !g.destroyed && g.tagName == tag && g.activeInHierarchy);
-//REVIEW156         }
-//REVIEW160         public static GameObject Find(string name)
-//REVIEW160         {
-//REVIEW160             return Engine.objects.Find(g => !g.destroyed && g.name == name && g.activeInHierarchy);
-//REVIEW160         }
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            return Engine.objects.Find(g => !g.destroyed && g.tagName == tag && g.activeInHierarchy);
+        }
+        public static GameObject Find(string name)
+        {
+            return Engine.objects.Find(g => !g.destroyed && g.name == name && g.activeInHierarchy);
+        }
     }
 
     /// <summary>A part attached to a GameObject.</summary>
@@ -185,11 +185,11 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         internal bool isEnabled = true;
-//REVIEW187         public bool enabled
-//REVIEW187         {
-//REVIEW187             get { return isEnabled; }
-//REVIEW187             set { if (isEnabled == value) return; isEnabled = value; if (this is MonoBehaviour mb && go != null) Engine.Sync(mb); }
-//REVIEW187         }
+        public bool enabled
+        {
+            get { return isEnabled; }
+            set { if (isEnabled == value) return; isEnabled = value; if (this is MonoBehaviour mb && go != null) Engine.Sync(mb); }
+        }
     }
 
     /// <summary>Base of scripts: messages, coroutines and Invoke timers.</summary>
@@ -199,16 +199,16 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartRoutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-//REVIEW201         public Coroutine StartCoroutine(string methodName, object value)
-//REVIEW201         {
-//REVIEW201             var m = Engine.FindMethod(GetType(), methodName);
-//REVIEW201             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-//REVIEW201             if (!go.activeInHierarchy) return Engine.StartRoutine(this, null, methodName);
-//REVIEW201             IEnumerator e;
-//REVIEW201             try { e = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator; }
-//REVIEW201             catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); return null; }
-//REVIEW201             return Engine.StartRoutine(this, e, methodName);
-//REVIEW201         }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            var m = Engine.FindMethod(GetType(), methodName);
+            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            if (!go.activeInHierarchy) return Engine.StartRoutine(this, null, methodName);
+            IEnumerator e;
+            try { e = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator; }
+            catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); return null; }
+            return Engine.StartRoutine(this, e, methodName);
+        }
         public void StopCoroutine(string methodName) { Engine.StopRoutines(this, c => c.method == methodName); }
         public void StopCoroutine(IEnumerator routine) { Engine.StopRoutines(this, c => c.routine == routine); }
         public void StopCoroutine(Coroutine routine) { Engine.StopRoutines(this, c => c == routine); }

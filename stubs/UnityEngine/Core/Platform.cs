@@ -12,25 +12,24 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         /// <summary>UNITY_PERSISTENT_DATA_PATH when set, else ~/.local/share/busgame.</summary>
-//REVIEW17         public static string persistentDataPath
-//REVIEW17         {
-//REVIEW17             get
-//REVIEW17             {
-//REVIEW17                 var env = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-//REVIEW17                 return string.IsNullOrEmpty(env)
-//REVIEW17                     ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "busgame") : env;
-//REVIEW17             }
-//REVIEW17         }
+        public static string persistentDataPath
+        {
+            get
+            {
+                var env = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+                return string.IsNullOrEmpty(env)
+                    ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "busgame") : env;
+            }
+        }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
         /// <summary>Sends OnApplicationQuit to every script that has woken.</summary>
-//REVIEW28         public static void Quit()
-//REVIEW28         {
-//REVIEW28             Debug.Log("Application.Quit");
-//REVIEW28             foreach (var mb in Engine.behaviours.ToArray()) if (mb.awoken && !mb.destroyed) Engine.Call(mb, "OnApplicationQuit", null);
-//REVIEW28         }
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit");
+            foreach (var mb in Engine.behaviours.ToArray()) if (mb.awoken && !mb.destroyed) Engine.Call(mb, "OnApplicationQuit", null);
+        }
         public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Load(); }
         public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return Load(); }
         static AsyncOperation Load() { var op = new AsyncOperation(); Engine.loads.Add(op); return op; }
@@ -44,33 +43,33 @@ namespace UnityEngine
         static Dictionary<string, object> Values { get { if (values == null) Load(); return values; } }
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.txt"); } }
 
-//REVIEW46         internal static void Load()
-//REVIEW46         {
-//REVIEW46             values = new Dictionary<string, object>();
-//REVIEW46             if (!File.Exists(FilePath)) return;
-//REVIEW46             foreach (var line in File.ReadAllLines(FilePath))
-//REVIEW46             {
-//REVIEW46                 var p = line.Split('\t');
-//REVIEW46                 if (p.Length != 3) continue;
-//REVIEW46                 string k = Unescape(p[1]), v = Unescape(p[2]);
-//REVIEW46                 if (p[0] == "i") values[k] = int.Parse(v, CultureInfo.InvariantCulture);
-//REVIEW46                 else if (p[0] == "f") values[k] = float.Parse(v, CultureInfo.InvariantCulture);
-//REVIEW46                 else values[k] = v;
-//REVIEW46             }
-//REVIEW46         }
+        internal static void Load()
+        {
+            values = new Dictionary<string, object>();
+            if (!File.Exists(FilePath)) return;
+            foreach (var line in File.ReadAllLines(FilePath))
+            {
+                var p = line.Split('\t');
+                if (p.Length != 3) continue;
+                string k = Unescape(p[1]), v = Unescape(p[2]);
+                if (p[0] == "i") values[k] = int.Parse(v, CultureInfo.InvariantCulture);
+                else if (p[0] == "f") values[k] = float.Parse(v, CultureInfo.InvariantCulture);
+                else values[k] = v;
+            }
+        }
 
-//REVIEW61         public static void Save()
-//REVIEW61         {
-//REVIEW61             Directory.CreateDirectory(Application.persistentDataPath);
-//REVIEW61             var sb = new StringBuilder();
-//REVIEW61             foreach (var kv in Values)
-//REVIEW61             {
-//REVIEW61                 string t = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-//REVIEW61                 string v = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
-//REVIEW61                 sb.Append(t).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(v)).Append('\n');
-//REVIEW61             }
-//REVIEW61             File.WriteAllText(FilePath, sb.ToString());
-//REVIEW61         }
+        public static void Save()
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+            var sb = new StringBuilder();
+            foreach (var kv in Values)
+            {
+                string t = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
+                string v = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+                sb.Append(t).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(v)).Append('\n');
+            }
+            File.WriteAllText(FilePath, sb.ToString());
+        }
 
         static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }
         static string Unescape(string s)
@@ -153,18 +152,18 @@ namespace UnityEngine
         public static void SetAcceleration(Vector3 a) { accel = a; }
         public static void SetTouches(params Touch[] t) { touches = t ?? new Touch[0]; }
 
-//REVIEW155         internal static void BeginFrame()
-//REVIEW155         {
-//REVIEW155             down.Clear(); up.Clear();
-//REVIEW155             up.UnionWith(queuedUp); queuedUp.Clear();
-//REVIEW155             foreach (var k in queuedDown) { down.Add(k); if (!held.Contains(k)) queuedUp.Add(k); }
-//REVIEW155             queuedDown.Clear();
-//REVIEW155         }
-//REVIEW162         internal static void Clear()
-//REVIEW162         {
-//REVIEW162             held.Clear(); down.Clear(); up.Clear(); queuedDown.Clear(); queuedUp.Clear();
-//REVIEW162             touches = new Touch[0]; accel = Vector3.zero;
-//REVIEW162         }
+        internal static void BeginFrame()
+        {
+            down.Clear(); up.Clear();
+            up.UnionWith(queuedUp); queuedUp.Clear();
+            foreach (var k in queuedDown) { down.Add(k); if (!held.Contains(k)) queuedUp.Add(k); }
+            queuedDown.Clear();
+        }
+        internal static void Clear()
+        {
+            held.Clear(); down.Clear(); up.Clear(); queuedDown.Clear(); queuedUp.Clear();
+            touches = new Touch[0]; accel = Vector3.zero;
+        }
     }
 
     public static class Screen

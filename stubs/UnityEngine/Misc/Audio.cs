@@ -15,25 +15,23 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
         public bool mute;
         public bool playOnAwake = true;
         /// <summary>Every clip asked to play (Play and PlayOneShot), in order.</summary>
         public readonly List<AudioClip> played = new List<AudioClip>();
 
-//REVIEW23         public void Play()
-//REVIEW23         {
-//REVIEW23             if (clip != null) played.Add(clip);
-//REVIEW23         }
+        public void Play()
+        {
+            if (clip != null) played.Add(clip);
+        }
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) played.Add(clip); }
     }
 
     public sealed class AudioListener : Behaviour
     {
-        public static float volume = 1f;
         public static bool pause;
-        static AudioListener() { Engine.OnReset += () => { volume = 1f; pause = false; }; }
+        static AudioListener() { Engine.OnReset += () => pause = false; }
     }
 
     /// <summary>A placeholder animation clip.</summary>
@@ -48,19 +46,19 @@ namespace UnityEngine
         public bool playAutomatically = true;
         readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
 
-//REVIEW50         public void AddClip(AnimationClip clip, string newName)
-//REVIEW50         {
-//REVIEW50             if (clip != null) clips[newName] = clip;
-//REVIEW50         }
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            if (clip != null) clips[newName] = clip;
+        }
 
         public bool Play() => clip != null;
         /// <summary>Plays the clip added under that name; false when there is none.</summary>
-//REVIEW57         public bool Play(string animation)
-//REVIEW57         {
-//REVIEW57             if (clips.ContainsKey(animation)) return true;
-//REVIEW57             Debug.Log("The animation state " + animation + " could not be played because it couldn't be found!");
-//REVIEW57             return false;
-//REVIEW57         }
+        public bool Play(string animation)
+        {
+            if (clips.ContainsKey(animation)) return true;
+            Debug.Log("The animation state " + animation + " could not be played because it couldn't be found!");
+            return false;
+        }
     }
 
     [Serializable]
@@ -78,22 +76,22 @@ namespace UnityEngine
         public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
-//REVIEW80         public Keyframe[] keys
-//REVIEW80         {
-//REVIEW80             get { return (Keyframe[])m_Keys.Clone(); }
-//REVIEW80             set { m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
-//REVIEW80         }
+        public Keyframe[] keys
+        {
+            get { return (Keyframe[])m_Keys.Clone(); }
+            set { m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
+        }
 
-//REVIEW86         public float Evaluate(float time)
-//REVIEW86         {
-//REVIEW86             Keyframe[] k = m_Keys;
-//REVIEW86             if (k.Length == 0) return 0f;
-//REVIEW86             if (time <= k[0].time) return k[0].value;
-//REVIEW86             if (time >= k[k.Length - 1].time) return k[k.Length - 1].value;
-//REVIEW86             int i = 1;
-//REVIEW86             while (k[i].time < time) i++;
-//REVIEW86             Keyframe a = k[i - 1], b = k[i];
-//REVIEW86             return b.time > a.time ? a.value + (b.value - a.value) * (time - a.time) / (b.time - a.time) : b.value;
-//REVIEW86         }
+        public float Evaluate(float time)
+        {
+            Keyframe[] k = m_Keys;
+            if (k.Length == 0) return 0f;
+            if (time <= k[0].time) return k[0].value;
+            if (time >= k[k.Length - 1].time) return k[k.Length - 1].value;
+            int i = 1;
+            while (k[i].time < time) i++;
+            Keyframe a = k[i - 1], b = k[i];
+            return b.time > a.time ? a.value + (b.value - a.value) * (time - a.time) / (b.time - a.time) : b.value;
+        }
     }
 }

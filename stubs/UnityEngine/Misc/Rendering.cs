@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's Camera, Light, Renderer, LineRenderer, Material, Texture,
 // Texture2D, Sprite, RenderSettings, StaticBatchingUtility and GUI (Unity is not on this machine). Nothing is drawn:
-// these keep the state their callers set and read.
+// these keep the state their callers set and read; each frame the cameras find the renderers in their view and send
+// the render messages (Camera.Render).
 using System;
 using System.Collections.Generic;
 
@@ -13,29 +14,29 @@ namespace UnityEngine
         float aspectSet = -1f;
 
         /// <summary>Width over height: the screen's unless set.</summary>
-//REVIEW15         public float aspect
-//REVIEW15         {
-//REVIEW15             get { return aspectSet > 0f ? aspectSet : Screen.height > 0 ? (float)Screen.width / Screen.height : 1f; }
-//REVIEW15             set { aspectSet = value; }
-//REVIEW15         }
+        public float aspect
+        {
+            get { return aspectSet > 0f ? aspectSet : Screen.height > 0 ? (float)Screen.width / Screen.height : 1f; }
+            set { aspectSet = value; }
+        }
 
         /// <summary>Per-layer cull distances (0 = the far clip plane); always 32 entries.</summary>
-//REVIEW22         public float[] layerCullDistances
-//REVIEW22         {
-//REVIEW22             get { return (float[])cullDistances.Clone(); }
-//REVIEW22             set { cullDistances = new float[32]; if (value != null) Array.Copy(value, cullDistances, Math.Min(32, value.Length)); }
-//REVIEW22         }
+        public float[] layerCullDistances
+        {
+            get { return (float[])cullDistances.Clone(); }
+            set { cullDistances = new float[32]; if (value != null) Array.Copy(value, cullDistances, Math.Min(32, value.Length)); }
+        }
 
         /// <summary>The first enabled camera tagged "MainCamera" on an active GameObject.</summary>
-//REVIEW29         public static Camera main
-//REVIEW29         {
-//REVIEW29             get
-//REVIEW29             {
-//REVIEW29                 foreach (Camera c in Object.FindObjectsOfType<Camera>())
-//REVIEW29                     if (c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera") return c;
-//REVIEW29                 return null;
-//REVIEW29             }
-//REVIEW29         }
+        public static Camera main
+        {
+            get
+            {
+                foreach (Camera c in Object.FindObjectsOfType<Camera>())
+                    if (c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera") return c;
+                return null;
+            }
+        }
 
         /// <summary>The camera now rendering (set during the frame's render pass only).</summary>
         public static Camera current { get; private set; }
@@ -55,23 +56,23 @@ namespace UnityEngine
 
         /// <summary>The frame's render: each enabled camera renders the enabled renderers it sees (OnWillRenderObject,
         /// with current set); a renderer that starts or stops being seen by any camera gets OnBecameVisible/OnBecameInvisible.</summary>
-//REVIEW57         internal static void Render()
-//REVIEW57         {
-//REVIEW57             Renderer[] renderers = Object.FindObjectsOfType<Renderer>();
-//REVIEW57             var seen = new HashSet<Renderer>();
-//REVIEW57             foreach (Camera cam in Object.FindObjectsOfType<Camera>())
-//REVIEW57             {
-//REVIEW57                 if (!cam.enabled) continue;
-//REVIEW57                 current = cam;
-//REVIEW57                 foreach (Renderer r in renderers)
-//REVIEW57                     if (r.enabled && !r.destroyed && cam.Sees(r.transform.position)) { seen.Add(r); Send(r, "OnWillRenderObject"); }
-//REVIEW57             }
-//REVIEW57             current = null;
-//REVIEW57             foreach (Renderer r in new List<Renderer>(visible))
-//REVIEW57                 if (!seen.Contains(r)) { visible.Remove(r); Send(r, "OnBecameInvisible"); }
-//REVIEW57             foreach (Renderer r in seen)
-//REVIEW57                 if (visible.Add(r)) Send(r, "OnBecameVisible");
-//REVIEW57         }
+        internal static void Render()
+        {
+            Renderer[] renderers = Object.FindObjectsOfType<Renderer>();
+            var seen = new HashSet<Renderer>();
+            foreach (Camera cam in Object.FindObjectsOfType<Camera>())
+            {
+                if (!cam.enabled) continue;
+                current = cam;
+                foreach (Renderer r in renderers)
+                    if (r.enabled && !r.destroyed && cam.Sees(r.transform.position)) { seen.Add(r); Send(r, "OnWillRenderObject"); }
+            }
+            current = null;
+            foreach (Renderer r in new List<Renderer>(visible))
+                if (!seen.Contains(r)) { visible.Remove(r); Send(r, "OnBecameInvisible"); }
+            foreach (Renderer r in seen)
+                if (visible.Add(r)) Send(r, "OnBecameVisible");
+        }
 
         static void Send(Renderer r, string message)
         {
@@ -91,11 +92,11 @@ namespace UnityEngine
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         Material() { }
         /// <summary>A copy of source.</summary>
-//REVIEW93         public Material(Material source)
-//REVIEW93         {
-//REVIEW93             name = source.name;
-//REVIEW93             floats = new Dictionary<string, float>(source.floats);
-//REVIEW93         }
+        public Material(Material source)
+        {
+            name = source.name;
+            floats = new Dictionary<string, float>(source.floats);
+        }
         public void SetFloat(string name, float value) { floats[name] = value; }
     }
 
@@ -107,18 +108,18 @@ namespace UnityEngine
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         /// <summary>This renderer's own copy of its first material, made on first use.</summary>
-//REVIEW109         public Material material
-//REVIEW109         {
-//REVIEW109             get { return m_Materials.Length > 0 ? Own(0) : null; }
-//REVIEW109             set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
-//REVIEW109         }
+        public Material material
+        {
+            get { return m_Materials.Length > 0 ? Own(0) : null; }
+            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
+        }
 
         /// <summary>A fresh array of this renderer's own material copies; set it to change them.</summary>
-//REVIEW116         public Material[] materials
-//REVIEW116         {
-//REVIEW116             get { for (int i = 0; i < m_Materials.Length; i++) Own(i); return (Material[])m_Materials.Clone(); }
-//REVIEW116             set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; }
-//REVIEW116         }
+        public Material[] materials
+        {
+            get { for (int i = 0; i < m_Materials.Length; i++) Own(i); return (Material[])m_Materials.Clone(); }
+            set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; }
+        }
 
         Material Own(int i)
         {
@@ -136,17 +137,17 @@ namespace UnityEngine
     {
         [SerializeField] Vector3[] m_Positions = new Vector3[0];
 
-//REVIEW138         public int positionCount
-//REVIEW138         {
-//REVIEW138             get { return m_Positions.Length; }
-//REVIEW138             set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
-//REVIEW138         }
+        public int positionCount
+        {
+            get { return m_Positions.Length; }
+            set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
+        }
         public void SetVertexCount(int count) { positionCount = count; }
-//REVIEW144         public void SetPosition(int index, Vector3 position)
-//REVIEW144         {
-//REVIEW144             if (index < 0 || index >= m_Positions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
-//REVIEW144             m_Positions[index] = position;
-//REVIEW144         }
+        public void SetPosition(int index, Vector3 position)
+        {
+            if (index < 0 || index >= m_Positions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
+            m_Positions[index] = position;
+        }
         public Vector3 GetPosition(int index) =>
             index >= 0 && index < m_Positions.Length ? m_Positions[index] : Vector3.zero;
     }
@@ -183,7 +184,6 @@ namespace UnityEngine
     public static class GUI
     {
         public static bool Button(Rect position, Texture image) => Clicked(position);
-        public static bool Button(Rect position, string text) => Clicked(position);
         static bool Clicked(Rect r)
         {
             for (int i = 0; i < Input.touchCount; i++)

@@ -10,11 +10,11 @@ namespace UnityEngine.Purchasing
         public string id { get; private set; }
         public ProductType type { get; private set; }
 
-//REVIEW12         public ProductDefinition(string id, ProductType type)
-//REVIEW12         {
-//REVIEW12             this.id = id;
-//REVIEW12             this.type = type;
-//REVIEW12         }
+        public ProductDefinition(string id, ProductType type)
+        {
+            this.id = id;
+            this.type = type;
+        }
     }
 
     /// <summary>The store's listing of a product: price and texts.</summary>
@@ -26,14 +26,14 @@ namespace UnityEngine.Purchasing
         public string isoCurrencyCode { get; private set; }
         public decimal localizedPrice { get; private set; }
 
-//REVIEW28         public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal price)
-//REVIEW28         {
-//REVIEW28             localizedPriceString = priceString;
-//REVIEW28             localizedTitle = title;
-//REVIEW28             localizedDescription = description;
-//REVIEW28             isoCurrencyCode = currencyCode;
-//REVIEW28             localizedPrice = price;
-//REVIEW28         }
+        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal price)
+        {
+            localizedPriceString = priceString;
+            localizedTitle = title;
+            localizedDescription = description;
+            isoCurrencyCode = currencyCode;
+            localizedPrice = price;
+        }
     }
 
     /// <summary>A product on sale; receipt and transactionID stay null until it is bought.</summary>
@@ -45,12 +45,12 @@ namespace UnityEngine.Purchasing
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
 
-//REVIEW47         internal Product(ProductDefinition definition, ProductMetadata metadata)
-//REVIEW47         {
-//REVIEW47             this.definition = definition;
-//REVIEW47             this.metadata = metadata;
-//REVIEW47             availableToPurchase = true;
-//REVIEW47         }
+        internal Product(ProductDefinition definition, ProductMetadata metadata)
+        {
+            this.definition = definition;
+            this.metadata = metadata;
+            availableToPurchase = true;
+        }
     }
 
     public class ProductCollection
@@ -70,9 +70,9 @@ namespace UnityEngine.Purchasing
         internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
     }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
-    public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, UserCancelled, PaymentDeclined, Unknown }
+    public enum PurchaseFailureReason { UserCancelled }
 
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
 }

@@ -37,14 +37,12 @@ namespace UnityEngine.Purchasing
         void SetPublicKey(string key);
     }
 
-    /// <summary>The store module; it holds the Google Play configuration.</summary>
+    /// <summary>The store module; it is also the Google Play configuration (no store here uses the key).</summary>
     public class StandardPurchasingModule : IGooglePlayConfiguration
     {
-        public string PublicKey { get; private set; }
-
         public static StandardPurchasingModule Instance() { return new StandardPurchasingModule(); }
 
-        public void SetPublicKey(string key) { PublicKey = key; }
+        public void SetPublicKey(string key) { }
     }
 
     public class ConfigurationBuilder
@@ -59,11 +57,11 @@ namespace UnityEngine.Purchasing
 
         public T Configure<T>() { return (T)(object)module; }
 
-//REVIEW61         public ConfigurationBuilder AddProduct(string id, ProductType type)
-//REVIEW61         {
-//REVIEW61             products.Add(new ProductDefinition(id, type));
-//REVIEW61             return this;
-//REVIEW61         }
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            products.Add(new ProductDefinition(id, type));
+            return this;
+        }
     }
 
     public static class UnityPurchasing
@@ -78,14 +76,14 @@ namespace UnityEngine.Purchasing
 
         /// <summary>Starts the store; on a later frame the listener gets the controller with
         /// every configured product at a plain price of $0.99.</summary>
-//REVIEW80         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
-//REVIEW80         {
-//REVIEW80             var list = new List<Product>();
-//REVIEW80             foreach (ProductDefinition d in builder.products)
-//REVIEW80                 list.Add(new Product(d, new ProductMetadata("$0.99", d.id, "", "USD", 0.99m)));
-//REVIEW80             var store = new Store(listener, new ProductCollection(list));
-//REVIEW80             StoreRunner.Later(() => listener.OnInitialized(store, store));
-//REVIEW80         }
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            var list = new List<Product>();
+            foreach (ProductDefinition d in builder.products)
+                list.Add(new Product(d, new ProductMetadata("$0.99", d.id, "", "USD", 0.99m)));
+            var store = new Store(listener, new ProductCollection(list));
+            StoreRunner.Later(() => listener.OnInitialized(store, store));
+        }
 
         /// <summary>Test only: the next purchase is paid and goes to ProcessPurchase.</summary>
         public static void ApproveNextPurchaseForTest() { approveNext = true; }
@@ -96,11 +94,11 @@ namespace UnityEngine.Purchasing
 
             public ProductCollection products { get; private set; }
 
-//REVIEW98             public Store(IStoreListener listener, ProductCollection products)
-//REVIEW98             {
-//REVIEW98                 this.listener = listener;
-//REVIEW98                 this.products = products;
-//REVIEW98             }
+            public Store(IStoreListener listener, ProductCollection products)
+            {
+                this.listener = listener;
+                this.products = products;
+            }
 
             public void InitiatePurchase(Product product)
             {
@@ -132,11 +130,11 @@ namespace UnityEngine.Purchasing
         static readonly List<KeyValuePair<int, Action>> pending = new List<KeyValuePair<int, Action>>();
         static StoreRunner runner;
 
-//REVIEW134         internal static void Later(Action action)
-//REVIEW134         {
-//REVIEW134             if (runner == null) runner = new GameObject("[Store]").AddComponent<StoreRunner>();
-//REVIEW134             pending.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-//REVIEW134         }
+        internal static void Later(Action action)
+        {
+            if (runner == null) runner = new GameObject("[Store]").AddComponent<StoreRunner>();
+            pending.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
+        }
 
         internal static void Clear() { pending.Clear(); runner = null; }
 

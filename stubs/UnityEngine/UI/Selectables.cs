@@ -33,11 +33,11 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] bool m_IsOn;
         /// <summary>Setting a new value calls onValueChanged.</summary>
-//REVIEW35         public bool isOn
-//REVIEW35         {
-//REVIEW35             get { return m_IsOn; }
-//REVIEW35             set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
-//REVIEW35         }
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+        }
     }
 
     public class Slider : Selectable

@@ -30,11 +30,11 @@ namespace UnityEngine
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-//REVIEW32         public static float DeltaAngle(float current, float target)
-//REVIEW32         {
-//REVIEW32             float d = Repeat(target - current, 360f);
-//REVIEW32             return d > 180f ? d - 360f : d;
-//REVIEW32         }
+        public static float DeltaAngle(float current, float target)
+        {
+            float d = Repeat(target - current, 360f);
+            return d > 180f ? d - 360f : d;
+        }
         /// <summary>Lerp between angles in degrees along the shorter way round.</summary>
         public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
         public static float MoveTowards(float current, float target, float maxDelta) =>
@@ -44,8 +44,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-
-        /// <summary>Seeds the generator, so that runs repeat.</summary>
 
         /// <summary>A float in [0, 1].</summary>
         public static float value => (float)rng.NextDouble();
