@@ -50,7 +50,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PropsTurnTreesToTheCameraAndWindmillsAndEmotionsAndTheLoadingSpinner()
+		public void PropsTurnTreesToTheCameraWindmillsAndTheLoadingSpinner()
 		{
 			FreeRide();
 			Run("goto Tree");
@@ -66,22 +66,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PassengersEmotionIconFacesTheCamera()
-		{
-			Start();
-			foreach (string line in new[] { "call MenuManager.ToggleCareer true", "wait 2", "call TutorialManager.CloseAndNext", "wait 1",
-				"call TutorialManager.CloseTutorialWindow", "wait 1", "goto TutorialStopStart", "wait 1", "call TutorialManager.CloseTutorialWindow",
-				"call InterfaceManager.OnOpenBusButtonClick", "wait 8", "call BusPlayer.SetEmotion Happy", "wait 0.1" })
-				Run(line);
-			Passengers p = Object.FindObjectOfType<Passengers>();
-			Transform icon = p.emotions[(int)Passengers.Emotion.Happy].transform;
-			Assert.True(icon.gameObject.activeInHierarchy);
-			Vector3 toCamera = (Camera.main.transform.position - icon.position).normalized;
-			Assert.True(Vector3.Dot(icon.forward, toCamera) > 0.999f);
-		}
-
-		[Fact]
-		public void HudShowsPassengersHappinessSpeedAndNeedleWhileDrivingAndTheFuelWarningBlinks()
+		public void HudShowsPassengersHappinessSpeedAndNeedleWhileDrivingEmotionsFaceTheCameraAndTheFuelWarningBlinks()
 		{
 			Start(("TutorialCompleted", 1));
 			foreach (string line in new[] { "call MenuManager.PlayRealistic", "wait 1", "call MissionScreen.SelectMissionType 1", "wait 1",
@@ -93,6 +78,11 @@ namespace Tests
 			Image mood = Obj("HappinessMeter").GetComponent<HappinessMeter>().spriteFull;
 			Assert.Equal(0f, InterfaceManager.instance.Happiness.value);
 			Assert.Equal(Color.red, mood.color);
+			Run("call BusPlayer.SetEmotion Happy");    // as PassengerManager does: the icons face the camera
+			Run("wait 0.1");
+			Transform icon = System.Array.Find(bus.passengerSeats, seat => seat.passenger != null).passenger.emotions[(int)Passengers.Emotion.Happy].transform;
+			Assert.True(icon.gameObject.activeInHierarchy);
+			Assert.True(Vector3.Dot(icon.forward, (Camera.main.transform.position - icon.position).normalized) > 0.999f);
 			Run("call InterfaceManager.OnOpenBusButtonClick");
 			Run("hold 1 0 0 4");
 			Text speed = Obj("CurrentSpeed").GetComponent<Text>();

@@ -238,7 +238,7 @@ namespace Tests
 			Steps("call EndScreen.Claim", "wait 2", "call MenuManager.PlayArcade", "wait 1", "call MissionScreen.SelectCategory 1", "wait 0.5");
 			string screen = Run("show");
 			Assert.Contains("DailyMissionCard0/RewardText: DAY 2 REWARD", screen);
-			Assert.Contains("DailyMissionCard0/Timer: New reward in: \\n 0:59:", screen);
+			Assert.Matches(@"DailyMissionCard0/Timer: New reward in: \\n (1:00:00|0:59:\d\d)", screen);   // under a second gone: 1:00:00
 			Assert.Equal(1, PlayerPrefs.GetInt("DailyCurrentDay0"));
 			Steps("call MissionScreen.SelectDailyMission 0", "wait 0.5");
 			Assert.False(Screen.MissionDescription.activeSelf);
