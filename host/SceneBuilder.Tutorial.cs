@@ -98,12 +98,8 @@ namespace Host
 		/// <summary>A tutorial stop on the inbound lane of side s (like the main world's stops), with `passengers` waiting.</summary>
 		static BusStopTutorial MakeTutorialStop(string name, Transform parent, RoadBlock rb, Vector3 c, Vector3 s, float dist, bool enter, int passengers)
 		{
-			GameObject go = Make(name, parent, typeof(BoxCollider));
+			GameObject go = MakeTrigger(name, parent, new Vector3(8, 3, 16), new Vector3(-2, 1.5f, 0));
 			LanePose(go.transform, c, s, dist, 7);
-			BoxCollider box = go.GetComponent<BoxCollider>();
-			box.isTrigger = true;
-			box.center = new Vector3(-2, 1.5f, 0);
-			box.size = new Vector3(8, 3, 16);
 			BusStopTutorial stop = go.AddComponent<BusStopTutorial>();
 			AISpawn spawn = go.AddComponent<AISpawn>();
 			spawn.size = new Vector2(2, 8);
@@ -122,12 +118,8 @@ namespace Host
 		/// <summary>A trigger zone across the road that moves the tutorial on.</summary>
 		static GameObject MakeTutorialTrigger(string name, Transform parent, Vector3 position, bool requiresHelpers)
 		{
-			GameObject go = Make(name, parent, typeof(BoxCollider));
+			GameObject go = MakeTrigger(name, parent, new Vector3(14, 4, 4), new Vector3(0, 2, 0));
 			go.transform.position = position;
-			BoxCollider box = go.GetComponent<BoxCollider>();
-			box.isTrigger = true;
-			box.size = new Vector3(14, 4, 4);
-			box.center = new Vector3(0, 2, 0);
 			go.AddComponent<TutorialTrigger>().requiresHelpers = requiresHelpers;
 			return go;
 		}

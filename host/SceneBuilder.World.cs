@@ -128,12 +128,8 @@ namespace Host
 			GameObject lamp = Make("StreetLight", go.transform, typeof(Light));
 			lamp.transform.localPosition = new Vector3(10, 6, 10);
 			rb.Lights.Add(lamp);
-			GameObject post = Make("LampPost", go.transform, typeof(Rigidbody), typeof(BoxCollider));
+			GameObject post = MakeTrigger("LampPost", go.transform, new Vector3(0.6f, 6, 0.6f), new Vector3(0, 3, 0), typeof(Rigidbody));
 			post.transform.localPosition = new Vector3(-10, 0, -10);
-			BoxCollider pc = post.GetComponent<BoxCollider>();
-			pc.isTrigger = true;
-			pc.size = new Vector3(0.6f, 6, 0.6f);
-			pc.center = new Vector3(0, 3, 0);
 			Destructible d = post.AddComponent<Destructible>();
 			d.rigidBody = post.GetComponent<Rigidbody>();
 			d.DestrObject = Make("Pole", post.transform).transform;
@@ -229,12 +225,9 @@ namespace Host
 				if ((n.transform.position - go.transform.position).sqrMagnitude < (loc.closestNode.transform.position - go.transform.position).sqrMagnitude)
 					loc.closestNode = n;
 
-			GameObject drop = Make(name + "_DropOff", go.transform, typeof(BoxCollider));
+			GameObject drop = MakeTrigger(name + "_DropOff", go.transform, new Vector3(8, 3, 16), Vector3.zero);
 			drop.layer = IgnoreRaycast;
 			drop.transform.position = c + new Vector3(25, 0, 25);
-			BoxCollider db = drop.GetComponent<BoxCollider>();
-			db.isTrigger = true;
-			db.size = new Vector3(8, 3, 16);
 			drop.AddComponent<DropOff>().myLocation = loc;
 			loc.DropOffPoint = drop;
 
@@ -252,13 +245,9 @@ namespace Host
 		/// </summary>
 		static BusStop MakeBusStop(string name, Transform parent, RoadBlock rb, Vector3 c, Vector3 s, float dist)
 		{
-			GameObject go = Make(name, parent, typeof(BoxCollider));
+			GameObject go = MakeTrigger(name, parent, new Vector3(8, 3, 16), new Vector3(-2, 1.5f, 0));
 			go.layer = IgnoreRaycast;
 			LanePose(go.transform, c, s, dist, 7);
-			BoxCollider box = go.GetComponent<BoxCollider>();
-			box.isTrigger = true;
-			box.center = new Vector3(-2, 1.5f, 0);
-			box.size = new Vector3(8, 3, 16);
 			BusStop stop = go.AddComponent<BusStop>();
 			AISpawn spawn = go.AddComponent<AISpawn>();
 			spawn.size = new Vector2(2, 8);
@@ -281,12 +270,9 @@ namespace Host
 				LanePose(go.transform, c, s, 40, 12);
 				GasStation gas = go.AddComponent<GasStation>();
 				gas.myBlock = rb;
-				GameObject zone = Make(go.name + "_Pump", go.transform, typeof(BoxCollider));
+				GameObject zone = MakeTrigger(go.name + "_Pump", go.transform, new Vector3(6, 3, 14), Vector3.zero);
 				zone.layer = IgnoreRaycast;
 				zone.transform.localPosition = Vector3.zero;
-				BoxCollider b = zone.GetComponent<BoxCollider>();
-				b.isTrigger = true;
-				b.size = new Vector3(6, 3, 14);
 				zone.AddComponent<DropOff>().myGasStation = gas;
 				rb.myGasStations.Add(gas);
 			}
@@ -296,13 +282,9 @@ namespace Host
 		static void BuildSpeedingCamera(RoadBlock rb)
 		{
 			rb.SpeedLimit = 30;   // a 30 zone, so a bus at ordinary speed gets flashed
-			GameObject go = Make("SpeedingCamera", rb.transform, typeof(BoxCollider), typeof(AudioSource));
+			GameObject go = MakeTrigger("SpeedingCamera", rb.transform, new Vector3(6, 4, 2), new Vector3(0, 2, 0), typeof(AudioSource));
 			go.layer = IgnoreRaycast;
 			LanePose(go.transform, rb.transform.position, Vector3.left, 60);
-			BoxCollider b = go.GetComponent<BoxCollider>();
-			b.isTrigger = true;
-			b.size = new Vector3(6, 4, 2);
-			b.center = new Vector3(0, 2, 0);
 			SpeedingCamera cam = go.AddComponent<SpeedingCamera>();
 			cam.AudioSource = go.GetComponent<AudioSource>();
 			cam.CameraFlash = Blank<AudioClip>("CameraFlash");
@@ -321,13 +303,9 @@ namespace Host
 		/// <summary>A red-light trigger across the northbound lane of the south arm, just before the crossing.</summary>
 		static void BuildTrafficLight(RoadBlock rb)
 		{
-			GameObject go = Make("TrafficLight", rb.transform, typeof(BoxCollider));
+			GameObject go = MakeTrigger("TrafficLight", rb.transform, new Vector3(6, 4, 2), new Vector3(0, 2, 0));
 			go.layer = IgnoreRaycast;
 			LanePose(go.transform, rb.transform.position, Vector3.back, 15);
-			BoxCollider b = go.GetComponent<BoxCollider>();
-			b.isTrigger = true;
-			b.size = new Vector3(6, 4, 2);
-			b.center = new Vector3(0, 2, 0);
 			go.AddComponent<TrafficLightTrigger>();
 			Make("RedLamp", go.transform, typeof(Light)).transform.localPosition = new Vector3(4, 5, 0);
 		}
@@ -335,13 +313,9 @@ namespace Host
 		/// <summary>A level-crossing barrier on the westbound lane of the east arm; it lifts while the bus is in its zone.</summary>
 		static void BuildGate(RoadBlock rb)
 		{
-			GameObject go = Make("LevelCrossing", rb.transform, typeof(BoxCollider));
+			GameObject go = MakeTrigger("LevelCrossing", rb.transform, new Vector3(8, 4, 30), new Vector3(0, 2, 0));
 			go.layer = IgnoreRaycast;
 			LanePose(go.transform, rb.transform.position, Vector3.right, 50);
-			BoxCollider b = go.GetComponent<BoxCollider>();
-			b.isTrigger = true;
-			b.size = new Vector3(8, 4, 30);
-			b.center = new Vector3(0, 2, 0);
 			GateOpener gate = go.AddComponent<GateOpener>();
 			gate.gate = Make("Barrier", go.transform).transform;
 			gate.gate.localPosition = new Vector3(4, 1, 0);

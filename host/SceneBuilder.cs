@@ -96,6 +96,17 @@ namespace Host
 			return go;
 		}
 
+		/// <summary>Make with a trigger box of that size and centre: stops, zones, the bus's own trigger.</summary>
+		static GameObject MakeTrigger(string name, Transform parent, Vector3 size, Vector3 center, params Type[] components)
+		{
+			GameObject go = Make(name, parent, components);
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = size;
+			box.center = center;
+			return go;
+		}
+
 		/// <summary>Make + AddComponent&lt;T&gt;.</summary>
 		public static T Add<T>(string name, Transform parent = null) where T : Component
 		{
@@ -381,12 +392,8 @@ namespace Host
 			st.TiresSoftPrice = 800 + 150 * index; st.TiresHardPrice = 8 + 2 * index;
 			st.ExhaustSoftPrice = 600 + 100 * index; st.ExhaustHardPrice = 6 + 2 * index;
 
-			GameObject trigger = Make("BusTrigger", go.transform, typeof(BoxCollider));
+			GameObject trigger = MakeTrigger("BusTrigger", go.transform, new Vector3(3f, 3f, 13f), new Vector3(0, 1.5f, 0));
 			trigger.tag = BusStop.triggerTag;
-			BoxCollider tb = trigger.GetComponent<BoxCollider>();
-			tb.isTrigger = true;
-			tb.size = new Vector3(3f, 3f, 13f);
-			tb.center = new Vector3(0, 1.5f, 0);
 
 			BusPlayer bus = go.AddComponent<BusPlayer>();
 			bus.frontLights = new[] { Make("FrontLightL", go.transform, typeof(Light)), Make("FrontLightR", go.transform, typeof(Light)) };
