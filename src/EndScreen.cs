@@ -193,7 +193,16 @@ public class EndScreen : MonoBehaviour {
     public void Retry()
     {
         CloseEndScreen();
-        GameManager.instance.StartGame();
+        // The same mission again from its first stop, after the world is cleared as QuitGame clears
+        // it. The old bus empties the passenger pool when it is destroyed, so the mission starts
+        // once it is gone.
+        MissionManager.Mission mission = GameData.instance.curMission;
+        GameObject oldBus = GameData.instance.curPlayer.gameObject;
+        GameManager.instance.world.SetActive(false);
+        GameManager.instance.ResetWorld();
+        mission.Completed = false;
+        System.Collections.IEnumerator StartWhenCleared() { while (oldBus) yield return null; MissionManager.instance.StartMission(mission); }
+        GameManager.instance.StartCoroutine(StartWhenCleared());
     }
 
     public void Quit()

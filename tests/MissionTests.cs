@@ -209,6 +209,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void RetryRestartsTheMissionFromItsFirstStopWithOneBus()
+		{
+			Accept(("licenseType", 2), ("PlayerLevel", 9));
+			MissionManager.Mission mission = Mission;
+			Steps("call GameManager.GetDamage 150", "wait 1", "call EndScreen.Retry", "wait 2");
+			Assert.Same(mission, Mission);
+			Assert.False(MenuManager.instance.endScreen.gameObject.activeSelf);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<BusPlayer>());
+			Assert.Equal(GameData.instance.MaxHealth, GameData.instance.Health);
+			OpenDoorsAtTheStop();
+			Assert.True(Bus.TotalPassengersInBus() > 0);
+		}
+
+		[Fact]
 		public void ACompletedMissionsVideoAddsTheVideoBonus()
 		{
 			Accept(("SoftCurrency", 0));
