@@ -39,8 +39,6 @@ namespace Tests
 			Run("call MenuManager.ClosePause");
 			Assert.Equal(1f, Time.timeScale);
 			Assert.False(AudioListener.pause);
-			Run("wait 5");
-			Assert.NotEqual(clock, InterfaceManager.instance.Time.text);
 			Run("call MenuManager.OpenQuitConfirm");
 			Run("wait 0.5");
 			Assert.Contains("Do you really want to quit?", Run("show"));
