@@ -528,6 +528,8 @@ namespace Host
 			tm.TimeLine.Add(Period(6, 12, new Vector2(30, 250), new Vector2(50, 400), dusk, day));
 			tm.TimeLine.Add(Period(12, 18, new Vector2(50, 400), new Vector2(30, 250), day, dusk));
 			tm.TimeLine.Add(Period(18, 24, new Vector2(30, 250), new Vector2(20, 150), dusk, night));
+			// The clock wraps to 0:00 and never reads 24:00, so the day's last period ends a minute earlier.
+			tm.TimeLine[3].TimeEnd = new Vector2(23, 59);
 		}
 
 		static TimeManager.TimePeriod Period(int fromHour, int toHour, Vector2 fogStart, Vector2 fogEnd, Color c0, Color c1)
