@@ -71,7 +71,7 @@ namespace UnityEngine.Purchasing
 
         static UnityPurchasing()
         {
-            Engine.OnReset += () => { approveNext = false; StoreRunner.Clear(); };
+            Engine.OnReset += () => { approveNext = false; };
         }
 
         /// <summary>Starts the store; on a later frame the listener gets the controller with
@@ -82,7 +82,7 @@ namespace UnityEngine.Purchasing
             foreach (ProductDefinition d in builder.products)
                 list.Add(new Product(d, new ProductMetadata("$0.99", d.id, "", "USD", 0.99m)));
             var store = new Store(listener, new ProductCollection(list));
-            StoreRunner.Later(() => listener.OnInitialized(store, store));
+            Later.Do(() => listener.OnInitialized(store, store));
         }
 
         /// <summary>Test only: the next purchase is paid and goes to ProcessPurchase.</summary>
@@ -105,11 +105,11 @@ namespace UnityEngine.Purchasing
                 if (!approveNext)
                 {
                     Debug.Log("Store: purchase of " + product.definition.id + " not paid");
-                    StoreRunner.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled));
+                    Later.Do(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled));
                     return;
                 }
                 approveNext = false;
-                StoreRunner.Later(() =>
+                Later.Do(() =>
                 {
                     product.transactionID = "T" + (++transactions);
                     product.receipt = "receipt-" + product.definition.id + "-" + product.transactionID;
@@ -120,29 +120,7 @@ namespace UnityEngine.Purchasing
             public T GetExtension<T>() { return (T)(object)this; }
 
             /// <summary>Nothing was ever paid, so there is nothing to restore; reports success.</summary>
-            public void RestoreTransactions(Action<bool> callback) { StoreRunner.Later(() => callback(true)); }
-        }
-    }
-
-    /// <summary>Hidden component that runs the store's answers on a later frame.</summary>
-    internal class StoreRunner : MonoBehaviour
-    {
-        static readonly List<KeyValuePair<int, Action>> pending = new List<KeyValuePair<int, Action>>();
-        static StoreRunner runner;
-
-        internal static void Later(Action action)
-        {
-            if (runner == null) runner = new GameObject("[Store]").AddComponent<StoreRunner>();
-            pending.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-        }
-
-        internal static void Clear() { pending.Clear(); runner = null; }
-
-        void Update()
-        {
-            var due = pending.FindAll(p => p.Key < Time.frameCount);
-            pending.RemoveAll(p => p.Key < Time.frameCount);
-            foreach (var p in due) p.Value();
+            public void RestoreTransactions(Action<bool> callback) { Later.Do(() => callback(true)); }
         }
     }
 }
