@@ -80,25 +80,11 @@ namespace Host
 			return w;
 		}
 
-		static Button CoButton(string name, Transform parent, string label, UnityAction action)
-		{
-			Button b = MakeButton(name, parent, label);
-			if (action != null) b.onClick.AddListener(action);
-			return b;
-		}
-
-		static Sprite[] CoSprites(string name, int n)
-		{
-			Sprite[] s = new Sprite[n];
-			for (int i = 0; i < n; i++) s[i] = Blank<Sprite>(name + i);
-			return s;
-		}
-
 		/// <summary>A one-time purchase button of ToCheck: locked until the level or stage, then buys once.</summary>
 		static UnlockButton CoUnlock(string name, Transform parent, int level, int stage, int price, bool slot, UnityAction bought)
 		{
 			UnlockButton u = Add<UnlockButton>(name, parent);
-			Button b = CoButton("Button", u.transform, name + " $" + price, slot ? (UnityAction)u.buyEmployeeSlot : u.BuyEmpireLvl);
+			Button b = MenuButton("Button", u.transform, name + " $" + price, slot ? (UnityAction)u.buyEmployeeSlot : u.BuyEmpireLvl);
 			b.interactable = false;
 			u.UnlockLevel = level;
 			u.UnlockEmpireStage = stage;
@@ -116,8 +102,8 @@ namespace Host
 		static void BuildEmpireMain(EmpireManager em, Transform win)
 		{
 			em.resetImage = Blank<Sprite>("CityMarker");
-			em.StageSprite = CoSprites("Stage", 5);
-			em.StageSpriteicon = CoSprites("StageIcon", 5);
+			em.StageSprite = MenuSprites("Stage", 5);
+			em.StageSpriteicon = MenuSprites("StageIcon", 5);
 
 			em.EmpireStats = (RectTransform)Make("EmpireStats", win).transform;
 			Transform s = em.EmpireStats;
@@ -129,17 +115,17 @@ namespace Host
 			em.totalCashEarnedLoc = MakeText("TotalCash", s, "0");
 			MakeText("BalanceLabel", s, "Balance");
 			em.monthleyBalanceLoc = MakeText("Balance", s, "0");
-			em.StageImage = Make("StageImage", s, typeof(Image)).GetComponent<Image>();
-			em.StageImageIcon = Make("StageImageIcon", s, typeof(Image)).GetComponent<Image>();
-			CoButton("RemoveHeadquarters", s, "Remove headquarters", em.removeHeadquarters);
+			em.StageImage = MenuImage("StageImage", s);
+			em.StageImageIcon = MenuImage("StageImageIcon", s);
+			MenuButton("RemoveHeadquarters", s, "Remove headquarters", em.removeHeadquarters);
 			em.EmpireStats.gameObject.SetActive(false);
 
 			em.lvlUpScreen = (RectTransform)Make("HeadquartersLevel", win).transform;
 			for (int stage = 1; stage <= 4; stage++)
 				em.ToCheck.Add(CoUnlock("UpgradeToStage" + (stage + 1), em.lvlUpScreen, 9999, stage, 5000 * stage * stage, false, () => EmpireManager.instance.OnLevelHq()));
 
-			em.employeesBtn = CoButton("EmployeesButton", win, "Employees", () => { UIManager.instance.CloseAll(); UIManager.instance.OpenSpecific(UIManager.instance.EmployeesWindow); });
-			em.mapBtn = CoButton("MapButton", win, "Map", () => { UIManager.instance.CloseAll(); UIManager.instance.OpenSpecific(UIManager.instance.WorldmapWindow); });
+			em.employeesBtn = MenuButton("EmployeesButton", win, "Employees", () => { UIManager.instance.CloseAll(); UIManager.instance.OpenSpecific(UIManager.instance.EmployeesWindow); });
+			em.mapBtn = MenuButton("MapButton", win, "Map", () => { UIManager.instance.CloseAll(); UIManager.instance.OpenSpecific(UIManager.instance.WorldmapWindow); });
 			em.employeesBtn.interactable = false;
 			em.mapBtn.interactable = false;
 		}
@@ -155,7 +141,7 @@ namespace Host
 			CityInspector insp = Add<CityInspector>("CityInspector", win);
 			insp.titleLoc = MakeText("Title", insp.transform, "Pick a city");
 			insp.infoLoc = MakeText("Info", insp.transform);
-			insp.PlaceEmpireBtn = CoButton("PlaceEmpireButton", insp.transform, "Place headquarters", insp.PlaceEmpire);
+			insp.PlaceEmpireBtn = MenuButton("PlaceEmpireButton", insp.transform, "Place headquarters", insp.PlaceEmpire);
 			mm.mapInspector = insp;
 
 			MapNode[] nodes = new MapNode[CityData.Length];
@@ -168,7 +154,6 @@ namespace Host
 				nodes[i] = go.GetComponent<MapNode>();
 				nodes[i].theImage = r;
 				CityInfo city = go.GetComponent<CityInfo>();
-				city.cityIndex = i;
 				city.myNode = nodes[i];
 				go.GetComponent<Button>().onClick.AddListener(city.Select);
 				db.cityDataList.Add(city);
@@ -207,7 +192,7 @@ namespace Host
 			MakeText("Drives", emp.popUp, "now drives");
 			emp.TruckName = MakeText("TruckName", emp.popUp);
 			RectTransform assigned = emp.popUp;
-			CoButton("OkButton", emp.popUp, "OK", () => { assigned.gameObject.SetActive(false); EmployeeManager.instance.toMyEmployees(); });
+			MenuButton("OkButton", emp.popUp, "OK", () => { assigned.gameObject.SetActive(false); EmployeeManager.instance.toMyEmployees(); });
 			emp.popUp.gameObject.SetActive(false);
 
 			// Vehicles[i] is the bus of Database.AllTrucks[i]; EmployeeManager.Start shows the unlocked ones.
@@ -248,7 +233,7 @@ namespace Host
 			v.truckIndex = index;
 			v.truckname = truck;
 			v.avrgSpeed = speed;
-			CoButton("AssignButton", go.transform, "Assign", v.AssignTruck);
+			MenuButton("AssignButton", go.transform, "Assign", v.AssignTruck);
 			return v;
 		}
 
@@ -260,21 +245,21 @@ namespace Host
 			((RectTransform)go.transform).sizeDelta = new Vector2(200, 300);
 			TruckerSlot slot = go.GetComponent<TruckerSlot>();
 			Transform t = go.transform;
-			slot.portrait = Make("Portrait", t, typeof(Image)).GetComponent<Image>();
-			slot.malePortraits = CoSprites("DriverM", 3);
-			slot.femalePortraits = CoSprites("DriverF", 3);
+			slot.portrait = MenuImage("Portrait", t);
+			slot.malePortraits = MenuSprites("DriverM", 3);
+			slot.femalePortraits = MenuSprites("DriverF", 3);
 			slot.nameLoc = MakeText("Name", t);
 			slot.levelLoc = MakeText("Level", t);
 			slot.wageLoc = MakeText("Wage", t);
 			slot.emptyView = Make("EmptyView", t);
-			CoButton("HireButton", slot.emptyView.transform, "Hire a driver", slot.OpenForHire);
+			MenuButton("HireButton", slot.emptyView.transform, "Hire a driver", slot.OpenForHire);
 			slot.hiredView = Make("HiredView", t);
 			slot.truckNameLoc = MakeText("Truck", slot.hiredView.transform);
 			slot.timeLeftLoc = MakeText("TimeLeft", slot.hiredView.transform);
-			slot.AssignJobRect = (RectTransform)CoButton("JobsButton", slot.hiredView.transform, "Jobs", slot.OpenJobs).transform;
-			slot.AssignTruckRect = (RectTransform)CoButton("VehicleButton", slot.hiredView.transform, "Vehicle", slot.OpenTrucks).transform;
+			slot.AssignJobRect = (RectTransform)MenuButton("JobsButton", slot.hiredView.transform, "Jobs", slot.OpenJobs).transform;
+			slot.AssignTruckRect = (RectTransform)MenuButton("VehicleButton", slot.hiredView.transform, "Vehicle", slot.OpenTrucks).transform;
 			slot.forHireView = Make("ForHireView", t);
-			CoButton("HireMeButton", slot.forHireView.transform, "Hire", slot.Hire);
+			MenuButton("HireMeButton", slot.forHireView.transform, "Hire", slot.Hire);
 			return go;
 		}
 
@@ -291,10 +276,10 @@ namespace Host
 			js.locBLoc = MakeText("To", t);
 			js.XPLoc = MakeText("XP", t);
 			js.moneyLoc = MakeText("Money", t);
-			js.assignJobLoc = CoButton("ChooseButton", t, "Choose", js.setPopUp);
+			js.assignJobLoc = MenuButton("ChooseButton", t, "Choose", js.setPopUp);
 			js.popUp = (RectTransform)Make("ConfirmJob", t).transform;
 			MakeText("Message", js.popUp, "Send the driver on this job?");
-			CoButton("StartButton", js.popUp, "Start", js.AssignTrucker);
+			MenuButton("StartButton", js.popUp, "Start", js.AssignTrucker);
 			js.popUp.gameObject.SetActive(false);
 			return go;
 		}
@@ -315,7 +300,7 @@ namespace Host
 			jf.lvlUp = Make("LevelUp", p);
 			MakeText("Text", jf.lvlUp.transform, "Level up!");
 			jf.lvlUp.SetActive(false);
-			CoButton("ClaimButton", p, "Claim", jf.EndingCall);
+			MenuButton("ClaimButton", p, "Claim", jf.EndingCall);
 			jf.popUp.gameObject.SetActive(false);
 			return go;
 		}
@@ -331,13 +316,13 @@ namespace Host
 				MakeText("Text", w.transform, EmpireTutorialTexts[i]);
 				// Steps 4 and 5 close their window and wait for the hire and the job start (HireATrucker,
 				// SendOnMission); the last one finishes.
-				if (i == 4 || i == 5) CoButton("OkButton", w.transform, "OK", tm.CloseEmpireWindow);
-				else if (i == EmpireTutorialTexts.Length - 1) CoButton("FinishButton", w.transform, "Finish", tm.EndEmpireTut);
-				else CoButton("NextButton", w.transform, "Next", tm.EmpireCloseAndNext);
+				if (i == 4 || i == 5) MenuButton("OkButton", w.transform, "OK", tm.CloseEmpireWindow);
+				else if (i == EmpireTutorialTexts.Length - 1) MenuButton("FinishButton", w.transform, "Finish", tm.EndEmpireTut);
+				else MenuButton("NextButton", w.transform, "Next", tm.EmpireCloseAndNext);
 				w.SetActive(false);
 				tm.EmpireTutorial.Add(w);
 			}
-			CoButton("CompanyTutorial", mainWin, "Company tutorial", tm.StartEmpireTutorial);
+			MenuButton("CompanyTutorial", mainWin, "Company tutorial", tm.StartEmpireTutorial);
 		}
 	}
 }

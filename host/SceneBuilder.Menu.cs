@@ -169,8 +169,6 @@ namespace Host
 
 		// ---------------------------------------------------------------- in-game HUD
 
-		static GameObject hudViewports;
-
 		static InterfaceManager BuildInterface(Transform canvas, int trucks)
 		{
 			InterfaceManager im = Add<InterfaceManager>("InterfaceManager", canvas);
@@ -220,7 +218,6 @@ namespace Host
 
 			// Camera buttons (one per camera preset) and the bus door button.
 			GameObject viewports = MenuGo("Viewports", t);
-			hudViewports = viewports;
 			GameManager gm = Find<GameManager>();
 			int cams = gm != null && gm.CarCameras.Count > 0 ? gm.CarCameras.Count : 3;
 			for (int i = 0; i < cams; i++)
@@ -635,7 +632,7 @@ namespace Host
 			tm.closeDoorWindow = MenuGo("CloseDoorWindow", windows.transform);
 			MakeText("Text", tm.closeDoorWindow.transform, "Close the doors before you drive on.");
 			tm.GPSMap = im.gpsMap.gameObject;
-			tm.Viewports = hudViewports;
+			tm.Viewports = FindObject("Viewports");
 			tm.TimeWindow = im.Time.transform.parent.gameObject;
 			tm.Stats = im.Stats;
 			return tm;

@@ -61,12 +61,13 @@ namespace Host
 
 			LoadingScreenC ls = Find<LoadingScreenC>();
 			Transform overlay = ls.OverLay.transform;
-			overlay.FindChild("LoadingText").gameObject.AddComponent<LoadingText>().textComponent = overlay.FindChild("LoadingText").GetComponent<Text>();
+			Transform loadingText = overlay.FindChild("LoadingText");
+			loadingText.gameObject.AddComponent<LoadingText>().textComponent = loadingText.GetComponent<Text>();
 			GameObject spinner = Make("Spinner", overlay, typeof(RectTransform), typeof(Image));
 			spinner.AddComponent<ObjectRotator>().target = spinner.transform;
 			spinner.GetComponent<ObjectRotator>().speed = new Vector3(0, 0, -6);
-			Make("LoadingCircle", overlay, typeof(RectTransform), typeof(Image), typeof(LoadingAnimation)).GetComponent<LoadingAnimation>().image =
-				overlay.FindChild("LoadingCircle").GetComponent<Image>();
+			GameObject circle = Make("LoadingCircle", overlay, typeof(RectTransform), typeof(Image), typeof(LoadingAnimation));
+			circle.GetComponent<LoadingAnimation>().image = circle.GetComponent<Image>();
 			ProgressBar bar = ls.gameObject.AddComponent<ProgressBar>();
 			bar.Bar = ls.loadingBar;
 			bar.Text = MakeText("Percent", overlay, "");

@@ -26,23 +26,9 @@ namespace Host
 			RoadBlock[,] mainGrid = blocks;
 			blocks = new RoadBlock[GridSize, GridSize];
 			(int i, int j)[] cells = { (0, 0), (0, 1), (0, 2), (1, 2) };
-			foreach (var c in cells)
-			{
-				blocks[c.i, c.j] = MakeBlock(c.i, c.j, world);
-				blocks[c.i, c.j].gameObject.name = "TutorialBlock_" + c.i + "_" + c.j;
-			}
-			foreach (var c in cells)
-				foreach (Vector3 s in Sides)
-				{
-					RoadBlock n = BlockAt(c.i + (int)s.x, c.j + (int)s.z);
-					if (n != null) blocks[c.i, c.j].RoadBlockConnections.Add(n);
-				}
-			foreach (var c in cells)
-			{
-				BuildNodes(blocks[c.i, c.j], c.i, c.j);
-				// Found by WorldManager.SetWorld once the bus leaves the start block.
-				worldManager.AllBlocks.Add(blocks[c.i, c.j]);
-			}
+			// Found by WorldManager.SetWorld once the bus leaves the start block.
+			BuildBlocks(cells, world);
+			foreach (var c in cells) blocks[c.i, c.j].gameObject.name = "TutorialBlock_" + c.i + "_" + c.j;
 			RoadBlock start = blocks[0, 1], end = blocks[0, 2];
 			blocks = mainGrid;
 			Vector3 cs = Centre(0, 1), ce = Centre(0, 2);

@@ -52,15 +52,7 @@ namespace Host
 				for (int j = 0; j < GridSize; j++)
 					cells.Add((i, j));
 			for (int k = 0; k < RoadLength; k++) cells.Add((GridSize + k, GridSize / 2));
-			foreach (var c in cells) blocks[c.i, c.j] = MakeBlock(c.i, c.j, world);
-			foreach (var c in cells)
-				foreach (Vector3 s in Sides)
-				{
-					RoadBlock n = BlockAt(c.i + (int)s.x, c.j + (int)s.z);
-					if (n != null) blocks[c.i, c.j].RoadBlockConnections.Add(n);
-				}
-			foreach (var c in cells) BuildNodes(blocks[c.i, c.j], c.i, c.j);
-			foreach (var c in cells) worldManager.AllBlocks.Add(blocks[c.i, c.j]);
+			BuildBlocks(cells, world);
 
 			List<Location> locations = new List<Location>();
 			foreach (var l in LocationData) locations.Add(MakeLocation(l.name, blocks[l.i, l.j], l.i, l.j));
@@ -87,6 +79,24 @@ namespace Host
 			BuildSpeedingCamera(blocks[1, 0]);
 			BuildTrafficLight(blocks[0, 1]);
 			BuildGate(blocks[2, 1]);
+		}
+
+		/// <summary>A block on each cell of `blocks`, joined to its neighbours and given its nodes; WorldManager.SetWorld
+		/// finds them in AllBlocks.</summary>
+		static void BuildBlocks(IList<(int i, int j)> cells, Transform world)
+		{
+			foreach (var c in cells)
+			{
+				blocks[c.i, c.j] = MakeBlock(c.i, c.j, world);
+				worldManager.AllBlocks.Add(blocks[c.i, c.j]);
+			}
+			foreach (var c in cells)
+				foreach (Vector3 s in Sides)
+				{
+					RoadBlock n = BlockAt(c.i + (int)s.x, c.j + (int)s.z);
+					if (n != null) blocks[c.i, c.j].RoadBlockConnections.Add(n);
+				}
+			foreach (var c in cells) BuildNodes(blocks[c.i, c.j], c.i, c.j);
 		}
 
 		static RoadBlock BlockAt(int i, int j)
@@ -292,9 +302,9 @@ namespace Host
 			// SpeedingCamera.Start looks up the "SpeedingCanvas" tag and its child "FineText".
 			GameObject canvas = Make("SpeedingCanvas", managersCanvas, typeof(RectTransform));
 			canvas.tag = "SpeedingCanvas";
-			cam.FlashPanel = Make("FlashPanel", canvas.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-			cam.SpeedingIcon = Make("SpeedingIcon", canvas.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-			cam.Currency = Make("FineCurrency", canvas.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+			cam.FlashPanel = MenuImage("FlashPanel", canvas.transform);
+			cam.SpeedingIcon = MenuImage("SpeedingIcon", canvas.transform);
+			cam.Currency = MenuImage("FineCurrency", canvas.transform);
 			foreach (Image img in new[] { cam.FlashPanel, cam.SpeedingIcon, cam.Currency }) img.color = new Color(1, 1, 1, 0);
 			cam.FineText = MakeText("FineText", canvas.transform, "Fine: ");
 			cam.FineText.gameObject.SetActive(false);

@@ -240,7 +240,6 @@ namespace Host
 		/// <summary>Managers the world builder links up (set by BuildManagers).</summary>
 		static GameManager gameManager;
 		static WorldManager worldManager;
-		static MissionManager missionManager;
 		static RectTransform managersCanvas;
 
 		/// <summary>Highest player level; ExperienceRequired has one entry per level below it.</summary>
@@ -269,7 +268,7 @@ namespace Host
 			Add<AIPoolManager>("AIPoolManager", Managers);
 
 			BuildGameManager();
-			missionManager = Add<MissionManager>("MissionManager", Managers);
+			MissionManager missionManager = Add<MissionManager>("MissionManager", Managers);
 			missionManager.MissionDescriptions = new List<string> { "Pick up the passengers at the stops and bring them to their destination." };
 			missionManager.TrailerParkingSpot = Make("TrailerParkingSpot", missionManager.transform);
 			missionManager.TrailerParkingSpot.SetActive(false);
@@ -401,7 +400,6 @@ namespace Host
 			bus.indicatorLeft = new[] { Make("IndicatorL", go.transform, typeof(Light)) };
 			bus.indicatorRight = new[] { Make("IndicatorR", go.transform, typeof(Light)) };
 			bus.horns = new[] { Blank<AudioClip>("HornLow"), Blank<AudioClip>("HornHigh") };
-			bus.hornSource = go.GetComponent<AudioSource>();
 			Transform seats = Make("Seats", go.transform).transform;
 			for (int i = 0; i < 20; i++)
 				Make("Seat" + i, seats).transform.localPosition = new Vector3(i % 2 == 0 ? -0.6f : 0.6f, 1.2f, 4f - (i / 2) * 0.8f);
@@ -577,7 +575,7 @@ namespace Host
 			ls.OverLay = Make("OverLay", go.transform, typeof(RectTransform));
 			MakeText("LoadingText", ls.OverLay.transform, "Loading...");
 			ls.BlackOverLay = Make("BlackOverLay", go.transform, typeof(RectTransform), typeof(Image));
-			ls.loadingBar = Make("LoadingBar", ls.OverLay.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+			ls.loadingBar = MenuImage("LoadingBar", ls.OverLay.transform);
 			ls.SceneDelay = 0.2f;
 			ls.EnableAd = true;
 			ls.OnAdClosedEvent = new UnityEngine.Events.UnityEvent();
@@ -633,13 +631,8 @@ namespace Host
 		/// <summary>Placeholders for the UI fields of UIManager and the shop manager the menu builders left empty.</summary>
 		static void FillLeftovers()
 		{
-			UIManager ui = Find<UIManager>();
-			if (ui != null)
-			{
-				Fill(ui);
-				foreach (StandardWindow w in new[] { ui.MainMenuWindow, ui.EmployeesWindow, ui.WorldmapWindow })
-					if (w != null && !ui.allMainWindows.Contains(w)) ui.allMainWindows.Add(w);
-			}
+			// BuildCompany already set the three main windows and listed them in allMainWindows.
+			Fill(Find<UIManager>());
 			UnibillManager shop = Find<UnibillManager>();
 			if (shop != null)
 			{

@@ -14,9 +14,7 @@ public class CityDatabase : MonoBehaviour {
 		instance = this;
 		for (int i = 0; i < cityDataList.Count; i++) {
 			cityDataList [i].cityIndex = i;
-		}
-		foreach (CityInfo city in cityDataList) {
-			city.BuildRoutes (cityDataList);
+			cityDataList [i].BuildRoutes (cityDataList);
 		}
 	}
 }

@@ -35,7 +35,7 @@ public class JobData {
 		missionName = MissionNames [Random.Range (0, MissionNames.Length)];
 		AlocationName = locA.name;
 		BlocationName = locB.name;
-		distanceAmount = Mathf.Round (myRoute.TotalDistance ());
+		distanceAmount = Mathf.Round (myRoute.totalLength);
 		timeAmount = Mathf.Round (distanceAmount / trucker.averageSpeed * 3600f);
 		moneyAmount = Mathf.RoundToInt (distanceAmount * MoneyPerKm);
 		xpAmount = Mathf.RoundToInt (distanceAmount * XPPerKm);

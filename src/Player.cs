@@ -56,7 +56,7 @@ public class Player : MonoBehaviour {
     private float speed;
     private bool reverse;
     private float lastBrake;
-    private float fuel, publishedFuel;
+    private float fuel;
     private float topSpeed, acceleration, braking;
     private bool brakeLightsOn;
 
@@ -103,10 +103,6 @@ public class Player : MonoBehaviour {
         }
         float dt = Time.deltaTime;
         GameData data = GameData.instance;
-        // Fuel set from outside (a refill) is taken over.
-        if (data.Fuel != publishedFuel) {
-            fuel = publishedFuel = data.Fuel;
-        }
         float throttle = Mathf.Clamp01(data.GetThrottle());
         float brake = Mathf.Clamp01(data.GetBrake());
         bool locked = body != null && body.isKinematic;
@@ -256,13 +252,13 @@ public class Player : MonoBehaviour {
             return;
         }
         fuel = Mathf.Max(0f, fuel - metres / 1000f * fuelPerKm);
-        if (publishedFuel - fuel >= 0.1f || fuel == 0f) {
+        if (GameData.instance.Fuel - fuel >= 0.1f || fuel == 0f) {
             PublishFuel(fuel);
         }
     }
 
     private void PublishFuel(float value) {
-        fuel = publishedFuel = value;
+        fuel = value;
         GameData.instance.UpdateFuel(value);
     }
 

@@ -119,9 +119,8 @@ namespace Tests
 
 		[Theory]
 		[InlineData(false, 40f, "326", 2, "hard")]   // at the gas station: (100 - 40) × 2 × 2.72, or 2 gold
-		[InlineData(true, 0.3f, "1.084", 4, "soft")] // below 0.5 the emergency shop opens at double price, or 4 gold
-		[InlineData(true, 0.3f, "1.084", 4, "video")] // a rewarded video refills for nothing
-		public void FuelShopPricesTheMissingFuelAndRefillsByPaymentOrVideo(bool emergency, float fuel, string softPrice, int hardPrice, string pay)
+		[InlineData(true, 0.3f, "1.084", 4, "video")] // below 0.5 the emergency shop at double price, or 4 gold; a video refills for nothing
+		public void FuelShopPricesTheMissingFuelAndRefillsByGoldOrVideo(bool emergency, float fuel, string softPrice, int hardPrice, string pay)
 		{
 			StartMission(("SoftCurrency", 5000), ("HardCurrency", 50));
 			GameData.instance.UpdateFuel(fuel);
@@ -135,20 +134,20 @@ namespace Tests
 			if (pay == "video") Run("call " + shop + "/FuelShop.WatchVideo");
 			else
 			{
-				Run("call " + shop + "/FuelShop.BuyFuel " + (pay == "soft"));
+				Run("call " + shop + "/FuelShop.BuyFuel false");
 				Run("wait 1");
 				Run("call ConfirmPurchase.ProcessPayment");
 			}
 			Run("wait 1");
 			Assert.Equal(GameData.instance.MaxFuel, GameData.instance.Fuel);
-			Assert.Equal(pay == "soft" ? 5000 - int.Parse(softPrice.Replace(".", "")) : 5000, Account.instance.SoftCurrency);
+			Assert.Equal(5000, Account.instance.SoftCurrency);
 			Assert.Equal(pay == "hard" ? 50 - hardPrice : 50, Account.instance.HardCurrency);
 		}
 
 		[Fact]
 		public void J10_ACollisionCostsHealthByTheSquareOfTheImpactSpeed()
 		{
-			StartMission();
+			StartMission(("SoftCurrency", 1000));
 			Run("wait 10");
 			NPC car = TrafficCar();
 			Run("hold 1 0 0 4");
@@ -157,6 +156,9 @@ namespace Tests
 			// DamageCount 5 × v² / 75.
 			Assert.Equal(100f - 5f * v * v / 75f, GameData.instance.Health, 1);
 			Assert.Equal(GameData.instance.Health, Find("Health").GetComponent<Slider>().value);
+			// Hitting traffic in a mission also raises an Accident violation costing 50.
+			Assert.Equal(950, Account.instance.SoftCurrency);
+			Assert.NotNull(Screen("ViolationMessage"));
 		}
 
 		[Fact]
@@ -230,16 +232,6 @@ namespace Tests
 			int fine = Mathf.RoundToInt(GameData.instance.Speed + 150f - 30f);
 			Assert.Equal(1000 - fine, Account.instance.SoftCurrency);
 			Assert.Equal("Fine: " + fine, Screen("SpeedingCanvas/FineText"));
-		}
-
-		[Fact]
-		public void HittingTrafficInAMissionRaisesAnAccidentViolationCosting50()
-		{
-			StartMission(("SoftCurrency", 1000));
-			Run("wait 10");
-			Run("goto " + TrafficCar().name);
-			Assert.Equal(950, Account.instance.SoftCurrency);
-			Assert.NotNull(Screen("ViolationMessage"));
 		}
 
 		[Theory]

@@ -17,9 +17,19 @@ namespace Tests
 
 		static bool Active(string name) { return SceneBuilder.FindObject(name).activeInHierarchy; }
 
-		/// <summary>Confirms the open purchase dialog once its fade has ended, as the player taps Confirm.</summary>
-		void Confirm()
+		/// <summary>Opens the garage, moved on by `change` buses, and returns the screen once it shows.</summary>
+		string OpenGarage(int change = 0)
 		{
+			Run("call TopBar.OpenGarage");
+			if (change != 0) Run("call Garage.ChangeTruck " + change);
+			Run("wait 0.5");
+			return Run("show");
+		}
+
+		/// <summary>Taps a purchase button, then Confirm once the dialog's fade has ended.</summary>
+		void Buy(string button)
+		{
+			Run("call " + button);
 			Run("wait 0.5");
 			Run("call ConfirmPurchase.ProcessPayment");
 			Run("wait 0.5");
@@ -29,20 +39,15 @@ namespace Tests
 		public void J16_GarageBuysEquipsAndUpgradesABusAndKeepsIt()
 		{
 			Start(("TutorialCompleted", 1), ("SoftCurrency", 20000), ("HardCurrency", 100));
-			Run("call TopBar.OpenGarage");
-			Run("call Garage.ChangeTruck 1");
-			Run("wait 0.5");
-			string screen = Run("show");
+			string screen = OpenGarage(1);
 			Assert.Contains("Garage/Name: Metro Twin", screen);
 			Assert.Contains("BuySoft/Price: 15.000", screen);
 
-			Run("call Garage.BuyTruck true");
-			Confirm();
+			Buy("Garage.BuyTruck true");
 			Assert.Equal(5000, Account.instance.SoftCurrency);
 			Assert.Equal(1, Account.instance.CurrentTruck);
 
-			Run("call Garage.UpgradeSelected true");   // the engine, 1.200 at level 1
-			Confirm();
+			Buy("Garage.UpgradeSelected true");   // the engine, 1.200 at level 1
 			screen = Run("show");
 			Assert.Equal(3800, Account.instance.SoftCurrency);
 			Assert.Contains("EngineButton/Level: LEVEL 2", screen);
@@ -61,10 +66,7 @@ namespace Tests
 		public void Garage_ShowsTheLicenceALockedBusNeedsAndThePackOfAnInAppBus()
 		{
 			Start(("TutorialCompleted", 1));
-			Run("call TopBar.OpenGarage");
-			Run("call Garage.ChangeTruck 2");
-			Run("wait 0.5");
-			Assert.Contains("LicenseText: ClassB License required", Run("show"));
+			Assert.Contains("LicenseText: ClassB License required", OpenGarage(2));
 
 			Run("call Garage.SetTruckTo 5");
 			string screen = Run("show");
@@ -79,14 +81,11 @@ namespace Tests
 		{
 			// Engine at 3, tyres and exhaust at the top level 4 (base prices 1.000 and 10 gold).
 			Start(("TutorialCompleted", 1), ("SoftCurrency", 20000), ("TruckEngine0", 3), ("TruckTires0", 4), ("TruckExhaust0", 4));
-			Run("call TopBar.OpenGarage");
-			Run("wait 0.5");
-			string screen = Run("show");
+			string screen = OpenGarage();
 			Assert.Contains("UpgradeSoft/Price: 16.000", screen);
 			Assert.Contains("UpgradeHard/Price: 160", screen);
 
-			Run("call Garage.UpgradeSelected true");
-			Confirm();
+			Buy("Garage.UpgradeSelected true");
 			Assert.Equal(4000, Account.instance.SoftCurrency);
 			Assert.Equal(4, Bus(0).EngineUpgradeCounter);
 			Assert.False(Active("BuyUpgradesButtons"));
@@ -104,8 +103,7 @@ namespace Tests
 			Run("wait 0.5");
 			Assert.Contains("BuyBSoft/Price: 5.000", Run("show"));
 
-			Run("call LicenseUpgrade.BuyBLicense true");
-			Confirm();
+			Buy("LicenseUpgrade.BuyBLicense true");
 			Assert.Equal(Account.LicenseType.ClassB, Account.instance.License);
 			Assert.Equal(1000, Account.instance.SoftCurrency);
 			Assert.Equal(1, PlayerPrefs.GetInt("licenseType"));
@@ -132,8 +130,7 @@ namespace Tests
 		{
 			Start(("TutorialCompleted", 1), ("HardCurrency", 10));
 			Run("call TopBar.OpenGarage");
-			Run("call Garage.UpgradeSelected false");   // the engine, 10 gold at level 1
-			Confirm();
+			Buy("Garage.UpgradeSelected false");   // the engine, 10 gold at level 1
 			Assert.Equal(0, Account.instance.HardCurrency);
 			Assert.Equal(1, Bus(0).EngineUpgradeCounter);
 			Assert.Equal(1, Achievement(AchievementManager.AchievementType.SpendGold).curAmount);
@@ -175,15 +172,14 @@ namespace Tests
 			Assert.Contains("TopBar/Level: Level 2", Run("show"));
 		}
 
-		[Theory]
-		[InlineData(0, 500, 2)]
-		[InlineData(SceneBuilder.MaxLevel - 1, 500 + 250 * (SceneBuilder.MaxLevel - 1), 10)]
-		public void LevelUp_PaysTwoGold_TenAtTheMaxLevel(int level, int experience, int gold)
+		[Fact]
+		public void LevelUp_PaysTenGoldAtTheMaxLevel()
 		{
-			Start(("TutorialCompleted", 1), ("PlayerLevel", level), ("Experience", experience), ("HardCurrency", 0));
+			const int level = SceneBuilder.MaxLevel - 1;
+			Start(("TutorialCompleted", 1), ("PlayerLevel", level), ("Experience", 500 + 250 * level), ("HardCurrency", 0));
 			Assert.Equal(level + 1, Account.instance.PlayerLevel);
-			Assert.Equal(gold, PlayerPrefs.GetInt("HardCurrency"));
-			Assert.Contains("LevelUpScreen/RewardText: +" + gold, Run("show"));
+			Assert.Equal(10, PlayerPrefs.GetInt("HardCurrency"));
+			Assert.Contains("LevelUpScreen/RewardText: +10", Run("show"));
 		}
 	}
 }

@@ -60,7 +60,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_BinarySave_QueuedSaveThenLoadGetsLatest()
+		public void BinarySave_QueuedSaveThenLoadGetsLatest()
 		{
 			var save = new BinarySave<SaveData>("lib.sav");
 			int saved = 0;
@@ -76,7 +76,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_BinarySave_BadFileReportsErrorAndCreatesNew()
+		public void BinarySave_BadFileReportsErrorAndCreatesNew()
 		{
 			File.WriteAllText(Application.persistentDataPath + "/bad.sav", "not a save");
 			var save = new BinarySave<SaveData>("bad.sav", true);
@@ -91,7 +91,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_CloneBaseObject_CloneIsDeepCopy()
+		public void CloneBaseObject_CloneIsDeepCopy()
 		{
 			var data = new SaveData { Money = 7 };
 			data.Buses.Add("city");
@@ -109,7 +109,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_PurchasingHandlerFactory_GivesNamedAndDefaultService()
+		public void PurchasingHandlerFactory_GivesNamedAndDefaultService()
 		{
 			var factory = Factory();
 			Assert.IsType<UnityIapHandler>(factory.GetService("UnityIapHandler"));
@@ -118,14 +118,14 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_PurchasingHandlerFactory_FallsBackToNullHandler()
+		public void PurchasingHandlerFactory_FallsBackToNullHandler()
 		{
 			var factory = Factory();
 			Assert.IsType<NullPurchasingHandler>(factory.GetService(factory.GetNullIdentifier()));
 		}
 
 		[Fact]
-		public void J32_PurchasingManager_OverNullHandlerOwnsNothing()
+		public void PurchasingManager_OverNullHandlerOwnsNothing()
 		{
 			var manager = new PurchasingManager(new NullPurchasingHandler());
 			bool failed = false;
@@ -147,7 +147,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_PurchasingManager_OverStoreUnpaidPurchaseFails()
+		public void PurchasingManager_OverStoreUnpaidPurchaseFails()
 		{
 			var manager = Store(new UnityIapHandler());
 			string failed = null;
@@ -164,7 +164,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_ConvertProductHandler_ConvertsBothWays()
+		public void ConvertProductHandler_ConvertsBothWays()
 		{
 			var handler = new UnityIapHandler();
 			Store(handler);
@@ -179,7 +179,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_AnalyticsManager_SendsToBothServices()
+		public void AnalyticsManager_SendsToBothServices()
 		{
 			new GameObject().AddComponent<GoogleAnalyticsV4>();
 			var output = new StringWriter();
@@ -192,7 +192,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_VideoAdHandler_CallsBackOnce()
+		public void VideoAdHandler_CallsBackOnce()
 		{
 			int calls = 0;
 			VideoAdHandler.ShowRewardVideo(() => calls++);
@@ -201,7 +201,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_BoundsBox_FollowsItsTransform()
+		public void BoundsBox_FollowsItsTransform()
 		{
 			var box = new GameObject().AddComponent<BoundsBox>();
 			box.transform.position = new Vector3(10, 0, 0);
@@ -213,7 +213,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_Utilityfunctions_BoxAndPlaneTests()
+		public void Utilityfunctions_BoxAndPlaneTests()
 		{
 			var plane = new GameObject().transform;
 			plane.position = new Vector3(0, 5, 0);
@@ -227,7 +227,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_ItemPool_ReusesReturnedObjects()
+		public void ItemPool_ReusesReturnedObjects()
 		{
 			var pool = new ItemPool { Prefab = new GameObject("car") };
 			GameObject first = pool.Get();
@@ -238,7 +238,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_Route_TotalDistanceSumsRoads()
+		public void Route_TotalDistanceSumsRoads()
 		{
 			var route = new Route(null, null);
 			foreach (float length in new[] { 120f, 80.5f })
@@ -252,7 +252,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J32_GPS_ProjectPointOnLinesFindsNearestSegment()
+		public void GPS_ProjectPointOnLinesFindsNearestSegment()
 		{
 			var nodes = new List<Node>();
 			foreach (var p in new[] { new Vector3(0, 0, 0), new Vector3(10, 0, 0), new Vector3(10, 0, 10) })

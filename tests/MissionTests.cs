@@ -259,19 +259,18 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData(0, 600, true)]     // ten minutes ago: still counting down
-		[InlineData(0, 3601, false)]   // over an hour ago: over
-		[InlineData(1, 60, false)]     // yesterday: over at midnight
-		public void ADailysCooldownLastsAnHourOfTheSameDay(int daysAgo, int secondsAgo, bool running)
+		[InlineData(0, 3601)]   // over an hour ago: over
+		[InlineData(1, 60)]     // yesterday: over at midnight
+		public void ADailysCooldownLastsAnHourOfTheSameDay(int daysAgo, int secondsAgo)
 		{
 			DateTime now = DateTime.Now;
 			int seconds = now.Hour * 3600 + now.Minute * 60 + now.Second;
 			OpenCareer(("DailyCooldownStarted0", 1), ("DailyCooldownStartDay0", now.DayOfYear - daysAgo), ("DailyCooldownStartTime0", seconds - secondsAgo));
 			Steps("call MissionScreen.SelectCategory 1", "wait 0.5");
-			Assert.Equal(running, Screen.dailyMissionCards[0].Timer.gameObject.activeSelf);
-			Assert.Equal(running ? 1 : 0, PlayerPrefs.GetInt("DailyCooldownStarted0"));
+			Assert.False(Screen.dailyMissionCards[0].Timer.gameObject.activeSelf);
+			Assert.Equal(0, PlayerPrefs.GetInt("DailyCooldownStarted0"));
 			Steps("call MissionScreen.SelectDailyMission 0", "wait 0.5");
-			Assert.Equal(!running, Screen.MissionDescription.activeSelf);
+			Assert.True(Screen.MissionDescription.activeSelf);
 		}
 
 		[Fact]

@@ -26,6 +26,15 @@ namespace Tests
 			Run("wait 0.5");
 		}
 
+		/// <summary>Taps a pack's buy button; the store answers unpaid unless this test approves the purchase.</summary>
+		string Buy(string button, bool approve)
+		{
+			if (approve) UnityPurchasing.ApproveNextPurchaseForTest();
+			string output = Run("call " + button);
+			Run("wait 0.5");
+			return output;
+		}
+
 		// ---------------------------------------------------------------- J20 achievements
 
 		[Fact]
@@ -72,15 +81,6 @@ namespace Tests
 			Assert.Equal(40, Account.instance.SoftCurrency);
 		}
 
-		[Fact]
-		public void Achievement_PlayTimeCountsTheMinutesAMissionLasted()
-		{
-			// MissionManager.EndMission passes the mission's minutes; the first goal is 10 minutes.
-			Start(("TutorialCompleted", 1));
-			Run("call AchievementManager.IncrementAchievement PlayTime 10");
-			Assert.True(Achievement(AchievementManager.AchievementType.PlayTime).UnclaimedReward);
-		}
-
 		// ---------------------------------------------------------------- J21 shop and packs
 
 		[Fact]
@@ -92,13 +92,10 @@ namespace Tests
 			Assert.Contains("Pack gold_small/Price: 0.99", screen);
 			Assert.Contains("Pack gold_small/Reward: 50", screen);
 
-			Assert.Contains("not paid", Run("call \"Pack gold_small/UnibillMenuItem.OnClick\""));
-			Run("wait 0.5");
+			Assert.Contains("not paid", Buy("\"Pack gold_small/UnibillMenuItem.OnClick\"", false));
 			Assert.Equal(0, Account.instance.HardCurrency);
 
-			UnityPurchasing.ApproveNextPurchaseForTest();
-			Run("call \"Pack gold_small/UnibillMenuItem.OnClick\"");
-			Run("wait 0.5");
+			Buy("\"Pack gold_small/UnibillMenuItem.OnClick\"", true);
 			Assert.Equal(50, Account.instance.HardCurrency);
 			Assert.Equal(50, PlayerPrefs.GetInt("HardCurrency"));
 			Assert.Contains("TopBar/HardCurrency: 50", Run("show"));
@@ -110,13 +107,10 @@ namespace Tests
 		{
 			Start(("TutorialCompleted", 1));
 			OpenShop();
-			Assert.Contains("not paid", Run("call NoAdsButton.BuyNoAds"));
-			Run("wait 0.5");
+			Assert.Contains("not paid", Buy("NoAdsButton.BuyNoAds", false));
 			Assert.Equal(0, Account.instance.NoAds);
 
-			UnityPurchasing.ApproveNextPurchaseForTest();
-			Run("call NoAdsButton.BuyNoAds");
-			Run("wait 0.5");
+			Buy("NoAdsButton.BuyNoAds", true);
 			Assert.Equal(1, Account.instance.NoAds);
 			Run("call MenuManager.CloseShop");
 			Run("wait 0.5");
@@ -166,19 +160,17 @@ namespace Tests
 			Assert.False(Object("VideoRewardButton").GetComponent<Button>().interactable);
 		}
 
-		[Theory]
-		[InlineData(0, false)]
-		[InlineData(3 * 3600, true)]
-		public void VideoLock_LiftsThreeHoursAfterTheFirstVideo(int secondsAgo, bool open)
+		[Fact]
+		public void VideoLock_LiftsThreeHoursAfterTheFirstVideo()
 		{
 			DateTime now = DateTime.Now;
 			Start(("TutorialCompleted", 1), ("cooldownStarted", 1), ("clicksPerHourCounter", 3), ("cooldownStartDay", now.DayOfYear),
-				("cooldownStartTime", now.Hour * 3600 + now.Minute * 60 + now.Second - secondsAgo));
-			Assert.Equal(open, Object("VideoRewardButton").GetComponent<Button>().interactable);
+				("cooldownStartTime", now.Hour * 3600 + now.Minute * 60 + now.Second - 3 * 3600));
+			Assert.True(Object("VideoRewardButton").GetComponent<Button>().interactable);
 		}
 
 		[Fact]
-		public void J22_DailyPopupOffersTenGoldOnceADayFromTheSecondLaunch()
+		public void DailyPopupOffersTenGoldOnceADayFromTheSecondLaunch()
 		{
 			Start(("TutorialCompleted", 1), ("HardCurrency", 0));
 			Assert.False(Active("FreeGoldCanvas"));

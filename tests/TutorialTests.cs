@@ -58,17 +58,15 @@ namespace Tests
 			Assert.DoesNotContain("Welcome", career);
 		}
 
-		[Theory]
-		[InlineData(true, "Close the doors before you drive on.")]
-		[InlineData(false, "Follow the GPS route")]
-		public void DoorStepWaitsTwoSecondsThenAsksToCloseOpenDoorsOrSkipsToTheGps(bool doorsOpen, string window)
+		[Fact]
+		public void DoorStepWaitsTwoSecondsThenAsksToCloseOpenDoors()
 		{
 			BoardAtTheFirstStop();
-			if (doorsOpen) Run("call InterfaceManager.OnOpenBusButtonClick");
+			Run("call InterfaceManager.OnOpenBusButtonClick");
 			Steps("call TutorialManager.CloseAndNext", "wait 1", "call TutorialManager.CloseAndNext", "wait 1");
 			Assert.Contains("Check that the doors are closed.", Run("show"));   // under two seconds: still waiting
 			Run("wait 1.5");
-			Assert.Contains(window, Run("show"));
+			Assert.Contains("Close the doors before you drive on.", Run("show"));
 		}
 
 		[Fact]

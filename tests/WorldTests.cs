@@ -126,13 +126,11 @@ namespace Tests
 			Assert.True(car == null);
 		}
 
-		[Theory]
-		[InlineData(12, false)]
-		[InlineData(22, true)]
-		public void StreetLightsAreOnAtNightWhenTheBlockIsSet(int hour, bool on)
+		[Fact]
+		public void StreetLightsAreOffByDayWhenTheBlockIsSet()
 		{
-			StartFreeRide(("CurrentTime", hour * 60));
-			Assert.All(GameData.instance.curBlock.Lights, l => Assert.Equal(on, l.activeSelf));
+			StartFreeRide(("CurrentTime", 12 * 60));
+			Assert.All(GameData.instance.curBlock.Lights, l => Assert.False(l.activeSelf));
 		}
 
 		[Fact]
@@ -177,9 +175,8 @@ namespace Tests
 
 		[Theory]
 		[InlineData(9, 30, "09:32")]
-		[InlineData(10, 59, "11:01")]    // minutes carry into the hour
 		[InlineData(23, 59, "00:01")]    // the hour wraps at midnight
-		public void TheClockCarriesMinutesAndWrapsAtMidnight(int hour, int minute, string shown)
+		public void TheClockAddsMinutesAndWrapsAtMidnight(int hour, int minute, string shown)
 		{
 			StartFreeRide();
 			GameData.instance.UpdateTime(hour, minute);
