@@ -1,15 +1,21 @@
-// The start's typed commands (one per line, `#` starts a comment):
-//   call Component.Method [args]        public method of the first active component of that type
-//   call Name/Component.Method [args]   the same on the active GameObject with that name
+// The start's typed commands (one per line, `#` starts a comment); they do only what a player can do:
 //   wait SECONDS                        run frames
-//   hold THROTTLE BRAKE STEER SECONDS   hold the dashboard pedals and steering, then release
+//   hold THROTTLE BRAKE STEER SECONDS   hold the dashboard pedals and steer, then release; STEER (-1..1) goes
+//                                       through the control chosen in Pause: the wheel, the arrow buttons
+//                                       (pressed by its sign) or the device tilt (Input.acceleration.x = STEER / 2)
 //   goto NAME                           put the bus at the named object's pose, run one frame
-//                                       (NAME may also be Component.Method returning an object, e.g.
-//                                       goto MissionManager.GetCurrentBusStop)
+//   goto stop                           the same at the stop the GPS leads to
 //   key KEYCODE                         press a key for one frame
-//   click NAME                          press the active button with that name (or path end), run one frame
+//   click NAME                          press the active button with that name (or path end), or flip a toggle;
+//                                       a lock overlay over it, or a locked one, prints `locked:` and nothing runs
+//   tap X Y                             a finger taps the screen point (GUI buttons; y runs up from the bottom)
+//   drag NAME DX DY SECONDS             a finger moves by DX, DY pixels over the named UI object (its pointer
+//                                       down/drag/up handlers run; Input's touch 0 moves)
+//   pinch SPREAD SECONDS                two fingers move apart by SPREAD pixels (together when negative)
 //   show                                print the screen: active Texts, Toggles, Sliders, and the bus
-//   quit                                quit the application (Application.Quit)
+//   quit                                quit the application (Application.Quit); the game's own quit ends it too
+// For tests alone (the program refuses it): call [Name/]Component.Method [args], a public method of the first
+// active component of that type (on the named object).
 // Commands.Run returns everything printed while the command ran (Debug.Log lines too); it also goes to Console.
 using System;
 using System.Collections.Generic;
@@ -20,13 +26,22 @@ using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 namespace Host
 {
 	public class Commands
 	{
-		/// <summary>Set once a `quit` command has run.</summary>
-		public bool Quit { get; private set; }
+		readonly bool allowCall;
+
+		/// <summary>Commands as the program takes them; a test passes allowCall to drive the game's internals.</summary>
+		public Commands(bool allowCall = false)
+		{
+			this.allowCall = allowCall;
+		}
+
+		/// <summary>Set once the application has quit (the `quit` command or the game's own Quit).</summary>
+		public bool Quit { get { return Application.HasQuit; } }
 
 		/// <summary>Runs one command line; returns what it printed.</summary>
 		public string Run(string line)
@@ -70,7 +85,10 @@ namespace Host
 			List<string> args = words.Skip(1).ToList();
 			switch (cmd)
 			{
-				case "call": Call(args); break;
+				case "call":
+					if (!allowCall) throw new ArgumentException("call is for tests alone: use the scene's buttons, toggles, keys, pedals and fingers");
+					Call(args);
+					break;
 				case "wait": Frames(Num(args, 0), null); break;
 				case "hold":
 					if (args.Count < 4) throw new ArgumentException("usage: hold THROTTLE BRAKE STEER SECONDS");
@@ -83,11 +101,20 @@ namespace Host
 					Step();
 					break;
 				case "click": Click(string.Join(" ", args)); break;
-				case "show": Show(); break;
-				case "quit":
-					Quit = true;
-					Application.Quit();
+				case "tap":
+					if (args.Count < 2) throw new ArgumentException("usage: tap X Y");
+					Tap(Num(args, 0), Num(args, 1));
 					break;
+				case "drag":
+					if (args.Count < 4) throw new ArgumentException("usage: drag NAME DX DY SECONDS");
+					Drag(args[0], Num(args, 1), Num(args, 2), Num(args, 3));
+					break;
+				case "pinch":
+					if (args.Count < 2) throw new ArgumentException("usage: pinch SPREAD SECONDS");
+					Pinch(Num(args, 0), Num(args, 1));
+					break;
+				case "show": Show(); break;
+				case "quit": Application.Quit(); break;
 				default: throw new ArgumentException("unknown command '" + cmd + "'");
 			}
 		}
@@ -134,28 +161,38 @@ namespace Host
 		static void Frames(float seconds, Action perFrame)
 		{
 			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / 0.02f));
-			for (int i = 0; i < frames; i++)
+			for (int i = 0; i < frames && !Application.HasQuit; i++)
 			{
 				if (perFrame != null) perFrame();
 				Step();
 			}
 		}
 
-		/// <summary>The dashboard pedals go through InterfaceManager (brake lights) when it is up, steering to GameData.</summary>
+		/// <summary>The dashboard pedals go through InterfaceManager (brake lights) when it is up; the steering
+		/// through the control type the player chose.</summary>
 		static void SetInputs(float throttle, float brake, float steer)
 		{
 			if (GameData.instance == null) throw new InvalidOperationException("no GameData");
-			if (InterfaceManager.instance != null && GameData.instance.curPlayer != null)
+			InterfaceManager im = GameData.instance.curPlayer != null ? InterfaceManager.instance : null;
+			if (im != null)
 			{
-				InterfaceManager.instance.UpdateThrottle(throttle);
-				InterfaceManager.instance.UpdateBrake(brake);
+				im.UpdateThrottle(throttle);
+				im.UpdateBrake(brake);
 			}
 			else
 			{
 				GameData.instance.UpdateThrottle(throttle);
 				GameData.instance.UpdateBrake(brake);
 			}
-			GameData.instance.UpdateSteerInput(steer);
+			Account.ControlType control = Account.instance != null ? Account.instance.myControlType : Account.ControlType.SteeringWheel;
+			if (im != null && control == Account.ControlType.Arrows)
+			{
+				// A finger on the arrow of the steer's sign, off the other.
+				Pointer(im.LeftArrow.gameObject, steer < 0);
+				Pointer(im.RightArrow.gameObject, steer > 0);
+			}
+			else if (control == Account.ControlType.Tilt) Input.SetAcceleration(new Vector3(steer / 2f, 0f, 0f));
+			else GameData.instance.UpdateSteerInput(steer);
 		}
 
 		static void Hold(float throttle, float brake, float steer, float seconds)
@@ -275,16 +312,20 @@ namespace Host
 		static void Goto(string name)
 		{
 			if (string.IsNullOrEmpty(name)) throw new ArgumentException("usage: goto NAME");
-			GameObject target = SceneBuilder.FindObject(name);
-			if (target == null)
-				foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-					if (t.gameObject.name == name) { target = t.gameObject; break; }
-			if (target == null && name.Contains("."))
+			GameObject target;
+			if (name == "stop")
 			{
-				// `goto Component.Method` goes to the object a method returns (e.g. MissionManager.GetCurrentBusStop).
-				object r = Invoke(new List<string> { name });
-				if (r is Component rc && rc != null) target = rc.gameObject;
-				else if (r is GameObject rg && rg != null) target = rg;
+				// The stop the GPS leads to.
+				BusStop stop = MissionManager.instance != null ? MissionManager.instance.GetCurrentBusStop() : null;
+				if (stop == null) throw new ArgumentException("no stop to go to");
+				target = stop.gameObject;
+			}
+			else
+			{
+				target = SceneBuilder.FindObject(name);
+				if (target == null)
+					foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+						if (t.gameObject.name == name) { target = t.gameObject; break; }
 			}
 			if (target == null) throw new ArgumentException("no object named '" + name + "'");
 			BusPlayer bus = (GameData.instance != null ? GameData.instance.curPlayer as BusPlayer : null) ?? UnityEngine.Object.FindObjectOfType<BusPlayer>();
@@ -308,14 +349,97 @@ namespace Host
 
 		// ------------------------------------------------------------ click
 
-		/// <summary>Presses a button as a tap would: its onClick runs when it is interactable.</summary>
+		static bool Named(Component c, string name)
+		{
+			return c.gameObject.name == name || Path(c.transform).EndsWith("/" + name);
+		}
+
+		/// <summary>Presses a button or flips a toggle as a tap would, unless a lock overlay lies over it or it is locked.</summary>
 		static void Click(string name)
 		{
-			Button b = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(c => c.gameObject.name == name || Path(c.transform).EndsWith("/" + name));
-			if (b == null) throw new ArgumentException("no active button '" + name + "'");
-			if (b.interactable) b.onClick.Invoke();
-			else Console.WriteLine("locked: " + name);
+			Selectable s = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(c => Named(c, name))
+				?? (Selectable)UnityEngine.Object.FindObjectsOfType<Toggle>().FirstOrDefault(c => Named(c, name));
+			if (s == null) throw new ArgumentException("no active button or toggle '" + name + "'");
+			// Unity's UI raycast stops at the topmost graphic: an active overlay over the button takes the press.
+			if (!s.interactable || SceneBuilder.OverlaysOver(s).Any(o => o != null && o.activeInHierarchy)) Console.WriteLine("locked: " + name);
+			else if (s is Button b) b.onClick.Invoke();
+			else ((Toggle)s).isOn = !((Toggle)s).isOn;
 			Step();
+		}
+
+		// ------------------------------------------------------------ fingers
+
+		static readonly Vector2 ScreenCentre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+
+		static Touch Finger(int id, Vector2 position, Vector2 delta, TouchPhase phase)
+		{
+			return new Touch { fingerId = id, position = position, deltaPosition = delta, deltaTime = 0.02f, phase = phase };
+		}
+
+		/// <summary>A finger taps the screen point: down for one frame, lifted the next.</summary>
+		static void Tap(float x, float y)
+		{
+			Vector2 p = new Vector2(x, y);
+			Input.SetTouches(Finger(0, p, Vector2.zero, TouchPhase.Began));
+			Step();
+			Input.SetTouches(Finger(0, p, Vector2.zero, TouchPhase.Ended));
+			Step();
+			Input.SetTouches();
+		}
+
+		/// <summary>The first object from go up its parents with a handler of type T, as the event system looks for one.</summary>
+		static T Handler<T>(GameObject go) where T : class
+		{
+			for (Transform t = go.transform; t != null; t = t.parent)
+				foreach (MonoBehaviour mb in t.gameObject.GetComponents<MonoBehaviour>())
+					if (mb is T h && mb.enabled) return h;
+			return null;
+		}
+
+		/// <summary>A finger goes down on (or lifts from) the object: its pointer handlers run.</summary>
+		static void Pointer(GameObject go, bool down)
+		{
+			PointerEventData e = new PointerEventData(null) { position = ScreenCentre };
+			if (down) Handler<IPointerDownHandler>(go)?.OnPointerDown(e);
+			else Handler<IPointerUpHandler>(go)?.OnPointerUp(e);
+		}
+
+		/// <summary>One finger from the screen's centre, moved by (dx, dy) over the named UI object in even steps.</summary>
+		static void Drag(string name, float dx, float dy, float seconds)
+		{
+			GameObject go = UnityEngine.Object.FindObjectsOfType<RectTransform>().Where(r => Named(r, name)).Select(r => r.gameObject).FirstOrDefault();
+			if (go == null) throw new ArgumentException("no active UI object '" + name + "'");
+			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / 0.02f));
+			Vector2 p = ScreenCentre, d = new Vector2(dx, dy) / frames;
+			Input.SetTouches(Finger(0, p, Vector2.zero, TouchPhase.Began));
+			Pointer(go, true);
+			Step();
+			for (int i = 0; i < frames; i++)
+			{
+				p += d;
+				Input.SetTouches(Finger(0, p, d, TouchPhase.Moved));
+				Handler<IDragHandler>(go)?.OnDrag(new PointerEventData(null) { position = p, delta = d });
+				Step();
+			}
+			Input.SetTouches(Finger(0, p, Vector2.zero, TouchPhase.Ended));
+			Pointer(go, false);
+			Step();
+			Input.SetTouches();
+		}
+
+		/// <summary>Two fingers either side of the centre move apart by spread pixels in all (together when negative).</summary>
+		static void Pinch(float spread, float seconds)
+		{
+			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / 0.02f));
+			Vector2 d = new Vector2(spread / 2f / frames, 0f), a = ScreenCentre - new Vector2(150f, 0f), b = ScreenCentre + new Vector2(150f, 0f);
+			for (int i = 0; i < frames; i++)
+			{
+				a -= d;
+				b += d;
+				Input.SetTouches(Finger(0, a, -d, TouchPhase.Moved), Finger(1, b, d, TouchPhase.Moved));
+				Step();
+			}
+			Input.SetTouches();
 		}
 
 		// ------------------------------------------------------------ show
@@ -352,6 +476,7 @@ namespace Host
 			{
 				PassengerManager pm = gd.curPlayer.GetComponent<PassengerManager>();
 				if (pm != null) line += string.Format(CultureInfo.InvariantCulture, " (passengers {0:0.##})", pm.GlobalPassengerHappiness);
+				if (gd.curPlayer is BusPlayer bp) line += ", " + bp.TotalPassengersInBus() + " on board";
 				line += ", at " + Vec(gd.curPlayer.transform.position) + ", block " + (gd.curBlock != null ? gd.curBlock.name : "-")
 					+ ", traffic " + UnityEngine.Object.FindObjectsOfType<NPC>().Length;
 			}

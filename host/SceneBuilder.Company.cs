@@ -12,13 +12,14 @@ namespace Host
 {
 	public static partial class SceneBuilder
 	{
-		/// <summary>Invented map: city name and map position (pixels).</summary>
+		/// <summary>Invented map: city name and map position (pixels). One city per world location: Account
+		/// takes the headquarters' city index as its base location (WorldManager.Locations[BaseLocation]).</summary>
 		static readonly (string name, float x, float y)[] CityData = {
-			("Northport", 0, 220), ("Eastfield", 260, 60), ("Midtown", 0, 0), ("Southvale", 80, -220), ("Westbrook", -260, -20) };
+			("Northport", 0, 220), ("Eastfield", 260, 60), ("Midtown", 0, 0), ("Southvale", 80, -220) };
 
 		/// <summary>Invented roads: the two cities and the length in km.</summary>
 		static readonly (int a, int b, float km)[] RoadData = {
-			(0, 2, 2), (1, 2, 2), (2, 3, 2), (2, 4, 3), (0, 1, 3), (3, 4, 3) };
+			(0, 2, 2), (1, 2, 2), (2, 3, 2), (0, 1, 3) };
 
 		/// <summary>The company tutorial's windows (one per EmpiretutState) and what their button does.</summary>
 		static readonly string[] EmpireTutorialTexts = {
@@ -81,7 +82,7 @@ namespace Host
 		}
 
 		/// <summary>A one-time purchase button of ToCheck: locked until the level or stage, then buys once.</summary>
-		static UnlockButton CoUnlock(string name, Transform parent, int level, int stage, int price, bool slot, UnityAction bought)
+		static UnlockButton CoUnlock(string name, Transform parent, int level, int stage, int price, bool slot, params UnityAction[] bought)
 		{
 			UnlockButton u = Add<UnlockButton>(name, parent);
 			Button b = MenuButton("Button", u.transform, name + " $" + price, slot ? (UnityAction)u.buyEmployeeSlot : u.BuyEmpireLvl);
@@ -94,7 +95,7 @@ namespace Host
 			u.onUnlock = new UnityEvent();
 			u.onUnlock.AddListener(() => { b.interactable = true; u.LOCK.SetActive(false); });
 			u.callbackEvent = new UnityEvent();
-			u.callbackEvent.AddListener(bought);
+			foreach (UnityAction a in bought) u.callbackEvent.AddListener(a);
 			return u;
 		}
 
@@ -183,7 +184,7 @@ namespace Host
 
 			emp.slotPlus = Make("SlotPlus", emp.myEmployeesContainer);
 			for (int n = 1; n <= 4; n++)
-				em.ToCheck.Add(CoUnlock("EmployeeSlot" + n, emp.slotPlus.transform, 5 * n, n, 1000 * n, true, () => EmployeeManager.instance.AddEployeeSlots()));
+				em.ToCheck.Add(CoUnlock("EmployeeSlot" + n, emp.slotPlus.transform, 5 * n, n, 1000 * n, true, () => EmployeeManager.instance.AddEployeeSlots(), () => EmployeeManager.instance.Save()));
 
 			emp.popUpAssignTruck = (RectTransform)Make("AssignTruckPopup", win).transform;
 			emp.popUpAssignTruck.gameObject.SetActive(false);

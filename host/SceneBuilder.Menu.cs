@@ -149,6 +149,12 @@ namespace Host
 			side.moveSpeed = 1500f;
 			side.myParent.anchoredPosition = new Vector2(side.min, 0f);
 			MakeText("Text", side.transform, "Settings");
+			// A tap opens or closes it; a drag slides it and lets it go to the side the drag went.
+			side.gameObject.AddComponent<Button>().onClick.AddListener(side.WindowClick);
+			PointerEvents drag = side.gameObject.AddComponent<PointerEvents>();
+			drag.down.AddListener(side.startDrag);
+			drag.drag.AddListener(side.Dragging);
+			drag.up.AddListener(side.endDrag);
 		}
 
 		static TopBar BuildTopBar(Transform parent)
@@ -164,6 +170,7 @@ namespace Host
 			MenuButton("LicenseBtn", t, "Upgrade licence", top.UpgradeLicense);
 			top.LevelFill = Make("LevelFill", t, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
 			top.MuteMusic = Make("MuteMusic", t, typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
+			top.MuteMusic.onValueChanged.AddListener(top.MutePressed);
 			return Fill(top);
 		}
 
@@ -180,6 +187,11 @@ namespace Host
 			im.HornButton = MenuButton("HornButton", t, "Horn", im.PlayHorn).gameObject;
 			im.LeftArrow = MenuImage("LeftArrow", t);
 			im.RightArrow = MenuImage("RightArrow", t);
+			PointerEvents left = im.LeftArrow.gameObject.AddComponent<PointerEvents>(), right = im.RightArrow.gameObject.AddComponent<PointerEvents>();
+			left.down.AddListener(() => im.UpdateLeftArrow(true));
+			left.up.AddListener(() => im.UpdateLeftArrow(false));
+			right.down.AddListener(() => im.UpdateRighArrow(true));
+			right.up.AddListener(() => im.UpdateRighArrow(false));
 			im.Gear = MakeText("Gear", t, "N");
 			GameObject timeWindow = MenuGo("TimeWindow", t);
 			im.Time = MakeText("Time", timeWindow.transform, "12:00");
@@ -447,6 +459,7 @@ namespace Host
 			g.EquipButton = MenuButton("EquipButton", ne, "Equip", g.EquipTruck).gameObject;
 			g.LicenseRequired = MenuGo("LicenseRequired", ne);
 			g.LicenseText = MakeText("LicenseText", g.LicenseRequired.transform);
+			Cover(g.LicenseRequired, g.BuySoftPrice.transform.parent.GetComponent<Button>(), g.BuyHardPrice.transform.parent.GetComponent<Button>());
 			g.BuyUpgradesButtons = MenuGo("BuyUpgradesButtons", t);
 			g.SoftPrice = MenuPrice("UpgradeSoft", g.BuyUpgradesButtons.transform, () => g.UpgradeSelected(true));
 			g.HardPrice = MenuPrice("UpgradeHard", g.BuyUpgradesButtons.transform, () => g.UpgradeSelected(false));
@@ -546,11 +559,15 @@ namespace Host
 			Transform t = p.transform;
 			MakeText("Title", t, "Paused");
 			p.MuteMusic = Make("MuteMusic", t, typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
+			p.MuteMusic.onValueChanged.AddListener(p.MutePressed);
+			// In Account.ControlType's order; a toggle turned on chooses its control.
 			string[] controls = { "Steering", "Arrows", "Tilt" };
 			for (int i = 0; i < controls.Length; i++)
 			{
 				Toggle tg = Make(controls[i], t, typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
 				typeof(Pause).GetField(controls[i]).SetValue(p, tg);
+				int type = i;
+				tg.onValueChanged.AddListener(on => { if (on) p.SetControlType(type); });
 			}
 			MenuButton("ResumeButton", t, "Resume", () => MenuManager.instance.ClosePause());
 			MenuButton("MenuButton", t, "Quit to menu", () => MenuManager.instance.CloseToMenu());
@@ -580,6 +597,13 @@ namespace Host
 			lu.BHardPrice = MenuPrice("BuyBHard", t, () => lu.BuyBLicense(false));
 			lu.CSoftPrice = MenuPrice("BuyCSoft", t, () => lu.BuyCLicense(true));
 			lu.CHardPrice = MenuPrice("BuyCHard", t, () => lu.BuyCLicense(false));
+			// Over each licence's buy buttons: locked below its level, and once owned.
+			Button[] b = { lu.BSoftPrice.transform.parent.GetComponent<Button>(), lu.BHardPrice.transform.parent.GetComponent<Button>() };
+			Button[] c = { lu.CSoftPrice.transform.parent.GetComponent<Button>(), lu.CHardPrice.transform.parent.GetComponent<Button>() };
+			Cover(lu.BLocked = MenuGo("BLocked", t), b);
+			Cover(lu.BPurchased = MenuGo("BPurchased", t), b);
+			Cover(lu.CLocked = MenuGo("CLocked", t), c);
+			Cover(lu.CPurchased = MenuGo("CPurchased", t), c);
 			MenuButton("CloseButton", t, "Close", lu.CloseLicenseUpgrade);
 			return Fill(lu);
 		}

@@ -28,7 +28,12 @@ namespace Host
 			(int i, int j)[] cells = { (0, 0), (0, 1), (0, 2), (1, 2) };
 			// Found by WorldManager.SetWorld once the bus leaves the start block.
 			BuildBlocks(cells, world);
-			foreach (var c in cells) blocks[c.i, c.j].gameObject.name = "TutorialBlock_" + c.i + "_" + c.j;
+			// No traffic on the tutorial road: its blocks have no cells for WorldManager to spawn cars in.
+			foreach (var c in cells)
+			{
+				blocks[c.i, c.j].gameObject.name = "TutorialBlock_" + c.i + "_" + c.j;
+				blocks[c.i, c.j].myNodeNetwork.Cells.Clear();
+			}
 			RoadBlock start = blocks[0, 1], end = blocks[0, 2];
 			blocks = mainGrid;
 			Vector3 cs = Centre(0, 1), ce = Centre(0, 2);

@@ -46,6 +46,25 @@ namespace Host
 		/// <summary>Every GameObject made through Make, in creation order (for Find).</summary>
 		static readonly List<GameObject> made = new List<GameObject>();
 
+		/// <summary>Lock overlays by the buttons they lie over (later siblings, so drawn on top).</summary>
+		static readonly Dictionary<Selectable, List<GameObject>> overlays = new Dictionary<Selectable, List<GameObject>>();
+
+		/// <summary>Lays the overlay over the buttons: while it is active, a press lands on it (Unity's UI raycast).</summary>
+		static void Cover(GameObject overlay, params Selectable[] covered)
+		{
+			foreach (Selectable s in covered)
+			{
+				if (!overlays.ContainsKey(s)) overlays[s] = new List<GameObject>();
+				overlays[s].Add(overlay);
+			}
+		}
+
+		/// <summary>The lock overlays that lie over a button.</summary>
+		public static IEnumerable<GameObject> OverlaysOver(Selectable s)
+		{
+			return overlays.TryGetValue(s, out List<GameObject> list) ? list : new List<GameObject>();
+		}
+
 		/// <summary>Builds the whole scene afresh.</summary>
 		public static void Build()
 		{
@@ -53,6 +72,7 @@ namespace Host
 			System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("en-US");
 			Engine.Reset();
 			made.Clear();
+			overlays.Clear();
 			Engine.BeginScene();
 			Prefabs = new GameObject("Prefabs").transform;
 			Prefabs.gameObject.SetActive(false);

@@ -82,7 +82,7 @@ public class TopBar : MonoBehaviour
     {
         if (GameManager.instance != null)			// if game manager is not null
         {
-            GameManager.instance.DisableSounds(Account.instance.SoundMuted == 0);		// disable sounds for game if a account soundmuted is equal to 0
+            GameManager.instance.DisableSounds(state);		// disable sounds for game as the toggle says
         }
     }
 

@@ -70,7 +70,7 @@ namespace Tests
 		{
 			Start(("TutorialCompleted", 1));
 			foreach (string line in new[] { "call MenuManager.PlayRealistic", "wait 1", "call MissionScreen.SelectMissionType 1", "wait 1",
-				"call MissionScreen.AcceptMission", "wait 3", "goto MissionManager.GetCurrentBusStop", "call InterfaceManager.OnOpenBusButtonClick", "wait 6" })
+				"call MissionScreen.AcceptMission", "wait 3", "goto stop", "call InterfaceManager.OnOpenBusButtonClick", "wait 6" })
 				Run(line);
 			BusPlayer bus = (BusPlayer)GameData.instance.curPlayer;
 			Assert.True(bus.TotalPassengersInBus() > 0);

@@ -37,7 +37,7 @@ namespace Tests
 		/// <summary>Drives to the first stop, opens the doors until everyone is in, closes them.</summary>
 		protected void BoardPassengers()
 		{
-			Run("goto MissionManager.GetCurrentBusStop");
+			Run("goto stop");
 			Run("wait 1");
 			Run("call InterfaceManager.OnOpenBusButtonClick");
 			Run("wait 8");

@@ -12,7 +12,8 @@ namespace Tests
 {
 	public abstract class GameTest : IDisposable
 	{
-		protected readonly Commands Commands = new Commands();
+		/// <summary>The start's commands, with `call` turned on: the tests drive the game's internals too.</summary>
+		protected readonly Commands Commands = new Commands(allowCall: true);
 		readonly string prefsFolder;
 
 		protected GameTest()

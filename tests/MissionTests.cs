@@ -35,7 +35,7 @@ namespace Tests
 		/// <summary>Drives to the current stop and opens the doors for a while.</summary>
 		void OpenDoorsAtTheStop()
 		{
-			Steps("goto MissionManager.GetCurrentBusStop", "call InterfaceManager.OnOpenBusButtonClick", "wait 6");
+			Steps("goto stop", "call InterfaceManager.OnOpenBusButtonClick", "wait 6");
 		}
 
 		// ------------------------------------------------------------ J2
@@ -136,7 +136,7 @@ namespace Tests
 			Assert.Equal(Mission.spawnPosition.position, Bus.transform.position);
 			Assert.True(InterfaceManager.instance.gameObject.activeInHierarchy);
 			Assert.Same(first.roadBlock, GameData.instance.endBlock);   // the GPS routes to the stop
-			Steps("goto MissionManager.GetCurrentBusStop", "wait 3");
+			Steps("goto stop", "wait 3");
 			Assert.Equal(0, Bus.TotalPassengersInBus());   // the doors are shut: they wait outside
 			Steps("call InterfaceManager.OnOpenBusButtonClick", "wait 6");
 			Assert.Equal(Mission.totalPassenger, Bus.TotalPassengersInBus());

@@ -86,7 +86,7 @@ namespace UnityEngine
             foreach (var g in objects) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); pendingDestroys.Clear(); loads.Clear();
             deferring = endOfFrame = false; fixedAccum = 0;
-            Time.Clear(); Input.Clear(); Physics.Clear(); PlayerPrefs.Load();
+            Time.Clear(); Input.Clear(); Physics.Clear(); PlayerPrefs.Load(); Application.HasQuit = false;
             OnReset?.Invoke();
         }
 

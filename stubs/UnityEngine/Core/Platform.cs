@@ -24,10 +24,13 @@ namespace UnityEngine
             }
         }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
+        /// <summary>Set by Quit: the player (the host) ends the program; Engine.Reset clears it.</summary>
+        public static bool HasQuit { get; internal set; }
         /// <summary>Sends OnApplicationQuit to every script that has woken.</summary>
         public static void Quit()
         {
             Debug.Log("Application.Quit");
+            HasQuit = true;
             foreach (var mb in Engine.behaviours.ToArray()) if (mb.awoken && !mb.destroyed) Engine.Call(mb, "OnApplicationQuit", null);
         }
         public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Load(); }
@@ -109,7 +112,7 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
     }
 
-    public enum TouchPhase { Began, Moved }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch
     {
