@@ -121,6 +121,8 @@ namespace Tests
 			Run("wait 1");
 			Run("call ConfirmPurchase.ProcessPayment");
 			Assert.Equal(Money - 1000, Account.instance.SoftCurrency);
+			Relaunch();                                      // the bought slot is kept
+			Run("click EmployeesButton");
 			Assert.Contains("MyEmployees/TruckerSlot(Clone)/EmptyView/HireButton/Text: Hire a driver", Run("show"));
 
 			Run("call MyEmployees/TruckerSlot(Clone)/TruckerSlot.OpenForHire");

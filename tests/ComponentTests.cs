@@ -1,6 +1,5 @@
 using Host;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -16,11 +15,6 @@ namespace Tests
 			Start(("TutorialCompleted", 1));
 			Run("call MenuManager.PlayFreeRide");
 			Run("wait 2");
-		}
-
-		static Touch Finger(int id, float x, float y, float dx, float dy, TouchPhase phase = TouchPhase.Moved)
-		{
-			return new Touch { fingerId = id, position = new Vector2(x, y), deltaPosition = new Vector2(dx, dy), phase = phase };
 		}
 
 		[Fact]
@@ -106,15 +100,10 @@ namespace Tests
 			Start(("TutorialCompleted", 1));
 			// Settings side window: a click slides it open, a drag follows the finger and snaps to its side.
 			RectTransform side = Obj("SideWindow").GetComponent<RectTransform>();
-			Run("call SideWindow.WindowClick");
+			Run("click SideWindow");
 			Run("wait 0.5");
 			Assert.Equal(0f, side.anchoredPosition.x);
-			Run("call SideWindow.startDrag");           // a drag to the left closes it
-			Input.SetTouches(Finger(0, 100, 300, -40, 0));
-			Run("call SideWindow.Dragging");
-			Input.SetTouches();
-			Assert.Equal(-40f, side.anchoredPosition.x);
-			Run("call SideWindow.endDrag");
+			Run("drag SideWindow -40 0 0.2");           // a drag to the left closes it
 			Assert.Equal(-300f, side.anchoredPosition.x);
 			// A button that scales with the menu camera.
 			RectTransform sb = Obj("SelectableButton").GetComponent<RectTransform>();
@@ -125,10 +114,7 @@ namespace Tests
 			Assert.Equal(new Vector2(100f, 40f), sb.sizeDelta);
 			// Dragging the garage panel spins the buses; one finger orbits the garage camera.
 			Transform slot = Obj("TruckSlot0");
-			Obj("CameraTouchPanel").GetComponent<CameraTouchPanel>().OnDrag(new PointerEventData(null) { delta = new Vector2(300, 0) });
-			Input.SetTouches(Finger(0, 600, 400, 10, 10));
-			Run("wait 0.5");
-			Input.SetTouches();
+			Run("drag CameraTouchPanel 300 100 0.5");
 			Assert.NotEqual(0f, Angle(slot.eulerAngles.y), 0);
 			Assert.InRange(Obj("TruckCamera").eulerAngles.x, 19.9f, 88.1f);
 			Assert.NotEqual(0f, Angle(Obj("TruckCamera").eulerAngles.y), 0);
@@ -144,9 +130,7 @@ namespace Tests
 			Run("wait 1");
 			Camera cam = Obj("MapCamera").GetComponent<Camera>();
 			Assert.Equal(300f, cam.orthographicSize);
-			Input.SetTouches(Finger(0, 500, 300, -20, 0), Finger(1, 800, 300, 20, 0));   // spreading: zoom in
-			Run("wait 0.5");
-			Input.SetTouches();
+			Run("pinch 40 0.5");                       // spreading: zoom in
 			Assert.True(cam.orthographicSize < 300f);
 			Assert.Equal(cam.orthographicSize * 2f, Obj("MapContent").GetComponent<RectTransform>().sizeDelta.y, 3);
 		}
@@ -187,14 +171,10 @@ namespace Tests
 			FreeRide();
 			Run("goto Block_2_2");
 			Transform area = Obj("IndustrialArea");
-			Input.SetTouches(Finger(0, 275, Screen.height - 275, 0, 0, TouchPhase.Began));
-			Run("wait 0.02");
-			Input.SetTouches();
+			Run("tap 275 445");                        // the GUI button at (250, 250)-(300, 300) from the top
 			Assert.False(area.GetChild(0).gameObject.activeSelf);
 			Assert.NotNull(area.FindChild("Industrial_Batched"));
-			Input.SetTouches(Finger(0, 275, Screen.height - 275, 0, 0, TouchPhase.Began));
-			Run("wait 0.1");
-			Input.SetTouches();
+			Run("tap 275 445");
 			Assert.True(area.GetChild(0).gameObject.activeSelf);
 			Assert.Null(area.FindChild("Industrial_Batched"));
 		}

@@ -84,12 +84,17 @@ namespace Tests
 			// The dial turns from 120° at 0 to -120° at 120 km/h.
 			Assert.InRange(Mathf.DeltaAngle(0, needle.localEulerAngles.z), 120f - 2f * speed - 5f, 120f - 2f * speed + 5f);
 
-			Run("call InterfaceManager.OpenPause");
+			Run("click PauseButton");
 			Run("wait 1");
-			Run("call Pause.SetControlType 1");
+			Run("click Pause/Arrows");
 			Assert.True(InterfaceManager.instance.LeftArrow.gameObject.activeSelf);
 			Assert.False(InterfaceManager.instance.SteeringWheel.gameObject.activeSelf);
-			Run("call MenuManager.ClosePause");
+			Assert.Contains("Pause/Steering: [ ]", Run("show"));
+			Run("click Pause/ResumeButton");
+			Run("wait 1");
+			// The left arrow eases the steering to the left at one unit per second.
+			Run("hold 1 0 -1 0.5");
+			Assert.InRange(GameData.instance.GetSteerInput(), -0.55f, -0.45f);
 			Restart();
 			Assert.Equal(Account.ControlType.Arrows, Account.instance.myControlType);
 		}

@@ -65,8 +65,12 @@ namespace Tests
 		[Fact]
 		public void Garage_ShowsTheLicenceALockedBusNeedsAndThePackOfAnInAppBus()
 		{
-			Start(("TutorialCompleted", 1));
+			Start(("TutorialCompleted", 1), ("HardCurrency", 1000));
 			Assert.Contains("LicenseText: ClassB License required", OpenGarage(2));
+			// The licence note lies over the buy buttons: a ClassA press buys nothing.
+			Assert.Contains("locked: BuyHard", Run("click BuyHard"));
+			Assert.False(Active("ConfirmPurchaseScreen"));
+			Assert.False(Bus(2).Unlocked);
 
 			Run("call Garage.SetTruckTo 5");
 			string screen = Run("show");
@@ -103,12 +107,16 @@ namespace Tests
 			Run("wait 0.5");
 			Assert.Contains("BuyBSoft/Price: 5.000", Run("show"));
 
-			Buy("LicenseUpgrade.BuyBLicense true");
+			Run("click BuyBSoft");
+			Run("wait 0.5");
+			Run("click ConfirmButton");
+			Run("wait 0.5");
 			Assert.Equal(Account.LicenseType.ClassB, Account.instance.License);
 			Assert.Equal(1000, Account.instance.SoftCurrency);
 			Assert.Equal(1, PlayerPrefs.GetInt("licenseType"));
 			Assert.Contains("TopBar/License: ClassB License", Run("show"));
 			Assert.True(Active("BPurchased"));
+			Assert.Contains("locked: BuyBSoft", Run("click BuyBSoft"));   // owned: not sold again
 			Assert.Equal(1, Achievement(AchievementManager.AchievementType.GetLicense).curAmount);
 		}
 
@@ -123,6 +131,7 @@ namespace Tests
 			Run("wait 0.5");
 			Assert.Equal(bLocked, Active("BLocked"));
 			Assert.Equal(cLocked, Active("CLocked"));
+			Assert.Equal(bLocked, Run("click BuyBHard").Contains("locked:"));
 		}
 
 		[Fact]

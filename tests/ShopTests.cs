@@ -220,13 +220,13 @@ namespace Tests
 		public void J24_MuteIsSavedAndAppliedOnTheNextStart()
 		{
 			Start(("TutorialCompleted", 1));
-			Run("call TopBar.MutePressed true");
+			Run("click TopBar/MuteMusic");
 			Assert.True(AudioListener.pause);
 			Restart();
 			Assert.Equal(1, Account.instance.SoundMuted);
 			Assert.True(AudioListener.pause);
 			Assert.Contains("TopBar/MuteMusic: [x]", Run("show"));
-			Run("call TopBar.MutePressed false");
+			Run("click TopBar/MuteMusic");
 			Assert.False(AudioListener.pause);
 			Assert.Equal(0, PlayerPrefs.GetInt("SoundMuted"));
 		}

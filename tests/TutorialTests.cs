@@ -37,7 +37,9 @@ namespace Tests
 			Assert.Contains("Follow the GPS route", Run("show"));
 			Assert.True(TutorialManager.instance.GPSMap.activeSelf);
 			Assert.False(TutorialManager.instance.roadBlocking.activeSelf);
-			Steps("call TutorialManager.CloseTutorialWindow", "wait 1", "goto FuelTrigger", "wait 0.5");
+			Steps("call TutorialManager.CloseTutorialWindow", "wait 5");
+			Assert.Empty(Object.FindObjectsOfType<NPC>());   // no traffic on the tutorial road
+			Steps("goto FuelTrigger", "wait 0.5");
 			Assert.Contains("Low on fuel?", Run("show"));
 			Steps("call TutorialManager.CloseTutorialWindow", "wait 1", "goto FinishTrigger", "wait 0.5",
 				"call TutorialManager.CloseTutorialWindow", "wait 1", "goto TutorialStopEnd", "wait 0.5");
