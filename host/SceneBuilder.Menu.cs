@@ -168,6 +168,7 @@ namespace Host
 			top.BackBtn = MenuButton("BackBtn", t, "Back", top.Back);
 			MenuButton("ShopBtn", t, "+", top.OpenShop);
 			MenuButton("LicenseBtn", t, "Upgrade licence", top.UpgradeLicense);
+			MenuButton("MoreGamesBtn", t, "More games", top.MoreGames);
 			top.LevelFill = Make("LevelFill", t, typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
 			top.MuteMusic = Make("MuteMusic", t, typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
 			top.MuteMusic.onValueChanged.AddListener(top.MutePressed);
