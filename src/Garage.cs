@@ -307,6 +307,7 @@ public class Garage : MonoBehaviour {
 			// ID stored in BoughtByIAP.
 			if (!selectedTruck.myStats.CanCustomize) {
 				BuyButton.SetActive (false);
+				EquipButton.SetActive (false);
 				LicenseRequired.SetActive (false);
 
 				//Can buy with IAP

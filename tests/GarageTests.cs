@@ -77,6 +77,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Garage_AnInAppBusReachedFromAnOwnedBusOffersNoEquip()
+		{
+			Start(("TutorialCompleted", 1), ("TruckUnlocked1", 1), ("CurrentTruck", 1));
+			OpenGarage(-1);
+			Assert.True(Active("EquipButton"));
+			Run("call Garage.ChangeTruck -1");   // the Golden Cruiser, sold only as a pack
+			Assert.False(Active("EquipButton"));
+		}
+
+		[Fact]
 		public void Upgrade_CostsTheSquareOfTheNextLevelUpToLevelFour()
 		{
 			// Engine at 3, tyres and exhaust at the top level 4 (base prices 1.000 and 10 gold).
