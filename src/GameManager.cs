@@ -203,7 +203,7 @@ public class GameManager : MonoBehaviour
 		// mission set at this point.
 		if (!GameData.instance.IsTutorial && GameData.instance.gameState != GameData.GameState.FreeRide)
 		{
-			GameData.instance.UpdateGPSBlocks(GameData.instance.curMission.startLocation.myBlock, MissionManager.instance.GetCurrentBusStop().roadBlock);
+			GameData.instance.UpdateGPSBlocks(GameData.instance.curBlock, MissionManager.instance.GetCurrentBusStop().roadBlock);
 		}
 	}
 

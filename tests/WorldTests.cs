@@ -71,6 +71,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ARealisticMissionRoutesFromTheBusInTheLastTownToTheFirstStop()
+		{
+			StartMission();   // the first stop is in another town
+			List<RoadBlock> route = GPS.instance.fastestRoute;
+			Assert.True(GPS.instance.lineRenderer.gameObject.activeSelf);
+			Assert.Equal(GameData.instance.LastLocation.myBlock, route[0]);
+			Assert.Equal(MissionManager.instance.GetCurrentBusStop().roadBlock, route.Last());
+		}
+
+		[Fact]
 		public void RouteFindingTakesAShortestWayOverTheBlocksAndTheMinimapShowsGasStations()
 		{
 			StartMission();
