@@ -28,7 +28,7 @@ public class WorldMap : MonoBehaviour {
     {
         RoadBlock block = GameData.instance.curBlock;
         FadeManager.instance.DoFade(null, GetComponent<CanvasGroup>(), null);
-        if (GameData.instance.curMission.startLocation != null)
+        if (GameData.instance.curMission != null && GameData.instance.curMission.startLocation != null)
         {
 			foreach(Image LocationIcon in LocationIcons)
 			{

@@ -71,6 +71,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void InFreeRideTheWorldMapShowsTheDestinationsAndNoPickup()
+		{
+			StartFreeRide();
+			Run("call InterfaceManager.OpenWorldMap");
+			WorldMap world = UnityEngine.Object.FindObjectOfType<WorldMap>();
+			Assert.False(world.MissionPickup.gameObject.activeSelf);
+			Assert.All(world.LocationIcons, i => Assert.True(i.gameObject.activeSelf));
+		}
+
+		[Fact]
 		public void ARealisticMissionRoutesFromTheBusInTheLastTownToTheFirstStop()
 		{
 			StartMission();   // the first stop is in another town
