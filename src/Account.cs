@@ -96,7 +96,7 @@ public class Account : MonoBehaviour {
         PlayerPrefs.SetInt("PlayerLevel", PlayerLevel);
         PlayerPrefs.SetInt("CurrentTruck", CurrentTruck);
         // Stored as minutes since midnight; Load defaults it to 720, noon.
-        PlayerPrefs.SetInt("CurrentTime", GameData.instance.Hour * 60 + GameData.instance.Minute);
+        PlayerPrefs.SetInt("CurrentTime", GameData.instance.GameStarted ? GameData.instance.Hour * 60 + GameData.instance.Minute : lastRecordedTime);
         PlayerPrefs.SetInt("TutorialCompleted", TutorialCompleted);
         PlayerPrefs.SetInt("EmpTutorialCompleted", EmpireTutorialCompleted);
         PlayerPrefs.SetInt("controlType", (int)myControlType);

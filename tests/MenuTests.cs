@@ -48,5 +48,13 @@ namespace Tests
 			Restart();
 			Assert.Equal(minutes, Account.instance.lastRecordedTime);
 		}
+
+		[Fact]
+		public void QuittingFromTheMenuKeepsTheSavedClock()
+		{
+			Start(("TutorialCompleted", 1), ("CurrentTime", 9 * 60));
+			Run("call MenuManager.Quit");
+			Assert.Equal(9 * 60, PlayerPrefs.GetInt("CurrentTime"));
+		}
 	}
 }
