@@ -45,9 +45,8 @@ public class JobFunctions : MonoBehaviour {
         SetAvatar();
         JobManager.instance.Save();
         EmployeeManager.instance.Save();
-        // Wait in seconds between start and end; day differences count 86400 each, on top of the
-        // raw time difference.
-        float waitFor = ((endTime - startTime) + ((endDay - startDay) * 86400));
+        // Wait in seconds between start and end; endTime already runs past 86400 across midnight.
+        float waitFor = endTime - startTime;
         Debug.Log(waitFor);
         // Waits one frame before scheduling the end call.
         yield return 0;
@@ -55,13 +54,13 @@ public class JobFunctions : MonoBehaviour {
         Invoke("preEndingCall", waitFor);
     }
     /// <summary>
-    /// Reschedules the end call for a job restored from a save, from the time left until
-    /// endDay/endTime.
+    /// Reschedules the end call for a job restored from a save, from the time left until endTime,
+    /// which counts from startDay's midnight.
     /// </summary>
     public IEnumerator ContinueJob() {
         // Day-of-year differences do not account for a change of year, so the total is only right
         // when start and end fall in the same year.
-        float total = ((endDay - DateTime.Now.DayOfYear) * 86400) + (endTime - (DateTime.Now.Hour * 3600 + DateTime.Now.Minute * 60 + DateTime.Now.Second));
+        float total = ((startDay - DateTime.Now.DayOfYear) * 86400) + (endTime - (DateTime.Now.Hour * 3600 + DateTime.Now.Minute * 60 + DateTime.Now.Second));
         Debug.Log("total" + total);
         Invoke("preEndingCall", total);
         yield return 0;

@@ -257,6 +257,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AJobThatRanPastMidnightEndsOnTheNextDay()
+		{
+			Launch(Company().Concat(Driver(0, "Ann Lee")).ToArray());
+			Run("click EmployeesButton");
+			JobData job = StartFirstJob(Slot(0));
+			// Started yesterday, it ended a second ago (its end time counts from yesterday's midnight).
+			PlayerPrefs.SetInt("startDay0", DateTime.Now.DayOfYear - 1);
+			PlayerPrefs.SetInt("endTime0", 86400 + Now() - 1);
+			Relaunch();
+			Assert.Contains("JobDonePopup/MoneyReward: " + job.moneyAmount, Run("show"));
+		}
+
+		[Fact]
 		public void J28_CompanyTutorialPlacesTheHeadquartersHiresAndUnlocksStageOne()
 		{
 			Launch(("TutorialCompleted", 1), ("SoftCurrency", Money));
