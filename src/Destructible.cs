@@ -21,6 +21,7 @@ public class Destructible : MonoBehaviour {
 	public void ResetDestructibles(){
 		rigidBody.isKinematic = true;
 		rigidBody.useGravity = false;
+		isDestroyed = false;
 		if(DestrObject != null){
 		DestrObject.transform.position = transform.position;
 		DestrObject.transform.localEulerAngles = rotationOffset;

@@ -36,17 +36,19 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LampPostBreaksUnderTheBusAndStandsAgainWhenTheBusComesBack()
+		public void LampPostBreaksUnderTheBusAndStandsAgainLitWhenTheBusComesBackAtNight()
 		{
 			FreeRide();
 			Destructible post = Obj("LampPost").GetComponent<Destructible>();
 			Run("goto LampPost");
 			Assert.False(post.rigidBody.isKinematic);
 			Assert.False(post.myLight.activeSelf);
+			GameData.instance.UpdateTime(22, 0);
 			Run("goto Block_5_1");
 			Run("goto Block_0_0");                    // back on its block: reset
 			Assert.True(post.rigidBody.isKinematic);
 			Assert.Equal(post.transform.position, post.DestrObject.position);
+			Assert.True(post.myLight.activeSelf);
 		}
 
 		[Fact]
