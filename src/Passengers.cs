@@ -160,6 +160,11 @@ public class Passengers : MonoBehaviour {
         }
         yield return StartCoroutine(WalkTo(target.position));
         transform.rotation = target.rotation;
+        // A stop hidden meanwhile (the mission moved on) keeps no list: back to the pool.
+        if (!target.spawn.gameObject.activeInHierarchy) {
+            AIPoolManager.instance.RemovePassenger(this);
+            yield break;
+        }
         target.spawn.AttachPassengersToSpawn(target, this);
         bus = null;
     }

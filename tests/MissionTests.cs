@@ -149,6 +149,8 @@ namespace Tests
 			Assert.Equal(0, Bus.TotalPassengersInBus());
 			Assert.True(Mission.Completed);
 			Assert.Contains("EndScreen/Success", Run("show"));
+			Run("wait 3");   // those still walking off reach the hidden stop: back to the pool, not on its list
+			Assert.Empty(exit.spawn.GetPassengers());
 		}
 
 		[Theory]
