@@ -157,10 +157,16 @@ namespace Host
 			catch (Exception e) { PrintError(e); }
 		}
 
+		/// <summary>How many frames of 0.02 s make `seconds` (at least one).</summary>
+		static int FrameCount(float seconds)
+		{
+			return Mathf.Max(1, Mathf.RoundToInt(seconds / 0.02f));
+		}
+
 		/// <summary>Frames for `seconds` of unscaled time (0.02 s each); before each, perFrame runs.</summary>
 		static void Frames(float seconds, Action perFrame)
 		{
-			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / 0.02f));
+			int frames = FrameCount(seconds);
 			for (int i = 0; i < frames && !Application.HasQuit; i++)
 			{
 				if (perFrame != null) perFrame();
@@ -363,7 +369,7 @@ namespace Host
 			// Unity's UI raycast stops at the topmost graphic: an active overlay over the button takes the press.
 			if (!s.interactable || SceneBuilder.OverlaysOver(s).Any(o => o != null && o.activeInHierarchy)) Console.WriteLine("locked: " + name);
 			else if (s is Button b) b.onClick.Invoke();
-			else ((Toggle)s).isOn = !((Toggle)s).isOn;
+			else if (s is Toggle t) t.isOn = !t.isOn;
 			Step();
 		}
 
@@ -409,18 +415,16 @@ namespace Host
 		{
 			GameObject go = UnityEngine.Object.FindObjectsOfType<RectTransform>().Where(r => Named(r, name)).Select(r => r.gameObject).FirstOrDefault();
 			if (go == null) throw new ArgumentException("no active UI object '" + name + "'");
-			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / 0.02f));
-			Vector2 p = ScreenCentre, d = new Vector2(dx, dy) / frames;
+			Vector2 p = ScreenCentre, d = new Vector2(dx, dy) / FrameCount(seconds);
 			Input.SetTouches(Finger(0, p, Vector2.zero, TouchPhase.Began));
 			Pointer(go, true);
 			Step();
-			for (int i = 0; i < frames; i++)
+			Frames(seconds, () =>
 			{
 				p += d;
 				Input.SetTouches(Finger(0, p, d, TouchPhase.Moved));
 				Handler<IDragHandler>(go)?.OnDrag(new PointerEventData(null) { position = p, delta = d });
-				Step();
-			}
+			});
 			Input.SetTouches(Finger(0, p, Vector2.zero, TouchPhase.Ended));
 			Pointer(go, false);
 			Step();
@@ -430,15 +434,13 @@ namespace Host
 		/// <summary>Two fingers either side of the centre move apart by spread pixels in all (together when negative).</summary>
 		static void Pinch(float spread, float seconds)
 		{
-			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / 0.02f));
-			Vector2 d = new Vector2(spread / 2f / frames, 0f), a = ScreenCentre - new Vector2(150f, 0f), b = ScreenCentre + new Vector2(150f, 0f);
-			for (int i = 0; i < frames; i++)
+			Vector2 d = new Vector2(spread / 2f / FrameCount(seconds), 0f), a = ScreenCentre - new Vector2(150f, 0f), b = ScreenCentre + new Vector2(150f, 0f);
+			Frames(seconds, () =>
 			{
 				a -= d;
 				b += d;
 				Input.SetTouches(Finger(0, a, -d, TouchPhase.Moved), Finger(1, b, d, TouchPhase.Moved));
-				Step();
-			}
+			});
 			Input.SetTouches();
 		}
 
