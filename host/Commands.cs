@@ -6,8 +6,10 @@
 //   goto NAME                           put the bus at the named object's pose, run one frame
 //   goto stop                           the same at the stop the GPS leads to
 //   key KEYCODE                         press a key for one frame
-//   click NAME                          press the active button with that name (or path end), or flip a toggle;
-//                                       a lock overlay over it, or a locked one, prints `locked:` and nothing runs
+//   click NAME [N]                      press the active button with that name (or path end), or flip a toggle;
+//                                       N picks the Nth match (from 1) in hierarchy order, top to bottom, as the
+//                                       screen lists cards filled from one prefab; a lock overlay over it, or a
+//                                       locked one, prints `locked:` and nothing runs
 //   tap X Y                             a finger taps the screen point (GUI buttons; y runs up from the bottom)
 //   drag NAME DX DY SECONDS             a finger moves by DX, DY pixels over the named UI object (its pointer
 //                                       down/drag/up handlers run; Input's touch 0 moves)
@@ -100,7 +102,12 @@ namespace Host
 					Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), args[0], true));
 					Step();
 					break;
-				case "click": Click(string.Join(" ", args)); break;
+				case "click":
+					int n;
+					if (args.Count > 1 && int.TryParse(args[args.Count - 1], out n)) args.RemoveAt(args.Count - 1);
+					else n = 1;
+					Click(string.Join(" ", args), n);
+					break;
 				case "tap":
 					if (args.Count < 2) throw new ArgumentException("usage: tap X Y");
 					Tap(Num(args, 0), Num(args, 1));
@@ -360,12 +367,28 @@ namespace Host
 			return c.gameObject.name == name || Path(c.transform).EndsWith("/" + name);
 		}
 
-		/// <summary>Presses a button or flips a toggle as a tap would, unless a lock overlay lies over it or it is locked.</summary>
-		static void Click(string name)
+		/// <summary>Where a transform stands in the hierarchy, top to bottom: its root's place among the active roots, then each sibling index.</summary>
+		static string HierarchyOrder(Transform t)
 		{
-			Selectable s = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(c => Named(c, name))
-				?? (Selectable)UnityEngine.Object.FindObjectsOfType<Toggle>().FirstOrDefault(c => Named(c, name));
-			if (s == null) throw new ArgumentException("no active button or toggle '" + name + "'");
+			List<Transform> roots = UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null).ToList();
+			string order = "";
+			for (; t.parent != null; t = t.parent)
+				for (int i = 0; i < t.parent.childCount; i++)
+					if (t.parent.GetChild(i) == t) order = "." + i.ToString("D5") + order;
+			return roots.IndexOf(t).ToString("D5") + order;
+		}
+
+		/// <summary>The nth (from 1) active match of that name in hierarchy order.</summary>
+		static T NthNamed<T>(string name, int n) where T : Component
+		{
+			return UnityEngine.Object.FindObjectsOfType<T>().Where(c => Named(c, name)).OrderBy(c => HierarchyOrder(c.transform), StringComparer.Ordinal).ElementAtOrDefault(n - 1);
+		}
+
+		/// <summary>Presses the nth button (or flips the nth toggle) of that name as a tap would, unless a lock overlay lies over it or it is locked.</summary>
+		static void Click(string name, int n)
+		{
+			Selectable s = NthNamed<Button>(name, n) ?? (Selectable)NthNamed<Toggle>(name, n);
+			if (s == null) throw new ArgumentException("no active button or toggle '" + name + "'" + (n > 1 ? " number " + n : ""));
 			// Unity's UI raycast stops at the topmost graphic: an active overlay over the button takes the press.
 			if (!s.interactable || SceneBuilder.OverlaysOver(s).Any(o => o != null && o.activeInHierarchy)) Console.WriteLine("locked: " + name);
 			else if (s is Button b) b.onClick.Invoke();

@@ -158,10 +158,10 @@ namespace Tests
 			Launch(Company().Concat(Driver(0, "Ann Lee")).Concat(Driver(1, "Bob Ray")).ToArray());
 			Run("click EmployeesButton");
 			TruckerSlot ann = Slot(0), bob = Slot(1);
-			ann.OpenTrucks();
+			Run("click VehicleButton");
 			Run("click Vehicle0/AssignButton");
 			Run("click TruckAssignedPopup/OkButton");
-			bob.OpenTrucks();
+			Run("click VehicleButton 2");   // Bob's card, below Ann's
 			Run("click Vehicle0/AssignButton");
 			Run("click TruckAssignedPopup/OkButton");
 			Assert.Equal("Crappy old vehicle Bob has owned", ann.truckNameLoc.text);
