@@ -473,6 +473,8 @@ namespace Host
 			Fill(g.IAPPack);
 			g.IAPPack.gameObject.AddComponent<Button>().onClick.AddListener(g.IAPPack.OnClick);
 			g.IAPPack.gameObject.SetActive(false);
+			g.GoldBonus = MenuGo("GoldBonus", t);
+			g.GoldTextBonus = MakeText("GoldTextBonus", g.GoldBonus.transform);
 			return Fill(g);
 		}
 

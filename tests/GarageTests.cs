@@ -78,6 +78,11 @@ namespace Tests
 			Assert.Contains("GoldTextBonus: 50% more Cash!", screen);
 			Assert.False(Active("BuyButton"));
 			Assert.False(Active("LicenseRequired"));
+			// The Harbour Shuttle (x1) browsed to from it shows no bonus.
+			Run("click PreviousTruck");
+			screen = Run("show");
+			Assert.Contains("Garage/Name: Harbour Shuttle", screen);
+			Assert.DoesNotContain("GoldTextBonus", screen);
 		}
 
 		[Fact]
