@@ -40,6 +40,7 @@ public class GPS : MonoBehaviour {
         gpsEnabled = false;
 		lineRenderer.gameObject.SetActive (false);
 		lineRenderer.SetVertexCount(0);
+		curLine = originalCurLine = null;
     }
 
     /// <summary>

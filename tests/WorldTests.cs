@@ -39,7 +39,7 @@ namespace Tests
 			AssertConnected(route);
 			// The line is drawn through the current block's node lines, 5 units up.
 			LineRenderer line = GPS.instance.lineRenderer;
-			Assert.True(line.gameObject.activeSelf && line.positionCount > 1);
+			Assert.True(line.gameObject.activeSelf && line.positionCount > 0);   // cut at the node nearest the next stop: one node or more
 			for (int i = 0; i < line.positionCount; i++)
 				Assert.Contains(route[0].myNodeNetwork.Nodes, n => (n.transform.position + Vector3.up * 5 - line.GetPosition(i)).sqrMagnitude < 0.01f);
 
@@ -88,6 +88,26 @@ namespace Tests
 			Assert.True(GPS.instance.lineRenderer.gameObject.activeSelf);
 			Assert.Equal(GameData.instance.LastLocation.myBlock, route[0]);
 			Assert.Equal(MissionManager.instance.GetCurrentBusStop().roadBlock, route.Last());
+		}
+
+		[Fact]
+		public void TheNextMissionsLineStartsOnItsOwnNodeLineNotOnTheLastMissions()
+		{
+			StartMission();
+			BoardPassengers();
+			Run("goto stop");
+			Run("call InterfaceManager.OnOpenBusButtonClick");
+			Run("wait 6");
+			Assert.True(GameData.instance.curMission.Completed);
+			Run("call EndScreen.Claim");
+			Run("wait 2");
+			Run("call MenuManager.PlayRealistic");
+			Run("call MissionScreen.SelectMissionType 1");
+			Run("call MissionScreen.AcceptMission");
+			Run("wait 1");
+			// The line begins at the current block's entry node nearest the bus.
+			Node nearest = GameData.instance.curBlock.myNodeNetwork.BeginNodes.OrderBy(n => (n.transform.position - Bus.transform.position).sqrMagnitude).First();
+			AssertNear(nearest.transform.position + Vector3.up * 5, GPS.instance.lineRenderer.GetPosition(0));
 		}
 
 		[Fact]
