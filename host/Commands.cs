@@ -368,9 +368,8 @@ namespace Host
 		}
 
 		/// <summary>Where a transform stands in the hierarchy, top to bottom: its root's place among the active roots, then each sibling index.</summary>
-		static string HierarchyOrder(Transform t)
+		static string HierarchyOrder(Transform t, List<Transform> roots)
 		{
-			List<Transform> roots = UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null).ToList();
 			string order = "";
 			for (; t.parent != null; t = t.parent)
 				for (int i = 0; i < t.parent.childCount; i++)
@@ -381,7 +380,8 @@ namespace Host
 		/// <summary>The nth (from 1) active match of that name in hierarchy order.</summary>
 		static T NthNamed<T>(string name, int n) where T : Component
 		{
-			return UnityEngine.Object.FindObjectsOfType<T>().Where(c => Named(c, name)).OrderBy(c => HierarchyOrder(c.transform), StringComparer.Ordinal).ElementAtOrDefault(n - 1);
+			List<Transform> roots = UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null).ToList();
+			return UnityEngine.Object.FindObjectsOfType<T>().Where(c => Named(c, name)).OrderBy(c => HierarchyOrder(c.transform, roots), StringComparer.Ordinal).ElementAtOrDefault(n - 1);
 		}
 
 		/// <summary>Presses the nth button (or flips the nth toggle) of that name as a tap would, unless a lock overlay lies over it or it is locked.</summary>
