@@ -14,7 +14,9 @@
 //   drag NAME DX DY SECONDS             a finger moves by DX, DY pixels over the named UI object (its pointer
 //                                       down/drag/up handlers run; Input's touch 0 moves)
 //   pinch SPREAD SECONDS                two fingers move apart by SPREAD pixels (together when negative)
-//   show                                print the screen: active Texts, Toggles, Sliders, and the bus
+//   show                                print the screen: active Texts, Toggles, Sliders (each in hierarchy order,
+//                                       top to bottom, so the Nth same-named card is the one `click NAME N`
+//                                       presses), and the bus
 //   quit                                quit the application (Application.Quit); the game's own quit ends it too
 // For tests alone (the program refuses it): call [Name/]Component.Method [args], a public method of the first
 // active component of that type (on the named object).
@@ -377,11 +379,17 @@ namespace Host
 			return roots.IndexOf(t).ToString("D5") + order;
 		}
 
+		/// <summary>The active components of that type in hierarchy order, top to bottom.</summary>
+		static IEnumerable<T> InHierarchyOrder<T>() where T : Component
+		{
+			List<Transform> roots = UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null).ToList();
+			return UnityEngine.Object.FindObjectsOfType<T>().OrderBy(c => HierarchyOrder(c.transform, roots), StringComparer.Ordinal);
+		}
+
 		/// <summary>The nth (from 1) active match of that name in hierarchy order.</summary>
 		static T NthNamed<T>(string name, int n) where T : Component
 		{
-			List<Transform> roots = UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null).ToList();
-			return UnityEngine.Object.FindObjectsOfType<T>().Where(c => Named(c, name)).OrderBy(c => HierarchyOrder(c.transform, roots), StringComparer.Ordinal).ElementAtOrDefault(n - 1);
+			return InHierarchyOrder<T>().Where(c => Named(c, name)).ElementAtOrDefault(n - 1);
 		}
 
 		/// <summary>Presses the nth button (or flips the nth toggle) of that name as a tap would, unless a lock overlay lies over it or it is locked.</summary>
@@ -484,14 +492,14 @@ namespace Host
 
 		static void Show()
 		{
-			foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>())
+			foreach (Text t in InHierarchyOrder<Text>())
 			{
 				if (!t.enabled) continue;
 				Console.WriteLine(Path(t.transform) + ": " + (t.text ?? "").Replace("\n", "\\n"));
 			}
-			foreach (Toggle t in UnityEngine.Object.FindObjectsOfType<Toggle>())
+			foreach (Toggle t in InHierarchyOrder<Toggle>())
 				Console.WriteLine(Path(t.transform) + ": [" + (t.isOn ? "x" : " ") + "]" + (t.interactable ? "" : " (locked)"));
-			foreach (Slider s in UnityEngine.Object.FindObjectsOfType<Slider>())
+			foreach (Slider s in InHierarchyOrder<Slider>())
 				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}: {1:0.##} of {2:0.##}..{3:0.##}", Path(s.transform), s.value, s.minValue, s.maxValue));
 			GameData gd = GameData.instance;
 			if (gd == null) return;
