@@ -401,6 +401,9 @@ public class EmployeeManager : MonoBehaviour {
 					} 
 				}
 				if (AllJobs.Count == 0) {
+					if (TS.myData.myTruck != null) {
+						TS.myData.myTruck.myStats.inUse = false;
+					}
 					Debug.Log ("Set Trucker Job Index: " + TS.myData.humanName + ", Index: " + -1);
 					TS.myData.onJob = -1;
 					TS.myData.myTruck = null;

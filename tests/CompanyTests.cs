@@ -259,6 +259,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ADriverSavedOnAJobThatWasNotSavedIsFreedWithTheBus()
+		{
+			Launch(Company().Concat(Driver(0, "Ann Lee")).Concat(new (string, object)[] { ("MyTruck0", 0), ("truckerJobIndex0", 1) }).ToArray());
+			Run("click EmployeesButton");
+			Assert.True(Slot(0).AssignJobRect.GetComponent<Button>().interactable);
+			Slot(0).OpenTrucks();
+			Assert.DoesNotContain("cannot equip", Run("click Vehicle0/AssignButton"));
+		}
+
+		[Fact]
 		public void AJobThatRanPastMidnightEndsOnTheNextDay()
 		{
 			Launch(Company().Concat(Driver(0, "Ann Lee")).ToArray());
