@@ -144,7 +144,8 @@ public class JobFunctions : MonoBehaviour {
         Destroy(gameObject);
     }
     /// <summary>
-    /// Places the avatar along the route in proportion to the time passed since startTime.
+    /// Places the avatar along the route in proportion to the time passed since startTime on
+    /// startDay.
     /// </summary>
     public void ShowJobProgress() {
         if (myAvatar == null) {return;}
@@ -152,7 +153,7 @@ public class JobFunctions : MonoBehaviour {
         float tLength = (int)myJob.myRoute.totalLength;
         // Percent of the route per second; a 200 s job gives 0.5.
         float perSecond = 100 / myJob.timeAmount;
-        float increment = ((currTime - startTime) * perSecond);
+        float increment = (((DateTime.Now.DayOfYear - startDay) * 86400 + currTime - startTime) * perSecond);
         float inX, newLength = tLength * (increment / 100f);
         float nodeLength = 0;
         for (int i = 0; i < myJob.myRoute.routeRoad.Count; i++) {

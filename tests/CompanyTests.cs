@@ -269,13 +269,24 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AJobThatRanPastMidnightEndsOnTheNextDay()
+		public void AJobThatRunsPastMidnightIsShownAlongItsRouteAndEndsOnTheNextDay()
 		{
 			Launch(Company().Concat(Driver(0, "Ann Lee")).ToArray());
 			Run("click EmployeesButton");
 			JobData job = StartFirstJob(Slot(0));
-			// Started yesterday, it ended a second ago (its end time counts from yesterday's midnight).
+			// A long job started yesterday at 23:50 is half done: its avatar is along the route.
+			int elapsed = 600 + Now();
 			PlayerPrefs.SetInt("startDay0", DateTime.Now.DayOfYear - 1);
+			PlayerPrefs.SetInt("startTime0", 85800);
+			PlayerPrefs.SetFloat("timeAmount0", 2 * elapsed);
+			foreach (string key in new[] { "endTime0", "myJobendTimeAmount0" })
+				PlayerPrefs.SetInt(key, 85800 + 2 * elapsed);
+			Relaunch();
+			Vector3 a = CityDatabase.instance.cityDataList[2].myNode.theImage.position;
+			Vector3 avatar = JobManager.instance.jobExecutions[0].myAvatar.position;
+			Assert.InRange(Vector3.Distance(a, avatar), 1f, Vector3.Distance(a, job.locB.myNode.theImage.position) - 1f);
+
+			// It ended a second ago (its end time counts from yesterday's midnight).
 			PlayerPrefs.SetInt("endTime0", 86400 + Now() - 1);
 			Relaunch();
 			Assert.Contains("JobDonePopup/MoneyReward: " + job.moneyAmount, Run("show"));
