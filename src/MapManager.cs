@@ -25,12 +25,15 @@ public class MapManager : MonoBehaviour
 
 	public void FindType()
 	{
-		// Whatever this check finds, myMap is always WorkProgress by the time MapContent runs.
+		// With no headquarters yet the map offers to place one; otherwise it shows the work in progress.
 		if (EmpireManager.instance.HeadquarterLocation == null)
 		{
 			myMap = MapType.SelectBase;
 		}
-		myMap = MapType.WorkProgress;
+		else
+		{
+			myMap = MapType.WorkProgress;
+		}
 		MapContent();
 	}
 

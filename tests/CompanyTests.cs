@@ -301,6 +301,7 @@ namespace Tests
 			Run("click EmpireTutorialWindow0/NextButton");
 			Run("wait 1");
 			Assert.True(UIManager.instance.WorldmapWindow.gameObject.activeSelf);
+			Assert.Equal(MapType.SelectBase, MapManager.instance.myMap);   // no headquarters yet: the map offers to place one
 			Run("click Southvale");
 			Run("click PlaceEmpireButton");
 			Assert.Equal(3, Account.instance.BaseLocation);
