@@ -133,9 +133,9 @@ public class EmployeeManager : MonoBehaviour {
 
 	public void RemoveTrucker (TruckerSlot mySlot, SlotState myState) {
 		RectTransform replaceContainer = null; 
-		// Owned containers are sized with one extra slot for the plus button; offers use only
-		// their own count.
-		int slotcount = OwnedTruckers.Count+1;
+		// Owned containers are sized with one extra slot for the plus button: the count before the
+		// removal is the count after it plus one. Offers use only their own count.
+		int slotcount = OwnedTruckers.Count;
 
 		switch (myState) {
 		case SlotState.Empty:
