@@ -31,19 +31,19 @@ public class MinimapColor : MonoBehaviour {
         {
             myRenderer.material = GameManager.instance.gpsRoadsMaterial;
 
-            // The materials array is a copy; it must be written back for the slot 1 change to
-            // apply.
-            Material[] gpsMats = myRenderer.materials;
+            // The shared materials array is a copy; it must be written back for the slot 1 change
+            // to apply. Unlike materials, it makes no new material copies each frame.
+            Material[] gpsMats = myRenderer.sharedMaterials;
             gpsMats[1] = GameManager.instance.gpsGrassMaterial;
-            myRenderer.materials = gpsMats;
+            myRenderer.sharedMaterials = gpsMats;
         }
         else
         {
             myRenderer.material = origMat;
 
-            Material[] origMats = myRenderer.materials;
+            Material[] origMats = myRenderer.sharedMaterials;
             origMats[1] = origMat2;
-            myRenderer.materials = origMats;
+            myRenderer.sharedMaterials = origMats;
 
         }
 

@@ -163,6 +163,9 @@ namespace Tests
 			FreeRide();
 			Assert.Equal(100f, GameManager.instance.mainCamera.GetComponent<Camera>().layerCullDistances[LayerMask.NameToLayer("TransparentFX")]);
 			Renderer ground = Obj("Block_0_0").FindChild("Ground").GetComponent<Renderer>();
+			Material[] mats = ground.sharedMaterials;
+			Run("wait 0.1");
+			Assert.Equal(mats, ground.sharedMaterials);   // the same materials each frame, no new copies
 			Assert.StartsWith("GPSRoads", ground.material.name);
 			Assert.StartsWith("GPSGrass", ground.materials[1].name);
 		}

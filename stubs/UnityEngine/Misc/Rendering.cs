@@ -121,6 +121,13 @@ namespace UnityEngine
             set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; }
         }
 
+        /// <summary>A fresh array of the materials as they are, copying none; set it to change them.</summary>
+        public Material[] sharedMaterials
+        {
+            get { return (Material[])m_Materials.Clone(); }
+            set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; }
+        }
+
         Material Own(int i)
         {
             Material m = m_Materials[i];
