@@ -23,6 +23,11 @@ public class GateOpener : MonoBehaviour
     private bool gateOpened;
 
     /// <summary>
+    /// If true the bus is inside the trigger volume.
+    /// </summary>
+    private bool busInside;
+
+    /// <summary>
     /// The direction of the object's lift. Use to negate.
     /// </summary>
     public float direction = 1;
@@ -46,12 +51,21 @@ public class GateOpener : MonoBehaviour
     }
 
     /// <summary>
+    /// Hiding the road block stops a running open or close, so it starts again when shown.
+    /// </summary>
+    void OnEnable()
+    {
+        if (gateBussy) StartCoroutine(gateOpened ? "GateClosing" : "GateOpening");
+    }
+
+    /// <summary>
     /// OnTrigger Enter event does not support failsafe so use OnTriggerStay.
     /// </summary>
     /// <param name="collision"></param>
     private void OnTriggerEnter(Collider collision) 
     {
         // Enter the coroutine on the first frame the be enteres the trigger volume
+        if (collision.tag == "BusTrigger") busInside = true;
         if (collision.tag == "BusTrigger" && !gateBussy && !gateOpened)
         {
             gateBussy = true;
@@ -66,6 +80,7 @@ public class GateOpener : MonoBehaviour
     void OnTriggerStay(Collider collision)
     {        
         // If the bus is still in the trigger volume (OnTriggerEnter failsafe)
+        if (collision.tag == "BusTrigger") busInside = true;
         if (collision.tag == "BusTrigger" && !gateBussy && !gateOpened)
         {
             gateBussy = true;
@@ -79,7 +94,9 @@ public class GateOpener : MonoBehaviour
     /// <param name="collision"></param>
     void OnTriggerExit(Collider collision)
     {
-        // When the bus leaves the trigger volume
+        // When the bus leaves the trigger volume; while the gate is still opening, GateOpening
+        // closes it once open
+        if (collision.tag == "BusTrigger") busInside = false;
         if (collision.tag == "BusTrigger" && !gateBussy && gateOpened)
         {
             gateBussy = true;
@@ -106,6 +123,12 @@ public class GateOpener : MonoBehaviour
         
         gateOpened = true;
         gateBussy = false;
+        // The bus left while the gate was still opening, so close it now
+        if (!busInside)
+        {
+            gateBussy = true;
+            StartCoroutine("GateClosing");
+        }
     }
 
     IEnumerator GateClosing()

@@ -27,6 +27,11 @@ namespace Tests
 			Run("goto Block_0_0");
 			Run("wait 2.5");
 			Assert.InRange(Angle(Obj("Barrier").eulerAngles.z), -5f, 1f);
+			Run("goto LevelCrossing");                // gone to another block while the barrier still lifts
+			Run("wait 0.5");
+			Run("goto Block_0_0");
+			Run("wait 4.5");
+			Assert.InRange(Angle(Obj("Barrier").eulerAngles.z), -5f, 1f);
 		}
 
 		[Fact]
