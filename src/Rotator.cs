@@ -31,7 +31,8 @@ public class Rotator : MonoBehaviour
     {
         if(!enabled) { return; }
 
-		// Reading the Euler angles back each step can wrap or flip near ±90 degrees on X.
+		// Reading the Euler angles back each step flips them past ±90 degrees on X, so X turns the
+		// object about its own X axis instead.
 		float x = objectToRotate.eulerAngles.x;
 		float y = objectToRotate.eulerAngles.y;
 		float z = objectToRotate.eulerAngles.z;
@@ -39,8 +40,8 @@ public class Rotator : MonoBehaviour
         switch(myAxis)
         {
             case Axis.X:
-                x +=  speed * Time.deltaTime;
-                break;
+                objectToRotate.Rotate(speed * Time.deltaTime, 0, 0);
+                return;
             case Axis.Y:
                 y +=  speed * Time.deltaTime;
                 break;

@@ -60,6 +60,11 @@ namespace Tests
 			Assert.NotEqual(0f, Angle(yaw), 0);
 			Assert.InRange(Mathf.Abs(Mathf.DeltaAngle(yaw, Obj("Tree").eulerAngles.y)), 0f, 1f);   // a frame behind
 			Assert.NotEqual(0f, Angle(Obj("Blades").eulerAngles.z), 0);
+			Rotator mill = Obj("Windmill").GetComponent<Rotator>();
+			mill.myAxis = Rotator.Axis.X;             // spun on X: past 90 degrees, to 135 in 3 s
+			mill.objectToRotate.localEulerAngles = Vector3.zero;
+			Run("wait 3");
+			Assert.True(mill.objectToRotate.up.y < -0.5f);
 			// The loading screen's spinner turns while the screen shows.
 			Run("call MenuManager.CloseToMenu");
 			Run("wait 0.1");
