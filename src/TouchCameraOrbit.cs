@@ -17,7 +17,7 @@ public class TouchCameraOrbit : MonoBehaviour
     // executes when gameobject is set to enabled
     void OnEnable()
     {
-        float Multi = 1200 / Screen.width;		// create value to scale horizontal movement to make it even for every resolution
+        float Multi = 1200f / Screen.width;		// create value to scale horizontal movement to make it even for every resolution
         newHorizontal = Mathf.Clamp(horizontalSpeed / Multi, 0.25f, 1f);
     }
 
