@@ -108,16 +108,14 @@ public class GateOpener : MonoBehaviour
     {
         // The phase runs from about 1.67 to 4.67 rad, about pi/2 + 0.1 to 3pi/2 + 0.1, taking
         // roughly 2 s at 1.5 rad/s. sin goes from near 1 to near -1, so the z angle goes from
-        // about 0° to about -90°, scaled by 45 and shifted by -45.
+        // about 0° to about -90°, scaled by 45 and shifted by -45; direction -1 turns it to +90°.
         float value = 1.6666f;
         
         while (value < 4.666f)
         {
             value += Time.deltaTime * 1.5f;
             float cosRot = Mathf.Sin(value);
-            // The direction field is never applied here, so the lift always turns toward negative
-            // z.
-            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, cosRot * 45 - 45);
+            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, (cosRot * 45 - 45) * direction);
             yield return null;
         }
         
@@ -139,7 +137,7 @@ public class GateOpener : MonoBehaviour
         {
             value -= Time.deltaTime * 1.5f;
             float cosRot = Mathf.Sin(value);
-            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, cosRot * 45 - 45);
+            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, (cosRot * 45 - 45) * direction);
             yield return null;
         }
         
