@@ -19,7 +19,7 @@ public class PinchZoom : MonoBehaviour{
     /// <summary>
     /// Zooms only while exactly two touches are down.
     /// </summary>
-    void FixedUpdate () {
+    void Update () {
         if(Input.touchCount==2){
             Touch touchZero = Input.GetTouch(0);
             Touch touchOne = Input.GetTouch(1);
