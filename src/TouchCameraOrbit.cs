@@ -45,7 +45,8 @@ public class TouchCameraOrbit : MonoBehaviour
                     if (delta.x > MaxSMoveSpeed) delta.x = MaxSMoveSpeed;			// if bigger then max allowed value clamp value to max value
                     if (delta.x < -MaxSMoveSpeed) delta.x = -MaxSMoveSpeed;			// if smaller then min allowed value clamp value to min value
 
-                    h = h + newHorizontal * (Time.deltaTime * 100 * Mathf.Sign(delta.x));	// edit h based on to delta and input smoothing
+                    if (delta.x != 0)		// sign of 0 is 1, so a purely vertical swipe must not spin
+                        h = h + newHorizontal * (Time.deltaTime * 100 * Mathf.Sign(delta.x));	// edit h based on to delta and input smoothing
                     v = verticalSpeed * delta.y;						// edit vartical to multiplied by v;
 
                     transform.Rotate (-v, 0, 0, Space.World);		// rotate around x axis
