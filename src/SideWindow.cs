@@ -39,6 +39,7 @@ public class SideWindow : MonoBehaviour
         float calc = (end - start);
         calc *= 99999;
         myParent.anchoredPosition = new Vector2(Mathf.Clamp(calc, min, max), 0);
+        if (calc != 0) isOpened = calc > 0;   // a click after the drag goes the other way
     }
 
     // auto opens specefic window
