@@ -23,6 +23,11 @@ public class GateOpener : MonoBehaviour
     private bool gateOpened;
 
     /// <summary>
+    /// If true the bus is inside the trigger volume.
+    /// </summary>
+    private bool busInside;
+
+    /// <summary>
     /// The direction of the object's lift. Use to negate.
     /// </summary>
     public float direction = 1;
@@ -46,12 +51,21 @@ public class GateOpener : MonoBehaviour
     }
 
     /// <summary>
+    /// Hiding the road block stops a running open or close, so it starts again when shown.
+    /// </summary>
+    void OnEnable()
+    {
+        if (gateBussy) StartCoroutine(gateOpened ? "GateClosing" : "GateOpening");
+    }
+
+    /// <summary>
     /// OnTrigger Enter event does not support failsafe so use OnTriggerStay.
     /// </summary>
     /// <param name="collision"></param>
     private void OnTriggerEnter(Collider collision) 
     {
         // Enter the coroutine on the first frame the be enteres the trigger volume
+        if (collision.tag == "BusTrigger") busInside = true;
         if (collision.tag == "BusTrigger" && !gateBussy && !gateOpened)
         {
             gateBussy = true;
@@ -66,6 +80,7 @@ public class GateOpener : MonoBehaviour
     void OnTriggerStay(Collider collision)
     {        
         // If the bus is still in the trigger volume (OnTriggerEnter failsafe)
+        if (collision.tag == "BusTrigger") busInside = true;
         if (collision.tag == "BusTrigger" && !gateBussy && !gateOpened)
         {
             gateBussy = true;
@@ -79,7 +94,9 @@ public class GateOpener : MonoBehaviour
     /// <param name="collision"></param>
     void OnTriggerExit(Collider collision)
     {
-        // When the bus leaves the trigger volume
+        // When the bus leaves the trigger volume; while the gate is still opening, GateOpening
+        // closes it once open
+        if (collision.tag == "BusTrigger") busInside = false;
         if (collision.tag == "BusTrigger" && !gateBussy && gateOpened)
         {
             gateBussy = true;
@@ -91,21 +108,25 @@ public class GateOpener : MonoBehaviour
     {
         // The phase runs from about 1.67 to 4.67 rad, about pi/2 + 0.1 to 3pi/2 + 0.1, taking
         // roughly 2 s at 1.5 rad/s. sin goes from near 1 to near -1, so the z angle goes from
-        // about 0° to about -90°, scaled by 45 and shifted by -45.
+        // about 0° to about -90°, scaled by 45 and shifted by -45; direction -1 turns it to +90°.
         float value = 1.6666f;
         
         while (value < 4.666f)
         {
             value += Time.deltaTime * 1.5f;
             float cosRot = Mathf.Sin(value);
-            // The direction field is never applied here, so the lift always turns toward negative
-            // z.
-            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, cosRot * 45 - 45);
+            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, (cosRot * 45 - 45) * direction);
             yield return null;
         }
         
         gateOpened = true;
         gateBussy = false;
+        // The bus left while the gate was still opening, so close it now
+        if (!busInside)
+        {
+            gateBussy = true;
+            StartCoroutine("GateClosing");
+        }
     }
 
     IEnumerator GateClosing()
@@ -116,7 +137,7 @@ public class GateOpener : MonoBehaviour
         {
             value -= Time.deltaTime * 1.5f;
             float cosRot = Mathf.Sin(value);
-            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, cosRot * 45 - 45);
+            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, (cosRot * 45 - 45) * direction);
             yield return null;
         }
         

@@ -17,7 +17,7 @@ public class TouchCameraOrbit : MonoBehaviour
     // executes when gameobject is set to enabled
     void OnEnable()
     {
-        float Multi = 1200 / Screen.width;		// create value to scale horizontal movement to make it even for every resolution
+        float Multi = 1200f / Screen.width;		// create value to scale horizontal movement to make it even for every resolution
         newHorizontal = Mathf.Clamp(horizontalSpeed / Multi, 0.25f, 1f);
     }
 
@@ -45,7 +45,8 @@ public class TouchCameraOrbit : MonoBehaviour
                     if (delta.x > MaxSMoveSpeed) delta.x = MaxSMoveSpeed;			// if bigger then max allowed value clamp value to max value
                     if (delta.x < -MaxSMoveSpeed) delta.x = -MaxSMoveSpeed;			// if smaller then min allowed value clamp value to min value
 
-                    h = h + newHorizontal * (Time.deltaTime * 100 * Mathf.Sign(delta.x));	// edit h based on to delta and input smoothing
+                    if (delta.x != 0)		// sign of 0 is 1, so a purely vertical swipe must not spin
+                        h = h + newHorizontal * (Time.deltaTime * 100 * Mathf.Sign(delta.x));	// edit h based on to delta and input smoothing
                     v = verticalSpeed * delta.y;						// edit vartical to multiplied by v;
 
                     transform.Rotate (-v, 0, 0, Space.World);		// rotate around x axis

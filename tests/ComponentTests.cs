@@ -27,6 +27,11 @@ namespace Tests
 			Run("goto Block_0_0");
 			Run("wait 2.5");
 			Assert.InRange(Angle(Obj("Barrier").eulerAngles.z), -5f, 1f);
+			Run("goto LevelCrossing");                // gone to another block while the barrier still lifts
+			Run("wait 0.5");
+			Run("goto Block_0_0");
+			Run("wait 4.5");
+			Assert.InRange(Angle(Obj("Barrier").eulerAngles.z), -5f, 1f);
 		}
 
 		[Fact]
@@ -55,6 +60,11 @@ namespace Tests
 			Assert.NotEqual(0f, Angle(yaw), 0);
 			Assert.InRange(Mathf.Abs(Mathf.DeltaAngle(yaw, Obj("Tree").eulerAngles.y)), 0f, 1f);   // a frame behind
 			Assert.NotEqual(0f, Angle(Obj("Blades").eulerAngles.z), 0);
+			Rotator mill = Obj("Windmill").GetComponent<Rotator>();
+			mill.myAxis = Rotator.Axis.X;             // spun on X: past 90 degrees, to 135 in 3 s
+			mill.objectToRotate.localEulerAngles = Vector3.zero;
+			Run("wait 3");
+			Assert.True(mill.objectToRotate.up.y < -0.5f);
 			// The loading screen's spinner turns while the screen shows.
 			Run("call MenuManager.CloseToMenu");
 			Run("wait 0.1");
@@ -163,6 +173,9 @@ namespace Tests
 			FreeRide();
 			Assert.Equal(100f, GameManager.instance.mainCamera.GetComponent<Camera>().layerCullDistances[LayerMask.NameToLayer("TransparentFX")]);
 			Renderer ground = Obj("Block_0_0").FindChild("Ground").GetComponent<Renderer>();
+			Material[] mats = ground.sharedMaterials;
+			Run("wait 0.1");
+			Assert.Equal(mats, ground.sharedMaterials);   // the same materials each frame, no new copies
 			Assert.StartsWith("GPSRoads", ground.material.name);
 			Assert.StartsWith("GPSGrass", ground.materials[1].name);
 		}
