@@ -214,6 +214,21 @@ namespace Tests
 			Assert.False(Active("OverLay"));
 		}
 
+		[Fact]
+		public void LoadingScreen_WithNoAdAFakeLoadStillCallsBackAndCloses()
+		{
+			Start(("TutorialCompleted", 1));
+			var screen = new GameObject("BareLoadingScreen").AddComponent<WelbeVel.LoadingScreen.LoadingScreen>();
+			screen.OverLay = new GameObject("BareOverLay");
+			screen.BlackOverLay = new GameObject("BareBlackOverLay");
+			bool called = false;
+			screen.LoadFake(() => called = true);
+			Run("wait 2");
+			Assert.True(called);
+			Assert.False(screen.OverLay.activeSelf);
+			Assert.False(screen.BlackOverLay.activeSelf);
+		}
+
 		// ---------------------------------------------------------------- J24 sound, rate, social
 
 		[Fact]

@@ -44,6 +44,8 @@ namespace WelbeVel.LoadingScreen
 
         private float FakeLoad;
         private bool isFakeLoading;
+        // LoadFake's callback, run by ShowAdInvoked when there is no ad to call it.
+        private Action fakeLoadCallBack;
 
         [Header("Loading bar")]
         public Image loadingBar;
@@ -168,6 +170,13 @@ namespace WelbeVel.LoadingScreen
             {
                 ad.Show();
             }
+            else
+            {
+                // No ad will close, so the fake load ends here as a closed ad would end it.
+                if (fakeLoadCallBack != null)
+                    fakeLoadCallBack();
+                OnFakeLoadClose();
+            }
         }
 
         void Update()
@@ -240,6 +249,7 @@ namespace WelbeVel.LoadingScreen
         public void LoadFake(Action cb, bool forceAd = false)
         {
             FakeLoad = 0;
+            fakeLoadCallBack = cb;
 
             if (ad != null)
             {
