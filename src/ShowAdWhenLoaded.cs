@@ -65,9 +65,12 @@ public class ShowAdWhenLoaded : MonoBehaviour, IShowAd
 
         error = true;
 
-        // Fail listeners run first, then OnClose clears the handlers; with error set, close
-        // listeners are skipped.
-        OnFailCallBack();
+        // Fail listeners (if any) run first, then OnClose clears the handlers; with error set,
+        // close listeners are skipped.
+        if (OnFailCallBack != null)
+        {
+            OnFailCallBack();
+        }
         OnClose();
     }
 
@@ -78,9 +81,8 @@ public class ShowAdWhenLoaded : MonoBehaviour, IShowAd
         AdsHandler.Instance.handleFailed = null;
         
 
-        if (!error)
+        if (!error && OnCloseCallBack != null)
         {
-            // Invoking with no subscriber throws, since the event is not checked for null.
             OnCloseCallBack();
         }
     }

@@ -229,6 +229,25 @@ namespace Tests
 			Assert.False(screen.BlackOverLay.activeSelf);
 		}
 
+		[Fact]
+		public void ShowAdWhenLoaded_AnAdClosingWithNoListenerClearsItsHandlers()
+		{
+			Start(("TutorialCompleted", 1));
+			Run("call ShowAdWhenLoaded.Show");
+			Assert.DoesNotContain("Exception", Run("wait 0.1"));
+			Assert.Null(AdsHandler.Instance.onContinue);
+		}
+
+		[Fact]
+		public void ShowAdWhenLoaded_AFailedAdWithNoListenerClearsItsHandlers()
+		{
+			Start(("TutorialCompleted", 1));
+			Run("call ShowAdWhenLoaded.Show");
+			AdsHandler.Instance.handleFailed();   // the ad network reports the ad failed to load
+			Assert.Null(AdsHandler.Instance.onContinue);
+			Assert.Null(AdsHandler.Instance.handleFailed);
+		}
+
 		// ---------------------------------------------------------------- J24 sound, rate, social
 
 		[Fact]
