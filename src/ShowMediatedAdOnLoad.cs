@@ -128,9 +128,11 @@ public class ShowMediatedAdOnLoad : MonoBehaviour, IShowAd
 
         error = true;
 
-        // OnFailCallBack is called without a null check, so a failure with no fail listener
-        // throws.
-        OnFailCallBack();
+        // Fail listeners (if any) run first; OnClose then stops the timeout.
+        if (OnFailCallBack != null)
+        {
+            OnFailCallBack();
+        }
         OnClose();
     }
 
@@ -243,6 +245,9 @@ public class ShowMediatedAdOnLoad : MonoBehaviour, IShowAd
 
     public void InvokeClose()
     {
-        OnCloseCallBack();
+        if (OnCloseCallBack != null)
+        {
+            OnCloseCallBack();
+        }
     }
 }

@@ -248,6 +248,17 @@ namespace Tests
 			Assert.Null(AdsHandler.Instance.handleFailed);
 		}
 
+		[Fact]
+		public void ShowMediatedAdOnLoad_AFailedAdWithNoListenerClearsItsHandlers()
+		{
+			Start(("TutorialCompleted", 1));
+			var ad = new GameObject("MediatedAd").AddComponent<ShowMediatedAdOnLoad>();
+			ad.timeoutLength = 5;
+			ad.Show();
+			AdsHandler.Instance.handleFailed();   // the ad network reports the ad failed to load
+			Assert.Null(AdsHandler.Instance.handleFailed);
+		}
+
 		// ---------------------------------------------------------------- J24 sound, rate, social
 
 		[Fact]
