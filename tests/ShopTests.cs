@@ -6,6 +6,7 @@ using Host;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
+using WelbeVel.Purchasing.Impl;
 using Xunit;
 
 namespace Tests
@@ -138,6 +139,18 @@ namespace Tests
 			Assert.False(Active("GoldenTruckOffer"));
 			Restart();
 			Assert.True(Database.instance.AllTrucks[5].myStats.Unlocked);
+		}
+
+		[Fact]
+		public void PurchasingConfiguration_ASecondCopyLeavesTheFirstInPlace()
+		{
+			Start(("TutorialCompleted", 1));
+			PurchasingConfiguration first = PurchasingConfiguration.Instance;
+			UnityEngine.Object.Instantiate(first.gameObject);   // the first scene's store object, loaded again
+			Run("wait 0.1");
+			Assert.Same(first, PurchasingConfiguration.Instance);
+			OpenShop();
+			Assert.Contains("not paid", Buy("NoAdsButton.BuyNoAds", false));
 		}
 
 		// ---------------------------------------------------------------- J22 free gold

@@ -41,12 +41,14 @@ namespace WelbeVel.Purchasing.Impl
 
         protected virtual void Awake()
         {
+            // A duplicate still gets its products list, as its Start may run before it is gone.
+            this.products = new Dictionary<string, string>();
             if (Instance != null)
             {
                 Destroy(this.gameObject);
+                return;
             }
 
-            this.products = new Dictionary<string, string>();
             DontDestroyOnLoad(this);
             Instance = this;
             
