@@ -164,6 +164,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PurchasingManager_OverStoreReportsItsInitialization()
+		{
+			var manager = new PurchasingManager(new UnityIapHandler());
+			bool initialized = false;
+			manager.OnInitializedEvent += () => initialized = true;
+			manager.Initialize(new Dictionary<string, string> { { "noads", "NonConsumable" } }, "key");
+			Engine.Run(0.1f);
+			Assert.True(initialized);
+		}
+
+		[Fact]
 		public void ConvertProductHandler_ConvertsBothWays()
 		{
 			var handler = new UnityIapHandler();

@@ -84,6 +84,7 @@ namespace WelbeVel.Purchasing.Impl
             this.storeController = controller;
             this.storeExtensionProvider = extensions;
             this.productConverter = new UnityIapConverter(this.storeController);
+            this.OnInitializedEvent?.Invoke();
         }
 
         public void BuyProduct(string productId)
