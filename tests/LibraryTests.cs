@@ -117,6 +117,19 @@ namespace Tests
 			Assert.IsType<UnityIapHandler>(Assert.Single(factory.GetServices()));
 		}
 
+		class SpareHandler : NullPurchasingHandler { }
+
+		[Fact]
+		public void PurchasingHandlerFactory_GivesTheNamedOneOfSeveralServices()
+		{
+			var cache = new FactoryCache();
+			cache.Load();
+			cache.GetTypes()["sparehandler"] = typeof(SpareHandler);
+			var factory = new PurchasingHandlerFactory(cache);
+			Assert.IsType<UnityIapHandler>(factory.GetService("UnityIapHandler"));
+			Assert.IsType<SpareHandler>(factory.GetService("SpareHandler"));
+		}
+
 		[Fact]
 		public void PurchasingHandlerFactory_FallsBackToNullHandler()
 		{

@@ -33,14 +33,14 @@ namespace WelbeVel.Core.Api {
 			if (!description.Equals(nullIdentifier) && count > 1) {
 				var retrieveDefaultService = description.Equals(GetDefaultIdentifier()) || string.IsNullOrEmpty(description);
 				foreach (var item in types.Keys) {
-					if (!item.Equals(nullIdentifier)) {
+					if (!item.Equals(nullIdentifier) && (retrieveDefaultService || item.Equals(description.ToLower()))) {
 						if (objects != null) {
 							service = Get(item, objects);
 						} else {
 							service = Get(item);
 						}
-						// For "default" or an empty name the first non-null type wins; for any
-						// other name the loop keeps the last one, whatever it is called.
+						// For "default" or an empty name the first non-null type wins; any other
+						// name takes the type of that name (keys are lower case).
 						if (retrieveDefaultService) {
 							break;
 						}
