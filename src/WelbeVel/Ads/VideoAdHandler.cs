@@ -30,6 +30,7 @@ namespace WelbeVel.Ads
             }
             callBack = null;
             HeyzapHandler.Instance.OnRewardedVideoAdResultComplete -= OnVideoCompleted;
+            HeyzapHandler.Instance.OnRewardedVideoAdShowFailed -= OnVideoFailed;
             HeyzapHandler.Instance.PreloadRewardedVideoAd();
 
         }
@@ -38,6 +39,7 @@ namespace WelbeVel.Ads
         static void OnVideoFailed(string name)
         {
             HeyzapHandler.Instance.OnRewardedVideoAdShowFailed -= OnVideoFailed;
+            HeyzapHandler.Instance.OnRewardedVideoAdResultComplete -= OnVideoCompleted;
             HeyzapHandler.Instance.PreloadRewardedVideoAd();
 
         }
