@@ -114,7 +114,10 @@ public class UnibillManager : MonoBehaviour
 
     void CheckTime()
     {
-        if (Mathf.Abs(System.DateTime.Now.DayOfYear - cooldownStartDay) > 0)
+        // On the next day the hours since the start still count; a later day (or a clock set
+        // back) ends the cooldown.
+        int days = System.DateTime.Now.DayOfYear - cooldownStartDay;
+        if (days < 0 || days > 1)
 
         {
             TimerCompleted();
@@ -122,7 +125,7 @@ public class UnibillManager : MonoBehaviour
         else
         {
             int cooldownTime = 10800; //equivalent to 3 hours
-            int hours = (System.DateTime.Now.Hour * 3600 + (System.DateTime.Now.Minute * 60) + System.DateTime.Now.Second);
+            int hours = days * 86400 + (System.DateTime.Now.Hour * 3600 + (System.DateTime.Now.Minute * 60) + System.DateTime.Now.Second);
 
             int displaySeconds = (cooldownStartTime + cooldownTime - hours);
             if (cooldownStartTime + cooldownTime <= hours)
