@@ -326,6 +326,7 @@ namespace WelbeVel.LoadingScreen
                 ad.ClearCloseCallBack();
                 ad.ClearFailCallBack();
             }
+            fakeLoadCallBack = null;
 
             if(OnSafetyCloseEvent!=null)
                 OnSafetyCloseEvent.Invoke();
