@@ -117,6 +117,19 @@ namespace Tests
 			Assert.IsType<UnityIapHandler>(Assert.Single(factory.GetServices()));
 		}
 
+		class SpareHandler : NullPurchasingHandler { }
+
+		[Fact]
+		public void PurchasingHandlerFactory_GivesTheNamedOneOfSeveralServices()
+		{
+			var cache = new FactoryCache();
+			cache.Load();
+			cache.GetTypes()["sparehandler"] = typeof(SpareHandler);
+			var factory = new PurchasingHandlerFactory(cache);
+			Assert.IsType<UnityIapHandler>(factory.GetService("UnityIapHandler"));
+			Assert.IsType<SpareHandler>(factory.GetService("SpareHandler"));
+		}
+
 		[Fact]
 		public void PurchasingHandlerFactory_FallsBackToNullHandler()
 		{
@@ -161,6 +174,17 @@ namespace Tests
 			Engine.Run(0.1f);
 			Assert.Equal("noads:UserCancelled", failed);
 			Assert.False(manager.IsProductPurchased("noads"));
+		}
+
+		[Fact]
+		public void PurchasingManager_OverStoreReportsItsInitialization()
+		{
+			var manager = new PurchasingManager(new UnityIapHandler());
+			bool initialized = false;
+			manager.OnInitializedEvent += () => initialized = true;
+			manager.Initialize(new Dictionary<string, string> { { "noads", "NonConsumable" } }, "key");
+			Engine.Run(0.1f);
+			Assert.True(initialized);
 		}
 
 		[Fact]

@@ -6,6 +6,7 @@ using Host;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
+using WelbeVel.Purchasing.Impl;
 using Xunit;
 
 namespace Tests
@@ -140,6 +141,18 @@ namespace Tests
 			Assert.True(Database.instance.AllTrucks[5].myStats.Unlocked);
 		}
 
+		[Fact]
+		public void PurchasingConfiguration_ASecondCopyLeavesTheFirstInPlace()
+		{
+			Start(("TutorialCompleted", 1));
+			PurchasingConfiguration first = PurchasingConfiguration.Instance;
+			UnityEngine.Object.Instantiate(first.gameObject);   // the first scene's store object, loaded again
+			Run("wait 0.1");
+			Assert.Same(first, PurchasingConfiguration.Instance);
+			OpenShop();
+			Assert.Contains("not paid", Buy("NoAdsButton.BuyNoAds", false));
+		}
+
 		// ---------------------------------------------------------------- J22 free gold
 
 		[Fact]
@@ -212,6 +225,51 @@ namespace Tests
 			Assert.True(Active("BlackOverLay"));
 			Run("wait 1");
 			Assert.False(Active("OverLay"));
+		}
+
+		[Fact]
+		public void LoadingScreen_WithNoAdAFakeLoadStillCallsBackAndCloses()
+		{
+			Start(("TutorialCompleted", 1));
+			var screen = new GameObject("BareLoadingScreen").AddComponent<WelbeVel.LoadingScreen.LoadingScreen>();
+			screen.OverLay = new GameObject("BareOverLay");
+			screen.BlackOverLay = new GameObject("BareBlackOverLay");
+			bool called = false;
+			screen.LoadFake(() => called = true);
+			Run("wait 2");
+			Assert.True(called);
+			Assert.False(screen.OverLay.activeSelf);
+			Assert.False(screen.BlackOverLay.activeSelf);
+		}
+
+		[Fact]
+		public void ShowAdWhenLoaded_AnAdClosingWithNoListenerClearsItsHandlers()
+		{
+			Start(("TutorialCompleted", 1));
+			Run("call ShowAdWhenLoaded.Show");
+			Assert.DoesNotContain("Exception", Run("wait 0.1"));
+			Assert.Null(AdsHandler.Instance.onContinue);
+		}
+
+		[Fact]
+		public void ShowAdWhenLoaded_AFailedAdWithNoListenerClearsItsHandlers()
+		{
+			Start(("TutorialCompleted", 1));
+			Run("call ShowAdWhenLoaded.Show");
+			AdsHandler.Instance.handleFailed();   // the ad network reports the ad failed to load
+			Assert.Null(AdsHandler.Instance.onContinue);
+			Assert.Null(AdsHandler.Instance.handleFailed);
+		}
+
+		[Fact]
+		public void ShowMediatedAdOnLoad_AFailedAdWithNoListenerClearsItsHandlers()
+		{
+			Start(("TutorialCompleted", 1));
+			var ad = new GameObject("MediatedAd").AddComponent<ShowMediatedAdOnLoad>();
+			ad.timeoutLength = 5;
+			ad.Show();
+			AdsHandler.Instance.handleFailed();   // the ad network reports the ad failed to load
+			Assert.Null(AdsHandler.Instance.handleFailed);
 		}
 
 		// ---------------------------------------------------------------- J24 sound, rate, social
