@@ -145,14 +145,15 @@ public class MissionScreen : MonoBehaviour
             isDay = false;
         }
 
-        // Cards 0 and 2 are the night routes and 1 and 3 the day routes; only the ones for the
-        // current time of day are unlocked. Cards 2 and 3 also need ClassC or above.
-        missionCards[0].SetLocked(isDay);
-        missionCards[1].SetLocked(!isDay);
+        // Cards 0 and 2 are the day routes and 1 and 3 the night routes (MissionCategory order);
+        // only the ones for the current time of day are unlocked. Cards 2 and 3 also need ClassC
+        // or above.
+        missionCards[0].SetLocked(!isDay);
+        missionCards[1].SetLocked(isDay);
 
         if (Account.instance.License >= Account.LicenseType.ClassC) {
-            missionCards[2].SetLocked(isDay);
-            missionCards[3].SetLocked(!isDay);
+            missionCards[2].SetLocked(!isDay);
+            missionCards[3].SetLocked(isDay);
         } else {
             missionCards[2].SetLocked(true);
             missionCards[3].SetLocked(true);
@@ -227,10 +228,10 @@ public class MissionScreen : MonoBehaviour
     {
         MissionManager.MissionCategory selectedCategory = (MissionManager.MissionCategory)index;
 
-        // These rejections mirror the locks set in OpenMissionSelection: category 0 is refused by
-        // day and the night categories only run at night.
-        if ((int)selectedCategory == 0 && isDay) return;
-        if (selectedCategory == MissionManager.MissionCategory.CityBusNight && !isDay) return;
+        // These rejections mirror the locks set in OpenMissionSelection: the day categories are
+        // refused at night and the night categories only run at night.
+        if ((int)selectedCategory == 0 && !isDay) return;
+        if (selectedCategory == MissionManager.MissionCategory.CityBusNight && isDay) return;
 
         if (Account.instance.License < Account.LicenseType.ClassC)
         {
@@ -238,8 +239,8 @@ public class MissionScreen : MonoBehaviour
                 return;
         }
 
-        if (selectedCategory == MissionManager.MissionCategory.IntercityBus && isDay) return;
-        if (selectedCategory == MissionManager.MissionCategory.IntercityBusNight && !isDay) return;
+        if (selectedCategory == MissionManager.MissionCategory.IntercityBus && !isDay) return;
+        if (selectedCategory == MissionManager.MissionCategory.IntercityBusNight && isDay) return;
 
         List<MissionManager.Mission> sortedMissions = new List<MissionManager.Mission>();
 

@@ -65,7 +65,7 @@ namespace Tests
 		public void HudShowsPassengersHappinessSpeedAndNeedleWhileDrivingEmotionsFaceTheCameraAndTheFuelWarningBlinks()
 		{
 			Start(("TutorialCompleted", 1));
-			foreach (string line in new[] { "call MenuManager.PlayRealistic", "wait 1", "call MissionScreen.SelectMissionType 1", "wait 1",
+			foreach (string line in new[] { "call MenuManager.PlayRealistic", "wait 1", "call MissionScreen.SelectMissionType 0", "wait 1",
 				"call MissionScreen.AcceptMission", "wait 3", "goto stop", "call InterfaceManager.OnOpenBusButtonClick", "wait 6" })
 				Run(line);
 			BusPlayer bus = (BusPlayer)GameData.instance.curPlayer;

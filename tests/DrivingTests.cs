@@ -21,10 +21,10 @@ namespace Tests
 		/// <summary>A realistic career mission in town (a category open in daytime); the bus waits at its spawn.</summary>
 		protected void StartMission(params (string key, int value)[] prefs)
 		{
-			StartMissionOfType(1, prefs);
+			StartMissionOfType(0, prefs);
 		}
 
-		/// <summary>A realistic career mission of a category (3: intercity, open in daytime).</summary>
+		/// <summary>A realistic career mission of a category (2: intercity, open in daytime).</summary>
 		protected void StartMissionOfType(int category, params (string key, int value)[] prefs)
 		{
 			Start(prefs.Append(("TutorialCompleted", 1)).ToArray());

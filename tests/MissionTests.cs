@@ -25,10 +25,10 @@ namespace Tests
 			Steps("call MenuManager.PlayArcade", "wait 1");
 		}
 
-		/// <summary>Career, the city category open at noon, its first mission accepted.</summary>
+		/// <summary>Career at night, the night city category open, its first mission accepted.</summary>
 		void Accept(params (string key, int value)[] prefs)
 		{
-			OpenCareer(prefs);
+			OpenCareer(prefs.Append(("CurrentTime", 22 * 60)).ToArray());
 			Steps("call MissionScreen.SelectMissionType 1", "wait 1", "call MissionScreen.AcceptMission", "wait 1");
 		}
 
@@ -45,11 +45,11 @@ namespace Tests
 		{
 			OpenCareer(("CurrentTruck", 3));   // Valley Coach: 1.5 × cash
 			Assert.Equal(12, GameData.instance.GeneratedMissions.Count);
-			Assert.Equal(new[] { true, false, true, true }, Screen.missionCards.Select(c => c.Locked.activeSelf));   // noon, class A
-			Steps("call MissionScreen.SelectMissionType 1", "wait 1");
+			Assert.Equal(new[] { false, true, true, true }, Screen.missionCards.Select(c => c.Locked.activeSelf));   // noon, class A
+			Steps("call MissionScreen.SelectMissionType 0", "wait 1");
 			MissionManager.Mission m = Screen.categoryCards[0].curMission;
 			string screen = Run("show");
-			Assert.Equal(MissionManager.MissionCategory.CityBusNight, m.curCategory);
+			Assert.Equal(MissionManager.MissionCategory.CityBus, m.curCategory);
 			Assert.Contains("CategoryCard0/Destination: " + m.startLocation.name + " - " + m.endLocation.name, screen);
 			Assert.Contains("PickupGoal: Total passengers <color=orange>" + m.totalPassenger + " to pick up", screen);
 			Assert.Contains("CashReward: " + m.Reward + ",-", screen);
@@ -61,9 +61,10 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData(12, Account.LicenseType.ClassA, "1")]
-		[InlineData(22, Account.LicenseType.ClassA, "0")]
-		[InlineData(22, Account.LicenseType.ClassC, "02")]
+		[InlineData(12, Account.LicenseType.ClassA, "0")]
+		[InlineData(22, Account.LicenseType.ClassA, "1")]
+		[InlineData(22, Account.LicenseType.ClassC, "13")]
+		[InlineData(12, Account.LicenseType.ClassC, "02")]
 		public void CategoriesOpenByTimeOfDayAndIntercityNeedsClassC(int hour, Account.LicenseType licence, string open)
 		{
 			OpenCareer(("CurrentTime", hour * 60), ("licenseType", (int)licence));

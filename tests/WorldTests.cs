@@ -29,7 +29,7 @@ namespace Tests
 		[Fact]
 		public void J13_TheGpsLeadsToTheStopAndReroutesAndTheMapsFollowTheBus()
 		{
-			StartMissionOfType(3, ("licenseType", 2));   // intercity needs the C licence
+			StartMissionOfType(2, ("licenseType", 2));   // intercity needs the C licence
 			BoardPassengers();   // the exit stop is in the next town
 			Run("wait 1");
 			BusStop stop = MissionManager.instance.GetCurrentBusStop();
@@ -102,7 +102,7 @@ namespace Tests
 			Run("call EndScreen.Claim");
 			Run("wait 2");
 			Run("call MenuManager.PlayRealistic");
-			Run("call MissionScreen.SelectMissionType 1");
+			Run("call MissionScreen.SelectMissionType 0");
 			Run("call MissionScreen.AcceptMission");
 			Run("wait 1");
 			// The line begins at the current block's entry node nearest the bus.
