@@ -181,6 +181,8 @@ public class TutorialManager : MonoBehaviour
         {
                 go.SetActive(false);
         }
+        // A window that paused the game is gone, so the game runs again.
+        Time.timeScale = 1f;
     }
 
     public void ShowNextTutorial()

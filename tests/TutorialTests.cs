@@ -85,5 +85,16 @@ namespace Tests
 			Run("call TutorialManager.CloseTutorialWindow");
 			Assert.Equal(1f, Time.timeScale);
 		}
+
+		[Fact]
+		public void QuittingTheTutorialAtAPausingWindowLetsTheGameRunAgain()
+		{
+			Start();
+			Steps("call MenuManager.ToggleCareer true", "wait 2", "call TutorialManager.CloseAndNext", "wait 1",
+				"call TutorialManager.CloseTutorialWindow", "wait 1", "goto TutorialStopStart", "wait 1");
+			Assert.Equal(0f, Time.timeScale);
+			Run("call TutorialManager.QuitTutorial");
+			Assert.Equal(1f, Time.timeScale);
+		}
 	}
 }
