@@ -304,10 +304,13 @@ public class BusPlayer : Player {
         return door;
     }
 
+    /// <summary>
+    /// Seats the passenger directly under the seats parent, at its seat, which is what counts as on board.
+    /// </summary>
     public void AttachToSeat(Seat seat, Passengers passenger) {
         seat.passenger = passenger;
-        passenger.transform.parent = seat.transform;
-        passenger.transform.localPosition = Vector3.zero;
+        passenger.transform.parent = passengerSeatsParent;
+        passenger.transform.position = seat.transform.position;
         passenger.transform.rotation = Quaternion.identity;
     }
 

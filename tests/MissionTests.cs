@@ -154,6 +154,18 @@ namespace Tests
 			Assert.Empty(exit.spawn.GetPassengers());
 		}
 
+		[Fact]
+		public void APassengerSeatedThroughAttachToSeatCountsAsOnBoard()
+		{
+			Accept();
+			Passengers p = MissionManager.instance.GetCurrentBusStop().spawn.GetPassengers()[0];
+			Bus.AttachToSeat(Bus.passengerSeats[0], p);
+			Assert.Equal(1, Bus.TotalPassengersInBus());
+			Assert.True(Bus.AllPassengersAreInTheBus());
+			Bus.CancelLoadPassengers();   // a load cancelled: the seated passenger stays
+			Assert.Same(p, Bus.passengerSeats[0].passenger);
+		}
+
 		[Theory]
 		[InlineData(true, false)]
 		[InlineData(false, true)]
