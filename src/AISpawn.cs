@@ -78,7 +78,7 @@ public class AISpawn : MonoBehaviour {
     public SpawnInfo AttachPassengersToSpawn(SpawnInfo spawnInfo, Passengers passengers) {
         if(passengers.spawnInfo != null) {
             if (passengers.spawnInfo.spawn != this && passengers.spawnInfo != spawnInfo) {
-                spawnInfo.spawn.DetachPassengersFromSpawn(passengers);
+                passengers.spawnInfo.spawn.DetachPassengersFromSpawn(passengers);
             }
         }
         spawnInfo.passenger = passengers;

@@ -166,6 +166,17 @@ namespace Tests
 			Assert.Same(p, Bus.passengerSeats[0].passenger);
 		}
 
+		[Fact]
+		public void APassengerAttachedToAnotherStopLeavesTheListOfItsOldStop()
+		{
+			Accept();
+			AISpawn from = MissionManager.instance.GetCurrentBusStop().spawn, to = Mission.busInfoList.Last().busStop.spawn;
+			Passengers p = from.GetPassengers()[0];
+			to.AttachPassengersToSpawn(to.CreateSpawnInfo(), p);
+			Assert.DoesNotContain(p, from.GetPassengers());
+			Assert.Contains(p, to.GetPassengers());
+		}
+
 		[Theory]
 		[InlineData(true, false)]
 		[InlineData(false, true)]
