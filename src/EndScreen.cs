@@ -116,6 +116,9 @@ public class EndScreen : MonoBehaviour {
         else
         {
             happiness.gameObject.SetActive(false);
+            // Shown again after an earlier refund hid it.
+            VideoPenaltyButton.SetActive(true);
+            VideoPenaltyTween.gameObject.SetActive(true);
             GameData.instance.curMission.Penalty = breachPenalty;
             // On failure the whole breach fee is charged, and the balance can drop below zero.
             Account.instance.SoftCurrency -= GameData.instance.curMission.Penalty;

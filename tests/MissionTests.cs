@@ -232,6 +232,8 @@ namespace Tests
 			Steps("call EndScreen.WatchVideoPenalty", "wait 1");
 			Assert.Equal(1000, Account.instance.SoftCurrency);
 			Assert.False(MenuManager.instance.endScreen.VideoPenaltyButton.activeSelf);
+			Steps("call EndScreen.Retry", "wait 2", "call GameManager.GetDamage 150", "wait 1");   // failed again: a refund on offer again
+			Assert.True(MenuManager.instance.endScreen.VideoPenaltyButton.activeInHierarchy);
 		}
 
 		[Fact]
