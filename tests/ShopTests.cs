@@ -81,6 +81,18 @@ namespace Tests
 			Assert.Equal(40, Account.instance.SoftCurrency);
 		}
 
+		[Fact]
+		public void Achievement_ANextGoalPassedBeforeTheClaimWaitsForIt()
+		{
+			Start(("TutorialCompleted", 1), ("SoftCurrency", 0));
+			Run("call AchievementManager.IncrementAchievement DriveDistance 1000");
+			Run("call AchievementManager.IncrementAchievement DriveDistance 5000");   // stage I still unclaimed
+			Run("call MenuManager.OpenAchievementMenu");
+			Run("call AchievementCard0/AchievementCard.Claim");
+			Run("call AchievementCard0/AchievementCard.Claim");
+			Assert.Equal(15, Account.instance.SoftCurrency);   // stages I and II: 5 + 10
+		}
+
 		// ---------------------------------------------------------------- J21 shop and packs
 
 		[Fact]
