@@ -103,9 +103,9 @@ public class Account : MonoBehaviour {
         PlayerPrefs.SetInt("SoundMuted", SoundMuted);
     }
     public void Load() {
-        SoftCurrency = PlayerPrefs.GetInt("SoftCurrency", 99999999);
-        HardCurrency = PlayerPrefs.GetInt("HardCurrency", 99999999);
-        Fuel = PlayerPrefs.GetInt("Fuel", 99999999);
+        SoftCurrency = PlayerPrefs.GetInt("SoftCurrency", 0);
+        HardCurrency = PlayerPrefs.GetInt("HardCurrency", 0);
+        Fuel = PlayerPrefs.GetInt("Fuel", 0);
         Experience = PlayerPrefs.GetInt("Experience", 0);
         NoAds = PlayerPrefs.GetInt("NoAds", 0);
         totalCashEarned = PlayerPrefs.GetInt("totalCashEarned", 0);

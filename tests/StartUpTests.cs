@@ -15,5 +15,12 @@ namespace Tests
 			Assert.Contains("ClassB", screen);
 			Assert.Equal(3, Account.instance.PlayerLevel);
 		}
+
+		[Fact]
+		public void AFirstLaunchStartsWithNoMoneyGoldOrFuel()
+		{
+			Start();
+			Assert.Equal(new[] { 0, 0, 0 }, new[] { Account.instance.SoftCurrency, Account.instance.HardCurrency, Account.instance.Fuel });
+		}
 	}
 }
