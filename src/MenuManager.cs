@@ -516,12 +516,12 @@ public class MenuManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Formats as currency using the current culture, then strips cents, the "$" sign and uses "."
-    /// as thousands separator, e.g. 12500 gives "12.500" under a dollar culture.
+    /// Formats as dollar currency whatever the device's culture, then strips cents, the "$" sign and
+    /// uses "." as thousands separator, e.g. 12500 gives "12.500".
     /// </summary>
     public string ConvertToMoney(int money)
     {
-        string s = money.ToString("C");
+        string s = money.ToString("C", System.Globalization.CultureInfo.GetCultureInfo("en-US"));
         s = s.Replace(".00", string.Empty);
         s = s.Replace(",", ".");
         s = s.Replace("$", string.Empty);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,15 @@ namespace Tests
 		{
 			Start();
 			Assert.Equal(new[] { 0, 0, 0 }, new[] { Account.instance.SoftCurrency, Account.instance.HardCurrency, Account.instance.Fuel });
+		}
+
+		[Fact]
+		public void MoneyReadsTheSameOnADeviceWithAnotherCurrency()
+		{
+			Start(("SoftCurrency", 1234), ("TutorialCompleted", 1));
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // "1.234,00 €"
+			Run("call TopBar.UpdateTopBar");
+			Assert.Equal("1.234", TopBar.instance.SoftCurrency.text);
 		}
 	}
 }
