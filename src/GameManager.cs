@@ -231,10 +231,10 @@ public class GameManager : MonoBehaviour
 		AIPoolManager.instance.ResetPool();
 		GameData.instance.GameStarted = false;
 
-		// The reference is taken before curPlayer is cleared below, so the truck can still be
-		// destroyed.
+		// The references are taken before curPlayer and curTrailer are cleared below, so the truck
+		// and its trailer can still be destroyed.
 		GameObject truck = GameData.instance.curPlayer.gameObject;
-		GameObject trailer = null;
+		GameObject trailer = GameData.instance.curTrailer ? GameData.instance.curTrailer.gameObject : null;
 
 		// The mission is reset before it is dropped and before the world blocks are cleared.
 		if (GameData.instance.curMission != null)
