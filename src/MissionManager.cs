@@ -252,7 +252,7 @@ public class MissionManager : MonoBehaviour {
 		} 
 
 		Mission.BusInfo busInfoToAdd = new Mission.BusInfo();
-		busInfoToAdd.busStop = possibleStops[ rand ];
+		busInfoToAdd.busStop = possibleStops.Count != 0 ? possibleStops[ rand ] : location.busStop[ rand ];
 		busInfoToAdd.enterBus = false;
 		busInfoToAdd.location = location;
 		mission.busInfoList.Add( busInfoToAdd );
