@@ -85,9 +85,9 @@ public class AIPoolManager : MonoBehaviour
 		{
 			if(passengersPool[i] == null)
 			{
-				// CreatePassenger also appends to the list, so each refilled slot adds one more
-				// entry and the pool grows past the loop's starting count.
+				// CreatePassenger also appends to the list; that copy goes, so the slot holds it once.
 				passengersPool[i] = CreatePassenger();
+				passengersPool.RemoveAt(passengersPool.Count - 1);
 			}
 			else
 			{

@@ -39,6 +39,7 @@ public class BusStopTutorial : BusStop {
                         busPlayer.transform.rotation = lockLocation.transform.rotation;
                         busPlayer.transform.position = lockLocation.transform.position;
                     }
+                    InterfaceManager.instance.ShowTurnAroundIcon(false);
                     // istriggerd is never reset here, so the guide advances only on the first
                     // arrival.
                     if (!istriggerd)

@@ -111,7 +111,7 @@ public class MissionManager : MonoBehaviour {
 
     private void Update()
     {
-		if ( Input.GetKeyDown( KeyCode.C ) ) {
+		if ( Application.isEditor && Input.GetKeyDown( KeyCode.C ) ) {
 			CompleteMission();			
 		}
     }
@@ -214,9 +214,8 @@ public class MissionManager : MonoBehaviour {
 			}
 
 			Mission.BusInfo busInfoToAdd = new Mission.BusInfo();
-			// Integer Range excludes the top, so the last free stop is never drawn when two or
-			// more are free.
-			busInfoToAdd.busStop = possibleStops[ Mathf.RoundToInt( UnityEngine.Random.Range( 0, possibleStops.Count - 1 ) ) ];
+			// Integer Range excludes the top, so any free stop may be drawn.
+			busInfoToAdd.busStop = possibleStops[ Mathf.RoundToInt( UnityEngine.Random.Range( 0, possibleStops.Count ) ) ];
 			busInfoToAdd.enterBus = true;
 			busInfoToAdd.spawnAmount = amount;
 			busInfoToAdd.location = location;
@@ -248,7 +247,7 @@ public class MissionManager : MonoBehaviour {
 
 		int rand = 0;
 		if ( possibleStops.Count != 0 ) {
-			rand = Mathf.RoundToInt( UnityEngine.Random.Range( 0, possibleStops.Count - 1 ) );
+			rand = Mathf.RoundToInt( UnityEngine.Random.Range( 0, possibleStops.Count ) );
 		} 
 
 		Mission.BusInfo busInfoToAdd = new Mission.BusInfo();
@@ -481,8 +480,7 @@ public class MissionManager : MonoBehaviour {
 		}
 		GameManager.instance.StartGame();	
 
-		// Minutes since midnight; a mission crossing midnight yields a negative play time in
-		// EndMission.
+		// Minutes since midnight; EndMission adds a day to a mission that crosses midnight.
 		int totalMinutes = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
 		startTime = totalMinutes;	
 		AnalyticsManager.instance.CreateEvent("Mission", "Start: " + (m.isDaily ? "Daily: " + m.curDaily.CurrentDay + ", Class: " + m.curDaily.licenseRequired : m.curCategory.ToString()));
@@ -528,6 +526,7 @@ public class MissionManager : MonoBehaviour {
 		int totalMinutes = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
 
 		int total = totalMinutes - startTime;
+		if ( total < 0 ) { total += 24 * 60; }
 		AchievementManager.instance.IncrementAchievement(AchievementManager.AchievementType.PlayTime, total);
 		Account.instance.Save();
 	}	
