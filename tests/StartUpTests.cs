@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,22 @@ namespace Tests
 			Assert.Contains("TopBar/HardCurrency: 56", screen);
 			Assert.Contains("ClassB", screen);
 			Assert.Equal(3, Account.instance.PlayerLevel);
+		}
+
+		[Fact]
+		public void AFirstLaunchStartsWithNoMoneyGoldOrFuel()
+		{
+			Start();
+			Assert.Equal(new[] { 0, 0, 0 }, new[] { Account.instance.SoftCurrency, Account.instance.HardCurrency, Account.instance.Fuel });
+		}
+
+		[Fact]
+		public void MoneyReadsTheSameOnADeviceWithAnotherCurrency()
+		{
+			Start(("SoftCurrency", 1234), ("TutorialCompleted", 1));
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // "1.234,00 €"
+			Run("call TopBar.UpdateTopBar");
+			Assert.Equal("1.234", TopBar.instance.SoftCurrency.text);
 		}
 	}
 }
