@@ -85,12 +85,15 @@ public class GPS : MonoBehaviour {
             Debug.LogWarning("City block is NULL");
             return;
         }
+        // A search still running for the old blocks is stopped, so only one fills the branch list.
+        StopCoroutine("CalcFastestRoute");
         if (GameData.instance.startBlock != GameData.instance.endBlock)
         {
             StartCoroutine("CalcFastestRoute");
         }else{
             gpsEnabled = false;
 			lineRenderer.gameObject.SetActive (false);
+            GPSMap.instance.CalculatingGPS.SetActive(false);
         }
     }
 
@@ -287,6 +290,7 @@ public class GPS : MonoBehaviour {
             Debug.Log(startBlock.gameObject.name);
             Debug.Log(endBlock.gameObject.name);
         }
+        possibleRoutes.Clear();
         Route newRoute = new Route();
         newRoute.curBlock = curBlock;
         newRoute.Seed.Add(curBlock);
@@ -300,6 +304,7 @@ public class GPS : MonoBehaviour {
             for (int i = 0; i < possibleRoutes.Count; i++)
             {
                 forBreak = false;
+                dif = GetIndex(possibleRoutes[i].curBlock) - targetIndex;
                 List<RoadBlock> closestBlocks = new List<RoadBlock>();
                 // 99 marks that no value has been set yet; real gains are at most a few grid
                 // steps.
@@ -333,10 +338,11 @@ public class GPS : MonoBehaviour {
                     }
 
                     Vector2 cIndex = GetIndex(connection);
-                    Vector2 curDif = dif - (cIndex - targetIndex);
-                    // Gain toward the target along each axis, signed by the remaining direction.
-                    // From dif (3, -2), stepping to a block one tile closer in X gives 1.
-                    int value = Mathf.RoundToInt(curDif.x * Mathf.Sign(dif.x) + curDif.y * Mathf.Sign(dif.y));
+                    Vector2 curDif = cIndex - targetIndex;
+                    // Gain toward the target along each axis, from the route's own block: how much
+                    // nearer the step comes. From dif (3, -2), stepping to a block one tile closer in
+                    // X gives 1, and stepping past the target's row or column counts as a loss.
+                    int value = Mathf.RoundToInt(Mathf.Abs(dif.x) - Mathf.Abs(curDif.x) + Mathf.Abs(dif.y) - Mathf.Abs(curDif.y));
                     if (bestValue == 99 || value > bestValue)
                     {
                         if (!closestBlocks.Contains(connection) && !possibleRoutes[i].Seed.Contains(connection))
@@ -381,6 +387,7 @@ public class GPS : MonoBehaviour {
                         else
                         {
                             curRoute = new Route();
+                            curRoute.curBlock = possibleRoutes[i].curBlock;
                             curRoute.Seed = new List<RoadBlock>(possibleRoutes[i].Seed);
                             possibleRoutes.Add(curRoute);
                         }
@@ -399,6 +406,14 @@ public class GPS : MonoBehaviour {
             if (possibleRoutes.Count > 5000)
             {
                 Debug.LogError("Possible routes exceeds 5000, aborting");
+                GPSMap.instance.CalculatingGPS.SetActive(false);
+                doBreak = true;
+                break;
+            }
+            // Every route ran into a dead end: the route keeps only the start block.
+            if (possibleRoutes.Count == 0)
+            {
+                GPSMap.instance.CalculatingGPS.SetActive(false);
                 doBreak = true;
                 break;
             }

@@ -129,6 +129,47 @@ namespace Tests
 			AssertNear(Flat(Block("Block_1_0").Pivot.position - gas.myGasStations[0].transform.position, 256f / 200f), map.GasStationIcon.localPosition);
 		}
 
+		/// <summary>Closes the road between two blocks both ways ("Block_0_1-Block_1_1").</summary>
+		static void Close(string road)
+		{
+			string[] ends = road.Split('-');
+			Block(ends[0]).RoadBlockConnections.Remove(Block(ends[1]));
+			Block(ends[1]).RoadBlockConnections.Remove(Block(ends[0]));
+		}
+
+		[Theory]
+		[InlineData("Block_0_0", "Block_1_1", 3, "Block_0_1-Block_1_1")]                         // of the tied first steps, the one north must not turn back
+		[InlineData("Block_2_2", "Block_2_0", 5, "Block_1_0-Block_1_1 Block_2_1-Block_2_2")]     // round the closed roads one column west and back
+		[InlineData("Block_0_2", "Block_0_0", 1, "Block_0_0-Block_0_1 Block_0_1-Block_1_1")]     // straight into a dead end: the search ends there
+		public void RouteFindingGoesRoundClosedRoadsAndEndsAtADeadEnd(string from, string to, int blocks, string closed)
+		{
+			StartMission();
+			foreach (string road in closed.Split(' ')) Close(road);
+			GameData.instance.UpdateGPSBlocks(Block(from), Block(to));
+			Run("wait 2");
+			List<RoadBlock> route = GPS.instance.fastestRoute;
+			Assert.False(GPSMap.instance.CalculatingGPS.activeSelf);
+			Assert.Equal(blocks, route.Count);
+			Assert.Equal(from, route[0].name);
+			AssertConnected(route);
+		}
+
+		[Fact]
+		public void ABlockChangeWhileTheRouteIsWorkedOutRoutesFromTheNewBlockAlone()
+		{
+			StartMission();
+			Run("goto Block_2_1");
+			Run("wait 2");
+			GameData.instance.UpdateGPSBlocks(Block("Block_2_1"), Block("Block_5_1"));
+			Run("goto Block_0_1");
+			Run("call WorldManager.SetWorld");   // the block check finds the bus two blocks west
+			Run("wait 2");
+			List<RoadBlock> route = GPS.instance.fastestRoute;
+			Assert.Equal("Block_0_1", route[0].name);
+			Assert.Equal("Block_5_1", route.Last().name);
+			AssertConnected(route);
+		}
+
 		[Fact]
 		public void J14_BlocksNearTheBusAreActiveAndTrafficDrivesBrakesAndDespawns()
 		{
