@@ -338,6 +338,10 @@ public class WorldManager : MonoBehaviour
                 }
             }
         }
-        SetNewBlock(closeToPlayer);
+        // Farther than 200 units from every block (off the map) the current block stays.
+        if (closeToPlayer)
+        {
+            SetNewBlock(closeToPlayer);
+        }
     }
 }

@@ -205,6 +205,11 @@ namespace Tests
 			Assert.False(Find("Block_0_1").activeSelf);
 			Assert.True(Find("Block_0_0").activeSelf && Find("Block_3_1").activeSelf);
 			Assert.True(car == null);
+
+			// Off the map, over 200 units past the road's end, the bus keeps its block.
+			Bus.transform.position += Vector3.right * 300f;
+			Assert.DoesNotContain("Exception", Run("wait 1"));
+			Assert.Equal("Block_5_1", GameData.instance.curBlock.name);
 		}
 
 		[Fact]
@@ -252,6 +257,21 @@ namespace Tests
 			Run("wait 1");
 			Assert.Equal(GameData.instance.Hour * 60 + GameData.instance.Minute, PlayerPrefs.GetInt("CurrentTime"));
 			Assert.InRange(PlayerPrefs.GetInt("CurrentTime"), 18 * 60, 18 * 60 + 6);
+		}
+
+		[Theory]
+		[InlineData(1, 6, 30, 7, 10, 32.4f)]   // the morning from 6:30: at 7:10, 40 of its 330 minutes in
+		[InlineData(0, 1, 0, 0, 30, 20f)]      // the night from 1:00: at 0:30 its fog waits at its start
+		public void TheFogPeriodIsFoundByTheTimeInMinutes(int period, int startHour, int startMinute, int hour, int minute, float fogStart)
+		{
+			StartFreeRide();
+			List<TimeManager.TimePeriod> timeLine = TimeManager.instance.TimeLine;
+			timeLine[period].TimeStart = new Vector2(startHour, startMinute);
+			if (period > 0) timeLine[period - 1].TimeEnd = timeLine[period].TimeStart;
+			GameData.instance.UpdateTime(hour, minute);
+			TimeManager.instance.InitSun();
+			Assert.Equal(fogStart, RenderSettings.fogStartDistance, 1);
+			TickOneSecond();
 		}
 
 		[Theory]
