@@ -91,12 +91,13 @@ public class TimeManager : MonoBehaviour {
 		toAngle = angle;
 
 		SetIntensity();
-		TimePeriod tp = null;
+		// A time before the first period's start takes the first period, whose fog holds its start
+		// values until the period begins.
+		TimePeriod tp = TimeLine.Count > 0 ? TimeLine[0] : null;
 		for ( int i = 0; i < TimeLine.Count; i++ ) {
 			TimePeriod curPeriod = TimeLine[i];		
-			// Both hour and minute must pass the period start, so 7:10 does not match a start of
-			// 6:30.
-			if ( GameData.instance.Hour >= curPeriod.TimeStart.x && GameData.instance.Minute >= curPeriod.TimeStart.y ) {
+			// The time in minutes must pass the period start, so 7:10 matches a start of 6:30.
+			if ( GameData.instance.Hour * 60 + GameData.instance.Minute >= curPeriod.TimeStart.x * 60 + curPeriod.TimeStart.y ) {
 				tp = curPeriod;
 			} 
 		}
