@@ -51,9 +51,16 @@ public class SpawnManager : MonoBehaviour {
 		return carToSpawn;
 	}
 
+	/// <summary>
+	/// A pooled car is put back in its pool (hidden); any other car is destroyed.
+	/// </summary>
 	public void DespawnNPC( GameObject carToDelete ) {
 		if ( carToDelete != null ) {
-			Destroy( carToDelete );
+			if ( NPCs.Exists( car => car.Pool.Contains( carToDelete ) ) ) {
+				carToDelete.SetActive( false );
+			} else {
+				Destroy( carToDelete );
+			}
 		}
 	}
 	#endregion Methods

@@ -213,6 +213,48 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ACarAtAClosedRoadWaitsThereAndDespawnsOnceTheBusIsFar()
+		{
+			StartFreeRide();
+			Run("goto Block_1_0");
+			Run("wait 5");
+			NPC car = UnityEngine.Object.FindObjectsOfType<NPC>().First();
+			Close("Block_1_0-Block_2_0");
+			Node end = Block("Block_1_0").myNodeNetwork.Nodes.First(n => n.name == "EndE");
+			car.SetNode(Block("Block_1_0").myNodeNetwork.Nodes.First(n => n.name == "OutFarE"), 0);
+			Run("wait 10");
+			AssertNear(end.transform.position, car.transform.position);
+			Run("goto Block_0_2");
+			Run("wait 1");
+			Assert.True(car == null);
+		}
+
+		[Fact]
+		public void PooledTrafficCarsAreHiddenWhenTheyDespawnAndDriveAgain()
+		{
+			StartFreeRide();
+			Vector3 start = Bus.transform.position;
+			Quaternion heading = Bus.transform.rotation;
+			// The pools filled as in the inspector: one hidden car of each model.
+			List<GameObject> pooled = SpawnManager.instance.NPCs.Select(model =>
+			{
+				GameObject car = (GameObject)UnityEngine.Object.Instantiate(model.Car, Vector3.zero, Quaternion.identity);
+				car.SetActive(false);
+				model.Pool.Add(car);
+				return car;
+			}).ToList();
+			Run("wait 20");
+			Assert.Contains(pooled, c => c.activeSelf);
+			Run("goto Block_5_1");
+			Run("wait 10");   // the cars left behind despawn: the pooled ones are hidden, not destroyed
+			Assert.All(pooled, c => Assert.True(c != null && !c.activeSelf));
+			Bus.transform.position = start;
+			Bus.transform.rotation = heading;
+			Run("wait 20");
+			Assert.Contains(pooled, c => c.activeSelf);
+		}
+
+		[Fact]
 		public void StreetLightsAreOffByDayWhenTheBlockIsSet()
 		{
 			StartFreeRide(("CurrentTime", 12 * 60));
