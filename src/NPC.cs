@@ -329,6 +329,9 @@ public class NPC : MonoBehaviour
             }
 			if(toPoint == null)
 			{
+				// No road goes on: the car waits at the node, which keeps it checked here each
+				// frame, so it despawns once the player is far away.
+				toPoint = fasafe;
 				return;
 			}
         }

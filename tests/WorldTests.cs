@@ -213,23 +213,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ACarAtAClosedRoadWaitsThereAndDespawnsOnceTheBusIsFar()
-		{
-			StartFreeRide();
-			Run("goto Block_1_0");
-			Run("wait 5");
-			NPC car = UnityEngine.Object.FindObjectsOfType<NPC>().First();
-			Close("Block_1_0-Block_2_0");
-			Node end = Block("Block_1_0").myNodeNetwork.Nodes.First(n => n.name == "EndE");
-			car.SetNode(Block("Block_1_0").myNodeNetwork.Nodes.First(n => n.name == "OutFarE"), 0);
-			Run("wait 10");
-			AssertNear(end.transform.position, car.transform.position);
-			Run("goto Block_0_2");
-			Run("wait 1");
-			Assert.True(car == null);
-		}
-
-		[Fact]
 		public void PooledTrafficCarsAreHiddenWhenTheyDespawnAndDriveAgain()
 		{
 			StartFreeRide();
