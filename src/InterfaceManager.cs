@@ -322,9 +322,7 @@ public class InterfaceManager : MonoBehaviour
 
     public void MaxBrakeInputChanged()
     {
-        // Both the value and maxValue setters read GetBrake, so the maximum is whatever the
-        // current brake value is when this runs.
-        BrakeLimit.maxValue = GameData.instance.GetBrake();
+        BrakeLimit.maxValue = GameData.instance.MaxBrake;
     }
 
     public void HealthChanged()

@@ -164,8 +164,6 @@ public class Player : MonoBehaviour {
         data.BusHealth = maxHealth;
         data.UpdateHealth(maxHealth);
         data.UpdateMaxHealth(maxHealth);
-        // The meter's maximum is read from the brake value, so it is raised before and cleared after.
-        data.UpdateBrakeSlider(brakeMeterMax);
         data.UpdateMaxBrakeSlider(brakeMeterMax);
         data.UpdateBrakeSlider(0f);
         data.UpdateSpeed(0f);

@@ -212,6 +212,7 @@ namespace Tests
 			Run(string.Format(CultureInfo.InvariantCulture, "hold 0 {0} 0 {1}", brake, seconds));
 			Assert.True(GameData.instance.Speed > 5f);
 			Assert.Equal(before + change, Passengers.GlobalPassengerHappiness, 0);
+			Assert.Equal(Math.Min(seconds, 4f), InterfaceManager.instance.BrakeLimit.value, 1);   // the meter shows the braking time up to 4 s
 		}
 
 		[Theory]
