@@ -23,6 +23,9 @@ public class FuelShop : MonoBehaviour {
 
     public RectTransform VideoRewardButton;
 
+    // The video button's pulse, stored so that closing the shop can stop it.
+    private Tween sizeTween, opacityTween;
+
     bool emergency;
 
 
@@ -52,8 +55,8 @@ public class FuelShop : MonoBehaviour {
         MissingFuel.text = "Current Fuel = <color=red>" + Mathf.RoundToInt(GameData.instance.Fuel * 2) + "</color> / " + GameData.instance.MaxFuel * 2; ;
 
 
-        VideoRewardButton.DOSizeDelta(new Vector2(VideoRewardButton.sizeDelta.x * 1.2f, VideoRewardButton.sizeDelta.y * 1.5f), 1.5f).SetLoops(-1);
-        VideoRewardButton.GetComponent<Image>().DOFade(0f, 1.5f).SetLoops(-1);
+        sizeTween = VideoRewardButton.DOSizeDelta(new Vector2(VideoRewardButton.sizeDelta.x * 1.2f, VideoRewardButton.sizeDelta.y * 1.5f), 1.5f).SetLoops(-1);
+        opacityTween = VideoRewardButton.GetComponent<Image>().DOFade(0f, 1.5f).SetLoops(-1);
 
         emergency = isEmergency;
 
@@ -63,6 +66,12 @@ public class FuelShop : MonoBehaviour {
 
     public void CloseFuelShop()
     {
+        // The pulse goes back to the button's own size and colour and stops, so the next opening
+        // grows it from that size again.
+        sizeTween.Rewind();
+        opacityTween.Rewind();
+        sizeTween.Kill();
+        opacityTween.Kill();
         FadeManager.instance.DoFade(gameObject.GetComponent<CanvasGroup>(), null);
     }
 

@@ -150,6 +150,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheFuelShopsVideoButtonPulsesFromItsOwnSizeAtEveryOpening()
+		{
+			StartMission();
+			RectTransform button = MenuManager.instance.fuelShop.VideoRewardButton;
+			Vector2 size = button.sizeDelta;
+			for (int i = 0; i < 3; i++)
+			{
+				Run("goto GasStation_North_Pump");
+				Run("wait 1");
+				Assert.InRange(button.sizeDelta.x, size.x, size.x * 1.2f);
+				Run("click FuelShop/CloseButton");
+				Run("wait 1");
+				Assert.Equal(size, button.sizeDelta);
+				Assert.Equal(1f, button.GetComponent<Image>().color.a);
+				Run("goto Block_1_0");   // away from the pump
+				Run("wait 0.5");
+			}
+		}
+
+		[Fact]
 		public void J10_ACollisionCostsHealthByTheSquareOfTheImpactSpeed()
 		{
 			StartMission(("SoftCurrency", 1000));

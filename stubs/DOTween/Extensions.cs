@@ -183,10 +183,18 @@ namespace DG.Tweening
             t.KillTween(complete);
         }
 
+        /// <summary>Sends the tween back to its start, so its target has the start values again, and pauses it.</summary>
+        public static void Rewind(this Tween t, bool includeDelay = true)
+        {
+            if (t == null || !t.active) return;
+            if (t.started) t.GotoTime(includeDelay ? 0f : t.delay, false);
+            t.paused = true;
+        }
+
         /// <summary>True while the tween is alive and not finished (its delay counts as playing).</summary>
         public static bool IsPlaying(this Tween t)
         {
-            return t != null && t.active && !t.complete && !t.TargetGone;
+            return t != null && t.active && !t.complete && !t.paused && !t.TargetGone;
         }
 
         /// <summary>Length of one pass, or of all passes with `includeLoops` (infinite when looping forever).</summary>

@@ -20,7 +20,7 @@ namespace DG.Tweening
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
         internal Ease ease = Ease.OutQuad;
-        internal bool isRelative, started, active = true, complete;
+        internal bool isRelative, started, active = true, complete, paused;
         internal Sequence parent;
         internal UnityEngine.Object target;
         internal TweenCallback onComplete, onStepComplete;
@@ -41,6 +41,7 @@ namespace DG.Tweening
         {
             if (!active) return false;
             if (TargetGone) { active = false; return false; }
+            if (paused) return true;
             if (!started && elapsed + dt < delay) { elapsed += dt; return true; }
             return GotoTime(elapsed + dt, true);
         }
