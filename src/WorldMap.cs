@@ -123,8 +123,8 @@ public class WorldMap : MonoBehaviour {
             curTile.rectTransform.localPosition = BlockPos * tileSize;
             int bonus;
             // Blocks turned to 90 or 270 degrees get their sprite flipped by an extra -180; blocks
-            // at 0 or 180 are left as they are.
-            if (Mathf.Abs(Mathf.RoundToInt(block.transform.eulerAngles.y)) != 0 && Mathf.Abs(Mathf.RoundToInt(block.transform.eulerAngles.y)) != 180)
+            // at 0, 180 or 360 (a yaw just under 360) are left as they are.
+            if (Mathf.RoundToInt(block.transform.eulerAngles.y) % 180 != 0)
             {
                 bonus = -180;
             }
@@ -182,6 +182,7 @@ public class WorldMap : MonoBehaviour {
             Prefab.SetActive(true);
         }
         Location.gameObject.SetActive(false);
+        GasStation.gameObject.SetActive(false);
     }
 	/// <summary>
 	/// Returns the first block whose position is exactly the origin, or null if there is none. The

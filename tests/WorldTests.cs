@@ -55,6 +55,7 @@ namespace Tests
 			Run("wait 1");
 			WorldMap world = UnityEngine.Object.FindObjectOfType<WorldMap>();
 			Assert.Equal(WorldManager.instance.AllBlocks.Count(b => b.name.StartsWith("Block_")), world.Tiles.Count);
+			Assert.True(world.GasStationIcons.All(i => i.gameObject.activeSelf) && !world.GasStation.gameObject.activeSelf);   // the icons, not their template
 			Assert.True(world.MissionPickup.gameObject.activeSelf);
 			AssertNear(Flat(stop.transform.position, 20f / 200f), world.MissionPickup.rectTransform.localPosition);
 			AssertNear(Flat(Bus.transform.position, 20f / 200f), world.Player.localPosition);
