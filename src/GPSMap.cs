@@ -95,8 +95,9 @@ public class GPSMap : MonoBehaviour {
 			// The border icon is placed only outside free ride, so that is the only mode that asks
 			// for a current bus stop here.
 			Vector3 diffCargo = GameData.instance.curPlayer.transform.position - MissionManager.instance.GetCurrentBusStop ().transform.position;
-			// borderRadius is measured in UI pixels but is compared here against a world distance.
-			if (diffCargo.magnitude > borderRadius && !GameData.instance.IsTutorial) {
+			// borderRadius is measured in UI pixels, so it is turned into the world distance the map
+			// shows at its rim (radiusWorld units to radiusMap pixels) before the comparison.
+			if (diffCargo.magnitude > borderRadius / radiusMap * radiusWorld && !GameData.instance.IsTutorial) {
 				BorderCargoPickupIcon.gameObject.SetActive (true);
 				diffCargo.Normalize ();
 				// The icon sits on the map's rim in the target's direction, at exactly
@@ -147,6 +148,7 @@ public class GPSMap : MonoBehaviour {
 				if(curBlock.RoadBlockConnections [i] == null)
 				{
 					Debug.LogWarning("FixMe: roadBlock null error");
+					NeighbourMaps [i].gameObject.SetActive (false);
 					continue;
 				}
 				// move each neighbouring map to the right position on the parent map
