@@ -11,6 +11,7 @@ public class ShowSpeedLimit : MonoBehaviour
     Image speedLimitSignIcon;
     public GameObject speedLimitGO;
     Text speedLimitText;
+    Tween iconFade, textFade;
 
     void Start()
     {
@@ -34,14 +35,17 @@ public class ShowSpeedLimit : MonoBehaviour
         EnableSpeedLimitText();
 
         speedLimitText.text = GameData.instance.curBlock.SpeedLimit.ToString();
+        // The fades of an earlier sign stop, so their end cannot hide this one early.
+        iconFade.Kill();
+        textFade.Kill();
         // Adding 1 to alpha makes the sign fully opaque again before the fade, even if an earlier
         // fade was cut short. Color components clamp on display.
         speedLimitSignIcon.color += new Color(0, 0, 0, 1);
-        speedLimitSignIcon.DOFade(0, 6.2f).SetEase(Ease.InSine);
+        iconFade = speedLimitSignIcon.DOFade(0, 6.2f).SetEase(Ease.InSine);
         speedLimitText.color += new Color(0, 0, 0, 1);
         // The text object is hidden only after the text fade ends; the icon simply stays at alpha
         // 0.
-        speedLimitText.DOFade(0, 6.2f).SetEase(Ease.InSine).OnComplete(DisableSpeedLimitText);
+        textFade = speedLimitText.DOFade(0, 6.2f).SetEase(Ease.InSine).OnComplete(DisableSpeedLimitText);
     }
 
     void EnableSpeedLimitText()
