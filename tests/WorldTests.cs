@@ -55,6 +55,7 @@ namespace Tests
 			Run("wait 1");
 			WorldMap world = UnityEngine.Object.FindObjectOfType<WorldMap>();
 			Assert.Equal(WorldManager.instance.AllBlocks.Count(b => b.name.StartsWith("Block_")), world.Tiles.Count);
+			Assert.True(world.GasStationIcons.All(i => i.gameObject.activeSelf) && !world.GasStation.gameObject.activeSelf);   // the icons, not their template
 			Assert.True(world.MissionPickup.gameObject.activeSelf);
 			AssertNear(Flat(stop.transform.position, 20f / 200f), world.MissionPickup.rectTransform.localPosition);
 			AssertNear(Flat(Bus.transform.position, 20f / 200f), world.Player.localPosition);
@@ -129,6 +130,47 @@ namespace Tests
 			AssertNear(Flat(Block("Block_1_0").Pivot.position - gas.myGasStations[0].transform.position, 256f / 200f), map.GasStationIcon.localPosition);
 		}
 
+		/// <summary>Closes the road between two blocks both ways ("Block_0_1-Block_1_1").</summary>
+		static void Close(string road)
+		{
+			string[] ends = road.Split('-');
+			Block(ends[0]).RoadBlockConnections.Remove(Block(ends[1]));
+			Block(ends[1]).RoadBlockConnections.Remove(Block(ends[0]));
+		}
+
+		[Theory]
+		[InlineData("Block_0_0", "Block_1_1", 3, "Block_0_1-Block_1_1")]                         // of the tied first steps, the one north must not turn back
+		[InlineData("Block_2_2", "Block_2_0", 5, "Block_1_0-Block_1_1 Block_2_1-Block_2_2")]     // round the closed roads one column west and back
+		[InlineData("Block_0_2", "Block_0_0", 1, "Block_0_0-Block_0_1 Block_0_1-Block_1_1")]     // straight into a dead end: the search ends there
+		public void RouteFindingGoesRoundClosedRoadsAndEndsAtADeadEnd(string from, string to, int blocks, string closed)
+		{
+			StartMission();
+			foreach (string road in closed.Split(' ')) Close(road);
+			GameData.instance.UpdateGPSBlocks(Block(from), Block(to));
+			Run("wait 2");
+			List<RoadBlock> route = GPS.instance.fastestRoute;
+			Assert.False(GPSMap.instance.CalculatingGPS.activeSelf);
+			Assert.Equal(blocks, route.Count);
+			Assert.Equal(from, route[0].name);
+			AssertConnected(route);
+		}
+
+		[Fact]
+		public void ABlockChangeWhileTheRouteIsWorkedOutRoutesFromTheNewBlockAlone()
+		{
+			StartMission();
+			Run("goto Block_2_1");
+			Run("wait 2");
+			GameData.instance.UpdateGPSBlocks(Block("Block_2_1"), Block("Block_5_1"));
+			Run("goto Block_0_1");
+			Run("call WorldManager.SetWorld");   // the block check finds the bus two blocks west
+			Run("wait 2");
+			List<RoadBlock> route = GPS.instance.fastestRoute;
+			Assert.Equal("Block_0_1", route[0].name);
+			Assert.Equal("Block_5_1", route.Last().name);
+			AssertConnected(route);
+		}
+
 		[Fact]
 		public void J14_BlocksNearTheBusAreActiveAndTrafficDrivesBrakesAndDespawns()
 		{
@@ -164,6 +206,36 @@ namespace Tests
 			Assert.False(Find("Block_0_1").activeSelf);
 			Assert.True(Find("Block_0_0").activeSelf && Find("Block_3_1").activeSelf);
 			Assert.True(car == null);
+
+			// Off the map, over 200 units past the road's end, the bus keeps its block.
+			Bus.transform.position += Vector3.right * 300f;
+			Assert.DoesNotContain("Exception", Run("wait 1"));
+			Assert.Equal("Block_5_1", GameData.instance.curBlock.name);
+		}
+
+		[Fact]
+		public void PooledTrafficCarsAreHiddenWhenTheyDespawnAndDriveAgain()
+		{
+			StartFreeRide();
+			Vector3 start = Bus.transform.position;
+			Quaternion heading = Bus.transform.rotation;
+			// The pools filled as in the inspector: one hidden car of each model.
+			List<GameObject> pooled = SpawnManager.instance.NPCs.Select(model =>
+			{
+				GameObject car = (GameObject)UnityEngine.Object.Instantiate(model.Car, Vector3.zero, Quaternion.identity);
+				car.SetActive(false);
+				model.Pool.Add(car);
+				return car;
+			}).ToList();
+			Run("wait 20");
+			Assert.Contains(pooled, c => c.activeSelf);
+			Run("goto Block_5_1");
+			Run("wait 10");   // the cars left behind despawn: the pooled ones are hidden, not destroyed
+			Assert.All(pooled, c => Assert.True(c != null && !c.activeSelf));
+			Bus.transform.position = start;
+			Bus.transform.rotation = heading;
+			Run("wait 20");
+			Assert.Contains(pooled, c => c.activeSelf);
 		}
 
 		[Fact]
@@ -211,6 +283,21 @@ namespace Tests
 			Run("wait 1");
 			Assert.Equal(GameData.instance.Hour * 60 + GameData.instance.Minute, PlayerPrefs.GetInt("CurrentTime"));
 			Assert.InRange(PlayerPrefs.GetInt("CurrentTime"), 18 * 60, 18 * 60 + 6);
+		}
+
+		[Theory]
+		[InlineData(1, 6, 30, 7, 10, 32.4f)]   // the morning from 6:30: at 7:10, 40 of its 330 minutes in
+		[InlineData(0, 1, 0, 0, 30, 20f)]      // the night from 1:00: at 0:30 its fog waits at its start
+		public void TheFogPeriodIsFoundByTheTimeInMinutes(int period, int startHour, int startMinute, int hour, int minute, float fogStart)
+		{
+			StartFreeRide();
+			List<TimeManager.TimePeriod> timeLine = TimeManager.instance.TimeLine;
+			timeLine[period].TimeStart = new Vector2(startHour, startMinute);
+			if (period > 0) timeLine[period - 1].TimeEnd = timeLine[period].TimeStart;
+			GameData.instance.UpdateTime(hour, minute);
+			TimeManager.instance.InitSun();
+			Assert.Equal(fogStart, RenderSettings.fogStartDistance, 1);
+			TickOneSecond();
 		}
 
 		[Theory]
