@@ -71,7 +71,8 @@ public class EndScreen : MonoBehaviour {
             VideoRewardButton.SetActive(true);
             VideoRewardTween.gameObject.SetActive(true);
             // Looping size and fade tweens pulse the video button; they are stored so they can be
-            // killed once the bonus is taken or the screen closes.
+            // rewound to the button's own size and colour and killed once the bonus is taken or
+            // the screen closes.
             sizeTween = VideoRewardTween.DOSizeDelta(new Vector2(VideoRewardTween.sizeDelta.x * 1.2f, VideoRewardTween.sizeDelta.y * 1.5f), 1.5f).SetLoops(-1);
             opacityTween = VideoRewardTween.GetComponent<Image>().DOFade(0f, 1.5f).SetLoops(-1);
             GoldBonus.SetActive(false);
@@ -149,6 +150,8 @@ public class EndScreen : MonoBehaviour {
         Account.instance.Save();
         RewardAddition.text = "+" + MenuManager.instance.ConvertToMoney(GameData.instance.curMission.VideoReward);
         RewardAddition.gameObject.SetActive(true);
+        sizeTween.Rewind();
+        opacityTween.Rewind();
         sizeTween.Kill();
         opacityTween.Kill();
 
@@ -172,6 +175,8 @@ public class EndScreen : MonoBehaviour {
         Account.instance.Save();
         DamagePenalty.text = "0";
 
+        sizeTween.Rewind();
+        opacityTween.Rewind();
         sizeTween.Kill();
         opacityTween.Kill();
 
@@ -183,6 +188,8 @@ public class EndScreen : MonoBehaviour {
 
     public void CloseEndScreen()
     {
+        sizeTween.Rewind();
+        opacityTween.Rewind();
         sizeTween.Kill();
         opacityTween.Kill();
 
