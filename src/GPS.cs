@@ -297,14 +297,12 @@ public class GPS : MonoBehaviour {
         possibleRoutes.Add(newRoute);
         bool doBreak = false;
         bool forBreak = false;
-        Vector2 curIndex = GetIndex(curBlock);
-        Vector2 dif = curIndex - targetIndex;
         while (!doBreak)
         {
             for (int i = 0; i < possibleRoutes.Count; i++)
             {
                 forBreak = false;
-                dif = GetIndex(possibleRoutes[i].curBlock) - targetIndex;
+                Vector2 dif = GetIndex(possibleRoutes[i].curBlock) - targetIndex;
                 List<RoadBlock> closestBlocks = new List<RoadBlock>();
                 // 99 marks that no value has been set yet; real gains are at most a few grid
                 // steps.
