@@ -184,10 +184,10 @@ namespace DG.Tweening
         }
 
         /// <summary>Sends the tween back to its start, so its target has the start values again, and pauses it.</summary>
-        public static void Rewind(this Tween t, bool includeDelay = true)
+        public static void Rewind(this Tween t)
         {
             if (t == null || !t.active) return;
-            if (t.started) t.GotoTime(includeDelay ? 0f : t.delay, false);
+            if (t.started) t.GotoTime(0f, false);
             t.paused = true;
         }
 
