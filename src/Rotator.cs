@@ -12,24 +12,24 @@ public class Rotator : MonoBehaviour
     public Axis myAxis;
 
     /// <summary>
-    /// This field hides Behaviour.enabled, so the component itself is never switched off.
+    /// True while the prop is visible; the component itself is never switched off.
     /// </summary>
-    private bool enabled = true;
+    private bool isVisible = true;
 
     void OnBecameVisible()
     {
-        enabled = true;
+        isVisible = true;
     }
     void OnBecameInvisible()
     {
-        enabled = false;
+        isVisible = false;
     }
 
     public float speed = 5.0f;
         
     void FixedUpdate()
     {
-        if(!enabled) { return; }
+        if(!isVisible) { return; }
 
 		// Reading the Euler angles back each step flips them past ±90 degrees on X, so X turns the
 		// object about its own X axis instead.
