@@ -114,8 +114,7 @@ public class GateOpener : MonoBehaviour
         while (value < 4.666f)
         {
             value += Time.deltaTime * 1.5f;
-            float cosRot = Mathf.Sin(value);
-            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, (cosRot * 45 - 45) * direction);
+            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, (Mathf.Sin(value) * 45 - 45) * direction);
             yield return null;
         }
         
@@ -136,8 +135,7 @@ public class GateOpener : MonoBehaviour
         while (value > 1.666f)
         {
             value -= Time.deltaTime * 1.5f;
-            float cosRot = Mathf.Sin(value);
-            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, (cosRot * 45 - 45) * direction);
+            gate.eulerAngles = new Vector3(gate.eulerAngles.x, gate.eulerAngles.y, (Mathf.Sin(value) * 45 - 45) * direction);
             yield return null;
         }
         
