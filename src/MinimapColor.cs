@@ -8,8 +8,8 @@ public class MinimapColor : MonoBehaviour {
 
     public Renderer myRenderer;
 
-    Material origMat;
-    Material origMat2;
+    Material origRoadMat;
+    Material origGrassMat;
 
     Material mat;
 	
@@ -17,9 +17,9 @@ public class MinimapColor : MonoBehaviour {
     {
         // Renderer.material makes an instance copy, so these saved copies are the ones restored
         // later.
-        origMat = myRenderer.material;
+        origRoadMat = myRenderer.material;
 
-        origMat2 = myRenderer.materials[1];
+        origGrassMat = myRenderer.materials[1];
     }
 
     void OnWillRenderObject()
@@ -39,10 +39,10 @@ public class MinimapColor : MonoBehaviour {
         }
         else
         {
-            myRenderer.material = origMat;
+            myRenderer.material = origRoadMat;
 
             Material[] origMats = myRenderer.sharedMaterials;
-            origMats[1] = origMat2;
+            origMats[1] = origGrassMat;
             myRenderer.sharedMaterials = origMats;
 
         }
