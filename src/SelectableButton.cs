@@ -5,7 +5,7 @@ public class SelectableButton : UIBehaviour{
     Vector2 normSize;
     public Vector2 scalingFactor;
     RectTransform myRect;
-    float camDeltaSize;
+    float lastCamSize;
 
     void Start(){
         myRect = GetComponent<RectTransform>();
@@ -17,22 +17,22 @@ public class SelectableButton : UIBehaviour{
     /// stays at its original size (200 * 0.005 = 1).
     /// </summary>
     public void ScaleOnCamera(){
-        camDeltaSize = myCamera.orthographicSize;
+        lastCamSize = myCamera.orthographicSize;
         Debug.Log(myCamera.aspect);
-            float unsizeY = myCamera.orthographicSize*2;
+            float sizeY = myCamera.orthographicSize*2;
             // Both axes use the camera height, so the aspect ratio does not change the scale.
-            float unsizeX = myCamera.orthographicSize*2;
+            float sizeX = myCamera.orthographicSize*2;
 
-            unsizeY = normSize.y * (unsizeY*0.005f*scalingFactor.y);
-            unsizeX = normSize.x * (unsizeX*0.005f*scalingFactor.x);
-            myRect.sizeDelta = new Vector2(unsizeX,unsizeY);
+            sizeY = normSize.y * (sizeY*0.005f*scalingFactor.y);
+            sizeX = normSize.x * (sizeX*0.005f*scalingFactor.x);
+            myRect.sizeDelta = new Vector2(sizeX,sizeY);
     }
 
     /// <summary>
     /// Rescales only when the camera size has changed since the last scaling.
     /// </summary>
     public virtual void Update () {
-        if(myCamera.orthographicSize != camDeltaSize){
+        if(myCamera.orthographicSize != lastCamSize){
             ScaleOnCamera();
         }
     }
