@@ -6,7 +6,7 @@ public class TouchCameraOrbit : MonoBehaviour
     private float v = 0.0f;
     private Vector3 delta = Vector3.zero;
     private Vector3 lastPos = Vector3.zero;
-    private float lastHorizontal = -1f;	// sign of the last vertical movement
+    private float lastVerticalSign = -1f;	// sign of the last vertical movement
 
     private float newHorizontal;				// Horizontal speed
 
@@ -50,7 +50,7 @@ public class TouchCameraOrbit : MonoBehaviour
                     v = verticalSpeed * delta.y;						// edit vartical to multiplied by v;
 
                     transform.Rotate (-v, 0, 0, Space.World);		// rotate around x axis
-                    lastHorizontal = Mathf.Sign(delta.y);			// store sign of movement for next iteration
+                    lastVerticalSign = Mathf.Sign(delta.y);			// store sign of movement for next iteration
 		        }
             }
         }
