@@ -15,22 +15,22 @@ public class GasStation : MonoBehaviour {
     /// </summary>
     public void SetLocation()
     {
-        RoadBlock doxri = null;
+        RoadBlock nearest = null;
         RoadBlock[] cityBlocks = FindObjectsOfType(typeof(RoadBlock)) as RoadBlock[];
         foreach (RoadBlock b in cityBlocks)
         {
-            if (doxri)
+            if (nearest)
             {
-                if ((transform.position - b.Pivot.transform.position).sqrMagnitude < (transform.position - doxri.Pivot.transform.position).sqrMagnitude)
+                if ((transform.position - b.Pivot.transform.position).sqrMagnitude < (transform.position - nearest.Pivot.transform.position).sqrMagnitude)
                 {
-                    doxri = b;
+                    nearest = b;
                 }
             }
             else
             {
-                doxri = b;
+                nearest = b;
             }
         }
-        myBlock = doxri;
+        myBlock = nearest;
     }
 }
