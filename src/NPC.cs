@@ -282,15 +282,15 @@ public class NPC : MonoBehaviour
             return;
         }
 
-		Node fasafe = _startPoint == null ? toPoint : _startPoint;
+		Node startNode = _startPoint == null ? toPoint : _startPoint;
 
-		List<Node> connections = new List<Node>(fasafe.NodeConnections);
+		List<Node> connections = new List<Node>(startNode.NodeConnections);
 
 		// At the end of a block the car looks for a BeginNode under 5 units away (squared below 5)
 		// in a connected block. This relies on the node sitting two levels under the RoadBlock.
-		if(fasafe.NodeConnections.Count == 0)
+		if(startNode.NodeConnections.Count == 0)
         {
-			RoadBlock testBlock = fasafe.transform.parent.parent.GetComponent<RoadBlock>();
+			RoadBlock testBlock = startNode.transform.parent.parent.GetComponent<RoadBlock>();
 
             toPoint = null;
 
@@ -312,7 +312,7 @@ public class NPC : MonoBehaviour
 							continue;
                         }
 
-						if((fasafe.transform.position - node.transform.position).sqrMagnitude < 5f)
+						if((startNode.transform.position - node.transform.position).sqrMagnitude < 5f)
                         {
                             toPoint = node;
 							break;
@@ -331,7 +331,7 @@ public class NPC : MonoBehaviour
 			{
 				// No road goes on: the car waits at the node, which keeps it checked here each
 				// frame, so it despawns once the player is far away.
-				toPoint = fasafe;
+				toPoint = startNode;
 				return;
 			}
         }
@@ -341,7 +341,7 @@ public class NPC : MonoBehaviour
 			toPoint = connections[UnityEngine.Random.Range(0, connections.Count)];
 		}
                              
-		fromPoint = fasafe;
+		fromPoint = startNode;
 
 		if(toPoint == null) { return; }
 
