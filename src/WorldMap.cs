@@ -64,7 +64,6 @@ public class WorldMap : MonoBehaviour {
         Vector2 playerPos = new Vector2(GameData.instance.curPlayer.transform.position.x/200f, GameData.instance.curPlayer.transform.position.z / 200f);
         Player.localPosition = playerPos * tileSize;
         Player.localEulerAngles = new Vector3(0, 0, -GameData.instance.curPlayer.transform.eulerAngles.y);
-        RoadBlock block = GameData.instance.curBlock;
     }
 
     public void CloseWorldMap()
@@ -81,9 +80,9 @@ public class WorldMap : MonoBehaviour {
 		// it is hidden again after layout.
 		tileSize = 20;
 		Tile.gameObject.SetActive(true);
-        foreach (Image tilez in Tiles)
+        foreach (Image tile in Tiles)
         {
-            DestroyImmediate(tilez.gameObject);
+            DestroyImmediate(tile.gameObject);
         }
         Tiles.Clear();
         allBlocks.Clear();
@@ -97,11 +96,11 @@ public class WorldMap : MonoBehaviour {
         // allBlocks[i] below.
         while (Tiles.Count != allBlocks.Count)
         {
-            var gameOBject = Instantiate(Tile.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
-            gameOBject.transform.parent = Tile.transform.parent;
-            gameOBject.transform.localScale = Tile.transform.localScale;
-            gameOBject.GetComponent<RectTransform>().sizeDelta = Tile.rectTransform.sizeDelta;
-            Tiles.Add(gameOBject.GetComponent<Image>());
+            var tileObject = Instantiate(Tile.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+            tileObject.transform.parent = Tile.transform.parent;
+            tileObject.transform.localScale = Tile.transform.localScale;
+            tileObject.GetComponent<RectTransform>().sizeDelta = Tile.rectTransform.sizeDelta;
+            Tiles.Add(tileObject.GetComponent<Image>());
         }
 
 		// Without a block at the world origin, generation stops after the tiles are created but
@@ -157,10 +156,10 @@ public class WorldMap : MonoBehaviour {
         Location[] Locations = FindObjectsOfType(typeof(Location)) as Location[];
         foreach (Location loc in Locations)
         {
-            GameObject Prefab = Instantiate(Location.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
-            Prefab.transform.parent = Location.transform.parent;
-            Prefab.transform.localScale = Location.transform.localScale;
-            Image Icon = Prefab.GetComponent<Image>();
+            GameObject iconObject = Instantiate(Location.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+            iconObject.transform.parent = Location.transform.parent;
+            iconObject.transform.localScale = Location.transform.localScale;
+            Image Icon = iconObject.GetComponent<Image>();
             LocationIcons.Add(Icon);
 
             Vector2 Pos = new Vector2(loc.transform.position.x/(200f), loc.transform.position.z / (200f));
@@ -169,17 +168,17 @@ public class WorldMap : MonoBehaviour {
         GasStation[] GasStations = FindObjectsOfType(typeof(GasStation)) as GasStation[];
         foreach (GasStation loc in GasStations)
         {
-            GameObject Prefab = Instantiate(GasStation.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject iconObject = Instantiate(GasStation.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
             // Gas station icons share the Location icons' parent and scale, so both kinds of icon
             // sit in the same layer.
-            Prefab.transform.parent = Location.transform.parent;
-            Prefab.transform.localScale = Location.transform.localScale;
-            Image Icon = Prefab.GetComponent<Image>();
+            iconObject.transform.parent = Location.transform.parent;
+            iconObject.transform.localScale = Location.transform.localScale;
+            Image Icon = iconObject.GetComponent<Image>();
             GasStationIcons.Add(Icon);
 
             Vector2 Pos = new Vector2(loc.transform.position.x / (200f), loc.transform.position.z / (200f));
             Icon.rectTransform.localPosition = Pos * tileSize;
-            Prefab.SetActive(true);
+            iconObject.SetActive(true);
         }
         Location.gameObject.SetActive(false);
         GasStation.gameObject.SetActive(false);
