@@ -27,8 +27,7 @@ public class SpawnManager : MonoBehaviour {
 	}
 
 	public GameObject SpawnTrailer() {
-		var t = Instantiate( GameData.instance.curMission.curTrailer, Vector3.zero, Quaternion.identity ) as GameObject;
-		return t;
+		return Instantiate( GameData.instance.curMission.curTrailer, Vector3.zero, Quaternion.identity ) as GameObject;
 	}
 
 	public GameObject SpawnNPC() {
