@@ -342,8 +342,7 @@ public class InterfaceManager : MonoBehaviour
     public void GearChanged()
     {
         // Gear 0 shows R, 1 shows N, and higher numbers show as they are.
-        string _gear = GameData.instance.Gear == 0 ? "R" : (GameData.instance.Gear == 1 ? "N" : "" + GameData.instance.Gear);
-        Gear.text = _gear;
+        Gear.text = GameData.instance.Gear == 0 ? "R" : (GameData.instance.Gear == 1 ? "N" : "" + GameData.instance.Gear);
     }
 
     public void Unhook()
