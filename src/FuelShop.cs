@@ -45,14 +45,14 @@ public class FuelShop : MonoBehaviour {
 
         // Fuel is shown doubled; 10 missing units give 20, a soft cost of 54, or 108 in an
         // emergency.
-        float Fuelz = (GameData.instance.MaxFuel - GameData.instance.Fuel) * 2;
-        softCost = Mathf.RoundToInt(Fuelz * 2.72f);
+        float shownMissingFuel = (GameData.instance.MaxFuel - GameData.instance.Fuel) * 2;
+        softCost = Mathf.RoundToInt(shownMissingFuel * 2.72f);
         softCost = softCost * (isEmergency ? 2 : 1);
         hardCost = (isEmergency ? 4 : 2);
 
         SoftPrice.text = MenuManager.instance.ConvertToMoney(softCost);
         HardPrice.text = MenuManager.instance.ConvertToMoney(hardCost);
-        MissingFuel.text = "Current Fuel = <color=red>" + Mathf.RoundToInt(GameData.instance.Fuel * 2) + "</color> / " + GameData.instance.MaxFuel * 2; ;
+        MissingFuel.text = "Current Fuel = <color=red>" + Mathf.RoundToInt(GameData.instance.Fuel * 2) + "</color> / " + GameData.instance.MaxFuel * 2;
 
 
         sizeTween = VideoRewardButton.DOSizeDelta(new Vector2(VideoRewardButton.sizeDelta.x * 1.2f, VideoRewardButton.sizeDelta.y * 1.5f), 1.5f).SetLoops(-1);
@@ -90,7 +90,7 @@ public class FuelShop : MonoBehaviour {
         // A paid refuel always passes false, unlike the video refill, which passes the emergency
         // flag.
         GameData.instance.curPlayer.Refuel(false);
-        MissingFuel.text = "Current Fuel = <color=red>" + Mathf.RoundToInt(GameData.instance.Fuel * 2) + "</color> / " + GameData.instance.MaxFuel * 2; ;
+        MissingFuel.text = "Current Fuel = <color=red>" + Mathf.RoundToInt(GameData.instance.Fuel * 2) + "</color> / " + GameData.instance.MaxFuel * 2;
 
 
 
@@ -109,7 +109,7 @@ public class FuelShop : MonoBehaviour {
     public void VideoComplete()
     {
         GameData.instance.curPlayer.Refuel(emergency);
-        MissingFuel.text = "Current Fuel = <color=red>" + Mathf.RoundToInt(GameData.instance.Fuel * 2) + "</color> / " + GameData.instance.MaxFuel * 2; ;
+        MissingFuel.text = "Current Fuel = <color=red>" + Mathf.RoundToInt(GameData.instance.Fuel * 2) + "</color> / " + GameData.instance.MaxFuel * 2;
 
         AnalyticsManager.instance.CreateEvent("Video Reward", "Refuel");
 
