@@ -39,7 +39,7 @@ public class TimeManager : MonoBehaviour {
 
 	TimePeriod curTimePeriod;
 
-	private int lastFrame = -1;
+	private int lastSecond = -1;
 
 	private float AnglePerHour = 15;
 	private float AnglePerMinute = 15 / 60f;
@@ -139,7 +139,7 @@ public class TimeManager : MonoBehaviour {
 	public void SetSun() {		
 		startTime = Time.time;
 		startAngle = Sun.eulerAngles.z;
-		toAngle = GameData.instance.Hour * 15 + AnglePerMinute * GameData.instance.Minute - 180;
+		toAngle = AnglePerHour * GameData.instance.Hour + AnglePerMinute * GameData.instance.Minute - 180;
 		
 		SetIntensity();
 	}	
@@ -156,27 +156,25 @@ public class TimeManager : MonoBehaviour {
 	void ProgressTime() {
 		DateTime now = DateTime.Now;
 		
-		if (lastFrame == -1) {
-			lastFrame = now.Second;
+		if (lastSecond == -1) {
+			lastSecond = now.Second;
 			return;
 		}
 		
-		if (lastFrame != now.Second) {
+		if (lastSecond != now.Second) {
 			// Seconds since the last tick, corrected across a minute wrap, e.g. 58 to 2 gives 4.
-			int sec = now.Second - lastFrame;
+			int sec = now.Second - lastSecond;
 			
 			if (sec < 0) {
 				sec = 60 - Mathf.Abs(sec);
 			}
 			
-			float gameMin = ((float)sec * minutePerRealSecond) + remainder;
+			float gameMin = (sec * minutePerRealSecond) + remainder;
 			int appliedMin = Mathf.FloorToInt(gameMin);
 			// The fractional minute carries into the next tick so slow ratios still advance.
 			remainder = gameMin - appliedMin;
 			
-			int m = GameData.instance.Minute;
-			
-			int total = m + appliedMin;
+			int total = GameData.instance.Minute + appliedMin;
 			
 			if (total > 59) {
 				int addHours = (total / 60);
@@ -193,7 +191,7 @@ public class TimeManager : MonoBehaviour {
 			SetSun();
 			SetFog();
 
-			lastFrame = now.Second;
+			lastSecond = now.Second;
 		}
 
 	}

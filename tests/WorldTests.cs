@@ -260,7 +260,7 @@ namespace Tests
 		static void TickOneSecond()
 		{
 			TimeManager tm = TimeManager.instance;
-			typeof(TimeManager).GetField("lastFrame", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tm, (DateTime.Now.Second + 59) % 60);
+			typeof(TimeManager).GetField("lastSecond", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tm, (DateTime.Now.Second + 59) % 60);
 			typeof(TimeManager).GetMethod("ProgressTime", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tm, null);
 		}
 
