@@ -229,7 +229,6 @@ public class WorldManager : MonoBehaviour
     /// </summary>
     public void SetNewBlock(RoadBlock newBlock)
     {
-        RoadBlock oldBlock = GameData.instance.curBlock;
         GameData.instance.UpdateCurBlock(newBlock);
 
         //Disable the old road blocks
@@ -275,7 +274,7 @@ public class WorldManager : MonoBehaviour
         curActiveRoadblocks = new List<RoadBlock>(roadBlocksToSet);
         // Street lights come on only when Hour is 5 or earlier, or 19 or later. Hour is read only
         // here, so the lights change only when the current block changes.
-        bool night = GameData.instance.Hour > 05 && GameData.instance.Hour < 19 ? true : false;
+        bool day = GameData.instance.Hour > 05 && GameData.instance.Hour < 19;
         foreach (RoadBlock rb in roadBlocksToSet)
         {
             rb.gameObject.SetActive(true);
@@ -294,14 +293,14 @@ public class WorldManager : MonoBehaviour
             {
                 if (g != null)
                 {
-                    g.SetActive(!night);
+                    g.SetActive(!day);
                 }
             }
             foreach (Destructible d in rb.DestructibleLights)
             {
                 if (d != null)
                 {
-                    d.SetLight(!night);
+                    d.SetLight(!day);
                 }
             }
         }
