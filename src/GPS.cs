@@ -224,7 +224,6 @@ public class GPS : MonoBehaviour {
         // drawing ends at the stop. The full line is kept in originalCurLine.
         if (GameData.instance.curBlock == GameData.instance.endBlock || GameData.instance.curBlock == GameData.instance.startBlock)
         {
-            RoadBlock curBlock = GameData.instance.curBlock == GameData.instance.endBlock ? GameData.instance.endBlock : GameData.instance.startBlock;
             Node closestNode = null;
             float dist = 0;
             Vector3 endPos = MissionManager.instance.GetCurrentBusStop().transform.position;
