@@ -338,7 +338,7 @@ public class BusPlayer : Player {
             return null;
         }
         // The integer Range overload excludes the maximum, so the index stays within the list.
-        int index = Mathf.RoundToInt(UnityEngine.Random.Range(0, list.Count));
+        int index = UnityEngine.Random.Range(0, list.Count);
         return list[index];
     }
 
@@ -427,11 +427,11 @@ public class BusPlayer : Player {
         if (passengerSeatsParent == null) {
             return;
         }
-        var child = passengerSeatsParent.childCount;
+        var childCount = passengerSeatsParent.childCount;
 
-        Array.Resize(ref passengerSeats, child);
+        Array.Resize(ref passengerSeats, childCount);
 
-        for (int i = 0; i < child; i++) {
+        for (int i = 0; i < childCount; i++) {
             Seat seat = new Seat();
             seat.transform = passengerSeatsParent.GetChild(i).transform;
             passengerSeats[i] = seat;
