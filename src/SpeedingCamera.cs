@@ -92,15 +92,15 @@ public class SpeedingCamera : MonoBehaviour
             {
                 if (other.gameObject.tag == "BusTrigger")
                 {
-                    Vector3 toRed = other.gameObject.GetComponentInParent<Rigidbody>().velocity;
-                    toRed.y = 0;
-                    Vector3 camToRed = transform.forward;
-                    camToRed.y = 0;
-                    toRed.Normalize();
+                    Vector3 busHeading = other.gameObject.GetComponentInParent<Rigidbody>().velocity;
+                    busHeading.y = 0;
+                    Vector3 cameraForward = transform.forward;
+                    cameraForward.y = 0;
+                    busHeading.Normalize();
                     // A positive dot means the bus is moving along the camera's forward axis.
                     // Passing the opposite way, or standing still (zero velocity normalises to
                     // zero), is never fined.
-                    float dot = Vector3.Dot(toRed, camToRed);
+                    float dot = Vector3.Dot(busHeading, cameraForward);
 
                     if (dot > 0)
                     {

@@ -17,12 +17,12 @@ public class TrafficLightTrigger : MonoBehaviour
         {
             // dot<0 means going towards red light from other side, 
             // this is not supposed to count
-            Vector3 toRed = other.gameObject.GetComponentInParent<Rigidbody>().velocity;
-            toRed.y = 0;
-            Vector3 camToRed = transform.forward;
-            camToRed.y = 0;
-            toRed.Normalize();
-            float dot = Vector3.Dot(toRed, camToRed);
+            Vector3 busHeading = other.gameObject.GetComponentInParent<Rigidbody>().velocity;
+            busHeading.y = 0;
+            Vector3 lightForward = transform.forward;
+            lightForward.y = 0;
+            busHeading.Normalize();
+            float dot = Vector3.Dot(busHeading, lightForward);
 
             if (dot > 0)
             {
