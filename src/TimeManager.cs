@@ -116,7 +116,7 @@ public class TimeManager : MonoBehaviour {
 		int timeStart = Mathf.RoundToInt( curTimePeriod.TimeStart.x * 60 + curTimePeriod.TimeStart.y );
 		int timeEnd = Mathf.RoundToInt( curTimePeriod.TimeEnd.x * 60 + curTimePeriod.TimeEnd.y );
 		int diff = timeEnd - timeStart;
-		int timeFromStart = Mathf.RoundToInt( h * 60 + m ) - timeStart;
+		int timeFromStart = h * 60 + m - timeStart;
 		// Fraction of the current period elapsed, e.g. 30 minutes into a 120-minute period gives
 		// 0.25.
 		float curLerp = timeFromStart * 1.0f / ( diff ) * 1.0f;
