@@ -50,10 +50,9 @@ public class AchievementManager : MonoBehaviour {
         }
         ach.curAmount += amount;
         // PlayTime arrives in minutes (MissionManager.EndMission), as its goals and card count.
-        int amount2 = ach.curAmount;
         // curStage must be below Goals.Count; Completed stops further calls once the last goal is
         // met. While a stage's reward is unclaimed the next stage waits: Claim re-evaluates it.
-        if (!ach.UnclaimedReward && ach.Goals[ach.curStage] <= amount2) {
+        if (!ach.UnclaimedReward && ach.Goals[ach.curStage] <= ach.curAmount) {
             ach.UnclaimedReward = true;
             ach.UnclaimedStage = ach.curStage;
             ach.curStage++;
