@@ -97,8 +97,8 @@ public class AchievementCard : MonoBehaviour {
 
 
             // The slider uses raw goal and amount values, so no percentage conversion is needed.
-            GoalSlider.maxValue = (float)myAchievement.Goals[myAchievement.curStage];
-            GoalSlider.value = (float)myAchievement.curAmount;
+            GoalSlider.maxValue = myAchievement.Goals[myAchievement.curStage];
+            GoalSlider.value = myAchievement.curAmount;
 
             Amount.text = MenuManager.instance.ConvertToMoney(myAchievement.curAmount) + "/" + MenuManager.instance.ConvertToMoney(myAchievement.Goals[myAchievement.curStage]);
             Reward.text = MenuManager.instance.ConvertToMoney(myAchievement.Rewards[myAchievement.curStage]);
