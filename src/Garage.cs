@@ -104,8 +104,8 @@ public class Garage : MonoBehaviour {
 	/// opens.
 	/// </summary>
 	void ClearVehicles () {
-		foreach (GameObject apple in PreviewInstances) {
-			Destroy (apple);
+		foreach (GameObject preview in PreviewInstances) {
+			Destroy (preview);
 		}
 		VehiclesAreSetup = false;
 	}
@@ -371,8 +371,8 @@ public class Garage : MonoBehaviour {
 		}
 
 		//Select preview instance
-		foreach (GameObject apple in PreviewInstances) {
-			apple.SetActive (false);
+		foreach (GameObject preview in PreviewInstances) {
+			preview.SetActive (false);
 		}
 		CurrentPreviewModel = PreviewInstances [curTruck];
 		CurrentPreviewModel.SetActive (true);
