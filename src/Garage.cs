@@ -383,8 +383,8 @@ public class Garage : MonoBehaviour {
 		} 
 	}
 
-	public void SetTruckTo (int NewCurrtruck) {
-		curTruck = NewCurrtruck;
+	public void SetTruckTo (int truckIndex) {
+		curTruck = truckIndex;
 		SelectTruck ();
 	}
 
