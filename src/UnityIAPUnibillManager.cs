@@ -51,14 +51,14 @@ public class UnityIAPUnibillManager : UnibillManager
         {
             for (int i = 0; i < packs.Length; i++)
             {
-                UnibillPack curPack = packs[i];
+                UnibillPack pack = packs[i];
                 string productId = transaction.ProductIdentifier;
-                if (curPack == null)
+                if (pack == null)
                     continue;
-                string curProductId = curPack.ID;
+                string curProductId = pack.ID;
                 if (!string.IsNullOrEmpty(productId) && !string.IsNullOrEmpty(curProductId) && productId.Equals(curProductId))
                 {
-                    curPack.CompletePurchase();
+                    pack.CompletePurchase();
                     break;
                 }
             }
