@@ -14,16 +14,16 @@ public class StateMachine<T> where T : struct, System.IConvertible
 
    private bool isInitialized;
 
-   public StateMachine(object className)
+   public StateMachine(object owner)
    {
       if (!typeof(T).IsEnum)
       {
          throw new System.ArgumentException("T must be an enumerated type");
       }
 
-      stateClass = className;
+      stateClass = owner;
       // Methods are looked up only once, here, so the Begin_, Update_ and End_ methods must
-      // already exist on className's runtime type.
+      // already exist on owner's runtime type.
       CreateDelegate();
    }
 
