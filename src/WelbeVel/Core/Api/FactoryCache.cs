@@ -53,8 +53,8 @@ namespace WelbeVel.Core.Api {
 				return;
 			}
 
-			var assemblies = AppDomain.CurrentDomain.GetAssemblies().Where(x => x.FullName.StartsWith(Assembly)).SelectMany(x => x.GetTypes());
-			foreach (var t in assemblies) {
+			var assemblyTypes = AppDomain.CurrentDomain.GetAssemblies().Where(x => x.FullName.StartsWith(Assembly)).SelectMany(x => x.GetTypes());
+			foreach (var t in assemblyTypes) {
 				var key = t.Name.ToLower();
 				// Where two types share a short name, the first one seen is kept and the rest
 				// dropped.
