@@ -67,8 +67,7 @@ namespace WelbeVel.Core.Api {
 				count--;
 			}
 
-			var amount = count;
-			var services = new T[amount];
+			var services = new T[count];
 			var index = 0;
 			var nullIdentifier = GetNullIdentifier();
 
