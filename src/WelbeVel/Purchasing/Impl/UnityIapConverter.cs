@@ -15,24 +15,22 @@ namespace WelbeVel.Purchasing.Impl
 
         public override object Convert(PurchaseProduct objectToConvert)
         {
-            var productId = objectToConvert.ProductId;
-            return this.storeController.products.WithID(productId);
+            return this.storeController.products.WithID(objectToConvert.ProductId);
         }
 
         public override PurchaseProduct Convert(object objectToConvert)
         {
-            var productConversion = objectToConvert as Product;
-            var productDefinition = productConversion.definition;
-            var productMetadata = productConversion.metadata;
-            var productReceipt = productConversion.receipt;
-            var productTransactionId = productConversion.transactionID;
+            var product = objectToConvert as Product;
+            var productDefinition = product.definition;
+            var productMetadata = product.metadata;
+            var productReceipt = product.receipt;
+            var productTransactionId = product.transactionID;
 
             var obj = new PurchaseProduct();
             obj.SetProductId(productDefinition.id);
             obj.SetProductType((PurchaseProductType)System.Enum.Parse(typeof(PurchaseProductType), productDefinition.type.ToString()));
             obj.SetCurrencyCode(productMetadata.isoCurrencyCode);
-            var currencySymbol = string.Empty;
-            obj.SetCurrencySymbol(currencySymbol);
+            obj.SetCurrencySymbol(string.Empty);
             obj.SetLocalizedTitle(productMetadata.localizedTitle);
             obj.SetLocalizedDescription(productMetadata.localizedDescription);
             obj.SetLocalizedPrice((float)productMetadata.localizedPrice);
