@@ -45,8 +45,7 @@ namespace WelbeVel.Purchasing.Impl
 
         public void OnInitializeFailed(InitializationFailureReason error)
         {
-            var reason = error.ToString();
-            this.OnInitializedFailedEvent?.Invoke(reason);
+            this.OnInitializedFailedEvent?.Invoke(error.ToString());
         }
 
         public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
@@ -58,9 +57,9 @@ namespace WelbeVel.Purchasing.Impl
             }
 
             string productIdentifier = product.definition.id;
-            string transaction = product.transactionID;
+            string transactionId = product.transactionID;
             string receipt = product.receipt;
-            var purchasedTransaction = new Transaction(productIdentifier, transaction, receipt);
+            var purchasedTransaction = new Transaction(productIdentifier, transactionId, receipt);
             this.OnPurchaseCompletedEvent?.Invoke(purchasedTransaction);
             return PurchaseProcessingResult.Complete;
         }
@@ -75,8 +74,7 @@ namespace WelbeVel.Purchasing.Impl
             
             string productId = product.definition.id;
             var reasonString = reason.ToString();
-            string message = reasonString;
-            this.OnPurchaseFailedEvent?.Invoke(productId, reasonString, message);
+            this.OnPurchaseFailedEvent?.Invoke(productId, reasonString, reasonString);
         }
 
         public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
