@@ -42,7 +42,7 @@ namespace WelbeVel.LoadingScreen
             ad = (IShowAd)GetComponent(typeof(IShowAd));
         }
 
-        private float FakeLoad;
+        private float fakeProgress;
         private bool isFakeLoading;
         // LoadFake's callback, run by ShowAdInvoked when there is no ad to call it.
         private Action fakeLoadCallBack;
@@ -186,8 +186,8 @@ namespace WelbeVel.LoadingScreen
             {
                 // Fake progress gains 0 to 20 per frame, so it reaches 100 after at least five
                 // frames.
-                FakeLoad += UnityEngine.Random.value * 20f;
-                if (FakeLoad >= 100f)
+                fakeProgress += UnityEngine.Random.value * 20f;
+                if (fakeProgress >= 100f)
                 {
                     Debug.Log("Show black overlay!"); 
                     isFakeLoading = false;
@@ -248,7 +248,7 @@ namespace WelbeVel.LoadingScreen
         /// </summary>
         public void LoadFake(Action cb, bool forceAd = false)
         {
-            FakeLoad = 0;
+            fakeProgress = 0;
             fakeLoadCallBack = cb;
 
             if (ad != null)
