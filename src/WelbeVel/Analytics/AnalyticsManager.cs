@@ -13,8 +13,7 @@ namespace WelbeVel.Analytics
                 GoogleAnalyticsV4.instance.LogEvent(Category, Name, string.Empty, 0);
             }
             
-            var tmpDictionary = new Dictionary<string, object> { { Category, Name } };
-            UnityEngine.Analytics.Analytics.CustomEvent(Category, tmpDictionary);
+            UnityEngine.Analytics.Analytics.CustomEvent(Category, new Dictionary<string, object> { { Category, Name } });
             
         }
 
