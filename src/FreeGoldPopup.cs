@@ -16,11 +16,11 @@ public class FreeGoldPopup : MonoBehaviour {
         // game runs.
         if (counter == 1)
         {
-            int val = System.DateTime.Now.DayOfYear;
+            int today = System.DateTime.Now.DayOfYear;
           
             // The day is compared by day of year only, so the same date a year later does not show
             // the popup.
-            if(val != PlayerPrefs.GetInt("FreeGoldDay", -1))
+            if(today != PlayerPrefs.GetInt("FreeGoldDay", -1))
             {
               Show();
               
