@@ -63,12 +63,11 @@ public class AIPoolManager : MonoBehaviour
 		{
 			// Lazy lookup for callers that run before this object's Awake; the pool is built here
 			// so the first caller never sees a null list.
-			AIPoolManager tmpF = FindObjectOfType<AIPoolManager>();		
-			_instance = tmpF;
+			_instance = FindObjectOfType<AIPoolManager>();		
 			if(_instance != null)
 				_instance.Initialization();
 			
-			return tmpF;
+			return _instance;
 		}
 		
 		return _instance;
