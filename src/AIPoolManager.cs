@@ -127,10 +127,10 @@ public class AIPoolManager : MonoBehaviour
 	Passengers CreatePassenger()
 	{
         // Pick a random passenger from the prefab
-        int num = Mathf.RoundToInt((float)Random.Range(0, Database.instance.AllPassengers.Count));
+        int index = Mathf.RoundToInt(Random.Range(0, Database.instance.AllPassengers.Count));
         
         // Instantiate() does not return a GameObject but a reference to a GameObject instead
-		GameObject passenger = Instantiate(Database.instance.AllPassengers[num].gameObject) as GameObject;
+		GameObject passenger = Instantiate(Database.instance.AllPassengers[index].gameObject) as GameObject;
 		passenger.transform.parent = transform;
 		passenger.transform.position = Vector3.zero;
 		passenger.transform.rotation = Quaternion.identity;
