@@ -56,11 +56,11 @@ public class AISpawn : MonoBehaviour {
     public SpawnInfo CreateSpawnInfo() {
         SpawnInfo info = new SpawnInfo();
         Vector3 pos = Vector3.zero;
-        Vector2 sizeHelfed = (size / 2);
+        Vector2 halfSize = (size / 2);
         float rotation = this.transform.eulerAngles.y + Random.Range(-randomRotation, randomRotation);
 
-        pos.x = Random.Range(-sizeHelfed.x, sizeHelfed.x);
-        pos.z = Random.Range(-sizeHelfed.y, sizeHelfed.y);
+        pos.x = Random.Range(-halfSize.x, halfSize.x);
+        pos.z = Random.Range(-halfSize.y, halfSize.y);
 
         info.spawn = this;
         info.position = this.transform.TransformPoint(pos);
@@ -109,13 +109,13 @@ public class AISpawn : MonoBehaviour {
     /// </summary>
     public void CreateSpawns(int value) {
         for (int i = 0; i < value; i++) {
-            SpawnInfo dAISpawn = AttachPassengersToSpawn(CreateSpawnInfo(), AIPoolManager.instance.GetPassenger());
-            dAISpawn.passenger.transform.position = dAISpawn.position;
-            dAISpawn.passenger.transform.rotation = dAISpawn.rotation;
+            SpawnInfo info = AttachPassengersToSpawn(CreateSpawnInfo(), AIPoolManager.instance.GetPassenger());
+            info.passenger.transform.position = info.position;
+            info.passenger.transform.rotation = info.rotation;
             if (passengersDestination.Count != 0) {
                 for (int j = 0; j < passengersDestination.Count; j++) {
                     if (passengersDestination[j].amount + (j * i) >= i) {
-                        dAISpawn.passenger.destination = passengersDestination[j].destination;
+                        info.passenger.destination = passengersDestination[j].destination;
                         break;
                     }
                 }
