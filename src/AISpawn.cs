@@ -197,18 +197,16 @@ public class AISpawn : MonoBehaviour {
 
     }
 
-    public Matrix4x4 GetBoxMaterix() {
+    public Matrix4x4 GetBoxMatrix() {
         Vector3 pos = this.transform.position;
         pos.y += 1f;
-        Quaternion rotatation = this.transform.rotation;
-        Matrix4x4 boxMatrix = Matrix4x4.TRS(pos, rotatation, Vector3.one);
-        return boxMatrix;
+        return Matrix4x4.TRS(pos, this.transform.rotation, Vector3.one);
     }
     #endregion
 
     #region  Debug
     private void OnDrawGizmos() {
-        Matrix4x4 boxMatrix = GetBoxMaterix();
+        Matrix4x4 boxMatrix = GetBoxMatrix();
         DebugExtension.DebugLocalCube(boxMatrix, new Vector3(this.size.x, 2f, this.size.y), Color.red);
         DebugExtension.DrawArrow(this.transform.position, this.transform.rotation * Vector3.up, Color.red);
         DebugExtension.DrawArrow(this.transform.position, this.transform.rotation * Vector3.forward, Color.red);
