@@ -20,7 +20,7 @@ public class AISpawn : MonoBehaviour {
         public int amount;
     }
 
-    public const float collisionRaduis = 1f;
+    public const float collisionRadius = 1f;
 
     public int total = 1;
     public float randomRotation = 60f;
@@ -135,7 +135,7 @@ public class AISpawn : MonoBehaviour {
     }
 
     /// <summary>
-    /// Compares squared distance to collisionRaduis; this holds only because the radius is 1, where
+    /// Compares squared distance to collisionRadius; this holds only because the radius is 1, where
     /// the squared and plain thresholds agree.
     /// </summary>
     private void CollisionCheck(ref SpawnInfo spawnInfo) {
@@ -148,7 +148,7 @@ public class AISpawn : MonoBehaviour {
             }
             Vector3 position = spawnList[i].position;
             float dis = Vector3.SqrMagnitude(spawnInfo.position - position);
-            if (dis < collisionRaduis) {
+            if (dis < collisionRadius) {
                 posToCheck.Add(position);
             }
         }
@@ -192,7 +192,7 @@ public class AISpawn : MonoBehaviour {
         // than the radius.
         offset.Normalize();
         // position
-        spawnInfo.position = Utilityfunctions.ClampPointInPlane(this.transform, size, collision + (offset * collisionRaduis));
+        spawnInfo.position = Utilityfunctions.ClampPointInPlane(this.transform, size, collision + (offset * collisionRadius));
         #endregion
 
     }
