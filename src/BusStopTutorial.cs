@@ -11,7 +11,7 @@ public class BusStopTutorial : BusStop {
 
     public bool lockBus = false;
     public Transform lockLocation;
-    public bool istriggerd { get; set; }
+    public bool isTriggered { get; set; }
 
     protected override void OnTriggerStay(Collider other) {
 
@@ -40,12 +40,12 @@ public class BusStopTutorial : BusStop {
                         busPlayer.transform.position = lockLocation.transform.position;
                     }
                     InterfaceManager.instance.ShowTurnAroundIcon(false);
-                    // istriggerd is never reset here, so the guide advances only on the first
+                    // isTriggered is never reset here, so the guide advances only on the first
                     // arrival.
-                    if (!istriggerd)
+                    if (!isTriggered)
                     {
                         TutorialManager.instance.ShowNextTutorial();
-                        istriggerd = true;
+                        isTriggered = true;
                     }
                 } else if (GameData.instance.GetSpeed() < Database.instance.stopSpeedBusStop) {
                     InterfaceManager.instance.ShowTurnAroundIcon(true);

@@ -245,14 +245,14 @@ public class TutorialManager : MonoBehaviour
 
               
                 busStopStart.gameObject.SetActive(true);
-                busStopStart.istriggerd = false;
+                busStopStart.isTriggered = false;
 
                 SetTutorial();
                 break;
             case 2:
                 busStopStart.gameObject.SetActive(true);
 
-                busStopStart.istriggerd = false;
+                busStopStart.isTriggered = false;
 
                 Time.timeScale = 0f;
                 break;
