@@ -199,7 +199,7 @@ public class TutorialManager : MonoBehaviour
     {
         ResetUI();
 
-        OpenEmpireTurorial(EmpireTutorial[EmpiretutState]);
+        OpenEmpireTutorial(EmpireTutorial[EmpiretutState]);
 
     }
 
@@ -375,7 +375,7 @@ public class TutorialManager : MonoBehaviour
 
     }
 
-    void OpenEmpireTurorial(GameObject tut)
+    void OpenEmpireTutorial(GameObject tut)
     {
         if (FadeManager.instance.inTransition)
         {
