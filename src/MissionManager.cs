@@ -263,7 +263,7 @@ public class MissionManager : MonoBehaviour {
 	/// Sets Distance, XP, cash, video and breach rewards; index picks the daily or BaseRewards
 	/// entry, and rewardModifier divides XP.
 	/// </summary>
-	void CarculateReward( ref Mission mission, int index, bool isDaily = false, int rewardModifier = 1 ) {
+	void CalculateReward( ref Mission mission, int index, bool isDaily = false, int rewardModifier = 1 ) {
 		int license = (int)Account.instance.License;
 		//Set distance
 		float totalDist = 0;
@@ -286,9 +286,8 @@ public class MissionManager : MonoBehaviour {
 			// Daily XP grows steeply with slot: 50, 2500 and 125000 for indices 0, 1, 2.
 			mission.XPReward = Mathf.RoundToInt( Mathf.Pow( 50, index + 1 ) );
 			DailyMission daily = Database.instance.AllDailies[index];
-			float reward = daily.Rewards[daily.CurrentDay];
 
-			rewardDollars = reward;	
+			rewardDollars = daily.Rewards[daily.CurrentDay];	
 			
 			mission.Reward = Mathf.RoundToInt( rewardDollars );
 		} else {
@@ -379,7 +378,7 @@ public class MissionManager : MonoBehaviour {
 		mission.endLocation = nextEndLocation;
 
 		mission.CargoClass = (int)Account.instance.License;
-		CarculateReward( ref mission, index, false, rewardModifier );
+		CalculateReward( ref mission, index, false, rewardModifier );
 		return mission;
 	}
 
@@ -406,7 +405,7 @@ public class MissionManager : MonoBehaviour {
 		mission.endLocation = nextEndLocation;
 
 		mission.CargoClass = (int)Account.instance.License;
-		CarculateReward( ref mission, index, false, rewardModifier );
+		CalculateReward( ref mission, index, false, rewardModifier );
 		return mission;
 	}
 
@@ -421,12 +420,11 @@ public class MissionManager : MonoBehaviour {
             int rand = UnityEngine.Random.Range( 0, Mathf.RoundToInt( UnityEngine.Random.Range( 0, WorldManager.instance.Locations.Count - 1 ) ) );
             Location sLoc = WorldManager.instance.Locations[rand];
             Location eLoc = sLoc;
-            // Named maxDist but holds the smallest squared distance found so far.
-            float maxDist = float.MaxValue;
+            float closestDist = float.MaxValue;
             for ( int loc = 0; loc < WorldManager.instance.Locations.Count; loc++ ) {
                 float curDist = Vector3.SqrMagnitude( sLoc.transform.position - WorldManager.instance.Locations[loc].transform.position );
-                if ( curDist < maxDist && sLoc != WorldManager.instance.Locations[loc] ) {
-                    maxDist = curDist;
+                if ( curDist < closestDist && sLoc != WorldManager.instance.Locations[loc] ) {
+                    closestDist = curDist;
                     eLoc = WorldManager.instance.Locations[loc];
                 }
             }
@@ -446,7 +444,7 @@ public class MissionManager : MonoBehaviour {
 
 			m.endLocation = eLoc;
 			m.CargoClass = i;
-			CarculateReward( ref m, i, true, 1 );
+			CalculateReward( ref m, i, true, 1 );
 			// WithTruck is drawn from 2 to 4.
 			m.WithTruck = UnityEngine.Random.Range( 2, 5 );
 			m.curCategory = MissionCategory.IntercityBus;
@@ -481,8 +479,7 @@ public class MissionManager : MonoBehaviour {
 		GameManager.instance.StartGame();	
 
 		// Minutes since midnight; EndMission adds a day to a mission that crosses midnight.
-		int totalMinutes = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
-		startTime = totalMinutes;	
+		startTime = DateTime.Now.Hour * 60 + DateTime.Now.Minute;	
 		AnalyticsManager.instance.CreateEvent("Mission", "Start: " + (m.isDaily ? "Daily: " + m.curDaily.CurrentDay + ", Class: " + m.curDaily.licenseRequired : m.curCategory.ToString()));
 		
 	}
