@@ -134,9 +134,9 @@ public class MissionScreen : MonoBehaviour
         SelectCategory(toCategory);
 
         // lastRecordedTime is read in minutes, so this is the hour. Hours 6 to 18 count as day.
-        int lastRecorded = Account.instance.lastRecordedTime / 60;
+        int lastRecordedHour = Account.instance.lastRecordedTime / 60;
 
-        if (lastRecorded > 5 && lastRecorded < 19)
+        if (lastRecordedHour > 5 && lastRecordedHour < 19)
         {
             isDay = true;
         }
@@ -172,14 +172,14 @@ public class MissionScreen : MonoBehaviour
         {
             MissionManager.MissionCategory cat = (MissionManager.MissionCategory)i;
             string label = cat.ToString();
-            var details = label.ToCharArray();
+            var letters = label.ToCharArray();
 
             int c = 0;
             // Splits the enum name at capitals, e.g. "CityBusNight" becomes "City Bus Night". c
             // shifts later positions by each space already inserted.
-            for (int k = 1; k < details.Length; k++)
+            for (int k = 1; k < letters.Length; k++)
             {
-                if(Char.IsUpper(details[k]))
+                if(Char.IsUpper(letters[k]))
                 {
                     label = label.Insert(k + c, " ");
                     c++;
@@ -230,7 +230,7 @@ public class MissionScreen : MonoBehaviour
 
         // These rejections mirror the locks set in OpenMissionSelection: the day categories are
         // refused at night and the night categories only run at night.
-        if ((int)selectedCategory == 0 && !isDay) return;
+        if (selectedCategory == MissionManager.MissionCategory.CityBus && !isDay) return;
         if (selectedCategory == MissionManager.MissionCategory.CityBusNight && isDay) return;
 
         if (Account.instance.License < Account.LicenseType.ClassC)
