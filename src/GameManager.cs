@@ -306,8 +306,7 @@ public class GameManager : MonoBehaviour
 	public void GetDamage(float damage)
 	{
 		// The health UpdateHealth keeps (BusHealth is only set when the bus spawns), so hits add up.
-		float health = GameData.instance.Health;
-		float newhealth = health - damage;
+		float newhealth = GameData.instance.Health - damage;
 		// Only a result below zero fails the mission. That negative value is written straight to
 		// BusHealth without calling UpdateHealth. Exactly zero goes through UpdateHealth like any
 		// other value.
