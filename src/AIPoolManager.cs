@@ -63,12 +63,11 @@ public class AIPoolManager : MonoBehaviour
 		{
 			// Lazy lookup for callers that run before this object's Awake; the pool is built here
 			// so the first caller never sees a null list.
-			AIPoolManager tmpF = FindObjectOfType<AIPoolManager>();		
-			_instance = tmpF;
+			_instance = FindObjectOfType<AIPoolManager>();		
 			if(_instance != null)
 				_instance.Initialization();
 			
-			return tmpF;
+			return _instance;
 		}
 		
 		return _instance;
@@ -128,10 +127,10 @@ public class AIPoolManager : MonoBehaviour
 	Passengers CreatePassenger()
 	{
         // Pick a random passenger from the prefab
-        int num = Mathf.RoundToInt((float)Random.Range(0, Database.instance.AllPassengers.Count));
+        int index = Mathf.RoundToInt(Random.Range(0, Database.instance.AllPassengers.Count));
         
         // Instantiate() does not return a GameObject but a reference to a GameObject instead
-		GameObject passenger = Instantiate(Database.instance.AllPassengers[num].gameObject) as GameObject;
+		GameObject passenger = Instantiate(Database.instance.AllPassengers[index].gameObject) as GameObject;
 		passenger.transform.parent = transform;
 		passenger.transform.position = Vector3.zero;
 		passenger.transform.rotation = Quaternion.identity;

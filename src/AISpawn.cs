@@ -20,7 +20,7 @@ public class AISpawn : MonoBehaviour {
         public int amount;
     }
 
-    public const float collisionRaduis = 1f;
+    public const float collisionRadius = 1f;
 
     public int total = 1;
     public float randomRotation = 60f;
@@ -56,11 +56,11 @@ public class AISpawn : MonoBehaviour {
     public SpawnInfo CreateSpawnInfo() {
         SpawnInfo info = new SpawnInfo();
         Vector3 pos = Vector3.zero;
-        Vector2 sizeHelfed = (size / 2);
+        Vector2 halfSize = (size / 2);
         float rotation = this.transform.eulerAngles.y + Random.Range(-randomRotation, randomRotation);
 
-        pos.x = Random.Range(-sizeHelfed.x, sizeHelfed.x);
-        pos.z = Random.Range(-sizeHelfed.y, sizeHelfed.y);
+        pos.x = Random.Range(-halfSize.x, halfSize.x);
+        pos.z = Random.Range(-halfSize.y, halfSize.y);
 
         info.spawn = this;
         info.position = this.transform.TransformPoint(pos);
@@ -109,13 +109,13 @@ public class AISpawn : MonoBehaviour {
     /// </summary>
     public void CreateSpawns(int value) {
         for (int i = 0; i < value; i++) {
-            SpawnInfo dAISpawn = AttachPassengersToSpawn(CreateSpawnInfo(), AIPoolManager.instance.GetPassenger());
-            dAISpawn.passenger.transform.position = dAISpawn.position;
-            dAISpawn.passenger.transform.rotation = dAISpawn.rotation;
+            SpawnInfo info = AttachPassengersToSpawn(CreateSpawnInfo(), AIPoolManager.instance.GetPassenger());
+            info.passenger.transform.position = info.position;
+            info.passenger.transform.rotation = info.rotation;
             if (passengersDestination.Count != 0) {
                 for (int j = 0; j < passengersDestination.Count; j++) {
                     if (passengersDestination[j].amount + (j * i) >= i) {
-                        dAISpawn.passenger.destination = passengersDestination[j].destination;
+                        info.passenger.destination = passengersDestination[j].destination;
                         break;
                     }
                 }
@@ -135,7 +135,7 @@ public class AISpawn : MonoBehaviour {
     }
 
     /// <summary>
-    /// Compares squared distance to collisionRaduis; this holds only because the radius is 1, where
+    /// Compares squared distance to collisionRadius; this holds only because the radius is 1, where
     /// the squared and plain thresholds agree.
     /// </summary>
     private void CollisionCheck(ref SpawnInfo spawnInfo) {
@@ -148,7 +148,7 @@ public class AISpawn : MonoBehaviour {
             }
             Vector3 position = spawnList[i].position;
             float dis = Vector3.SqrMagnitude(spawnInfo.position - position);
-            if (dis < collisionRaduis) {
+            if (dis < collisionRadius) {
                 posToCheck.Add(position);
             }
         }
@@ -192,23 +192,21 @@ public class AISpawn : MonoBehaviour {
         // than the radius.
         offset.Normalize();
         // position
-        spawnInfo.position = Utilityfunctions.ClampPointInPlane(this.transform, size, collision + (offset * collisionRaduis));
+        spawnInfo.position = Utilityfunctions.ClampPointInPlane(this.transform, size, collision + (offset * collisionRadius));
         #endregion
 
     }
 
-    public Matrix4x4 GetBoxMaterix() {
+    public Matrix4x4 GetBoxMatrix() {
         Vector3 pos = this.transform.position;
         pos.y += 1f;
-        Quaternion rotatation = this.transform.rotation;
-        Matrix4x4 boxMatrix = Matrix4x4.TRS(pos, rotatation, Vector3.one);
-        return boxMatrix;
+        return Matrix4x4.TRS(pos, this.transform.rotation, Vector3.one);
     }
     #endregion
 
     #region  Debug
     private void OnDrawGizmos() {
-        Matrix4x4 boxMatrix = GetBoxMaterix();
+        Matrix4x4 boxMatrix = GetBoxMatrix();
         DebugExtension.DebugLocalCube(boxMatrix, new Vector3(this.size.x, 2f, this.size.y), Color.red);
         DebugExtension.DrawArrow(this.transform.position, this.transform.rotation * Vector3.up, Color.red);
         DebugExtension.DrawArrow(this.transform.position, this.transform.rotation * Vector3.forward, Color.red);

@@ -199,7 +199,7 @@ public class TutorialManager : MonoBehaviour
     {
         ResetUI();
 
-        OpenEmpireTurorial(EmpireTutorial[EmpiretutState]);
+        OpenEmpireTutorial(EmpireTutorial[EmpiretutState]);
 
     }
 
@@ -245,14 +245,14 @@ public class TutorialManager : MonoBehaviour
 
               
                 busStopStart.gameObject.SetActive(true);
-                busStopStart.istriggerd = false;
+                busStopStart.isTriggered = false;
 
                 SetTutorial();
                 break;
             case 2:
                 busStopStart.gameObject.SetActive(true);
 
-                busStopStart.istriggerd = false;
+                busStopStart.isTriggered = false;
 
                 Time.timeScale = 0f;
                 break;
@@ -375,7 +375,7 @@ public class TutorialManager : MonoBehaviour
 
     }
 
-    void OpenEmpireTurorial(GameObject tut)
+    void OpenEmpireTutorial(GameObject tut)
     {
         if (FadeManager.instance.inTransition)
         {
