@@ -303,7 +303,7 @@ public class EmployeeManager : MonoBehaviour {
 		PlayerPrefs.SetInt ("CustomTruckerSlotAmount", OwnedTruckers.Count);
 		for (int i = 0; i < OwnedTruckers.Count; i++) {
 			PlayerPrefs.SetInt ("SlotState" + i, (int)OwnedTruckers[i].myState);
-			if ((int)OwnedTruckers[i].myState != 0) {
+			if (OwnedTruckers[i].myState != SlotState.Empty) {
 				PlayerPrefs.SetInt ("MyTruck" + i, OwnedTruckers[i].myData.truckIndex);
 				PlayerPrefs.SetInt ("truckerImgIndex" + i, OwnedTruckers[i].myData.imgIndex);
 				PlayerPrefs.SetString ("humanName" + i, OwnedTruckers[i].myData.humanName);
@@ -325,9 +325,8 @@ public class EmployeeManager : MonoBehaviour {
 		int amountSlots = PlayerPrefs.GetInt ("CustomTruckerSlotAmount", 0);
 		for (int i = 0; i <amountSlots; i++) {
 			TruckerSlot newSlot = CreateNewTrucker (myEmployeesContainer).GetComponent<TruckerSlot> ();
-			int index = (int)PlayerPrefs.GetInt ("SlotState" + i, 0);
-			newSlot.myState = (SlotState)(index);
-			if ((int)newSlot.myState != 0) {
+			newSlot.myState = (SlotState)PlayerPrefs.GetInt ("SlotState" + i, 0);
+			if (newSlot.myState != SlotState.Empty) {
 				TruckerData make = new TruckerData ();
 				make.mySlot = newSlot;
 				newSlot.myData = make;
@@ -344,7 +343,7 @@ public class EmployeeManager : MonoBehaviour {
 
 				int newLoc = PlayerPrefs.GetInt ("truckerCurLocIndex" + i, 0);
 
-				make.onJob = (int)PlayerPrefs.GetInt ("truckerJobIndex" + i, -1);
+				make.onJob = PlayerPrefs.GetInt ("truckerJobIndex" + i, -1);
 				Debug.Log ("Load Trucker Job Index: " + make.humanName + ", Index: " + make.onJob);
 				if(make.onJob == -1){
 					newSlot.AssignJobRect.GetComponent<Button> ().interactable = true;
@@ -361,7 +360,7 @@ public class EmployeeManager : MonoBehaviour {
 				make.myLevel = PlayerPrefs.GetInt ("truckermyLevel" + i, 0);
 				make.myXP = PlayerPrefs.GetInt ("truckermyXP" + i, 0);
 				make.averageSpeed = PlayerPrefs.GetFloat ("truckerTruckSpeed" + i, 0);
-				make.hasPenis = (int)PlayerPrefs.GetInt ("truckerGender" + i) == 0 ? false : true;
+				make.hasPenis = PlayerPrefs.GetInt ("truckerGender" + i) == 0 ? false : true;
 
 				make.SetAs ();
 				newSlot.SetData (make);
