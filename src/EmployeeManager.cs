@@ -327,25 +327,25 @@ public class EmployeeManager : MonoBehaviour {
 			TruckerSlot newSlot = CreateNewTrucker (myEmployeesContainer).GetComponent<TruckerSlot> ();
 			newSlot.myState = (SlotState)PlayerPrefs.GetInt ("SlotState" + i, 0);
 			if (newSlot.myState != SlotState.Empty) {
-				TruckerData make = new TruckerData ();
-				make.mySlot = newSlot;
-				newSlot.myData = make;
+				TruckerData trucker = new TruckerData ();
+				trucker.mySlot = newSlot;
+				newSlot.myData = trucker;
 				// Reads -1 when no truck was saved. A valid index marks the vehicle as busy, but
 				// it does not set inUse.
-				make.truckIndex = PlayerPrefs.GetInt ("MyTruck" + i, -1);
-				if(make.truckIndex != -1){
-					make.myTruck = Database.instance.AllTrucks [make.truckIndex];
-					Vehicles [make.truckIndex].Background.color = TruckBusy;
+				trucker.truckIndex = PlayerPrefs.GetInt ("MyTruck" + i, -1);
+				if(trucker.truckIndex != -1){
+					trucker.myTruck = Database.instance.AllTrucks [trucker.truckIndex];
+					Vehicles [trucker.truckIndex].Background.color = TruckBusy;
 				}
-				make.imgIndex = PlayerPrefs.GetInt ("truckerImgIndex" + i, 0);
-				make.humanName = PlayerPrefs.GetString ("humanName" + i, string.Empty);
-				make.truckerWage = PlayerPrefs.GetInt ("truckerWage" + i, 0);
+				trucker.imgIndex = PlayerPrefs.GetInt ("truckerImgIndex" + i, 0);
+				trucker.humanName = PlayerPrefs.GetString ("humanName" + i, string.Empty);
+				trucker.truckerWage = PlayerPrefs.GetInt ("truckerWage" + i, 0);
 
 				int newLoc = PlayerPrefs.GetInt ("truckerCurLocIndex" + i, 0);
 
-				make.onJob = PlayerPrefs.GetInt ("truckerJobIndex" + i, -1);
-				Debug.Log ("Load Trucker Job Index: " + make.humanName + ", Index: " + make.onJob);
-				if(make.onJob == -1){
+				trucker.onJob = PlayerPrefs.GetInt ("truckerJobIndex" + i, -1);
+				Debug.Log ("Load Trucker Job Index: " + trucker.humanName + ", Index: " + trucker.onJob);
+				if(trucker.onJob == -1){
 					newSlot.AssignJobRect.GetComponent<Button> ().interactable = true;
 				}
 
@@ -353,17 +353,17 @@ public class EmployeeManager : MonoBehaviour {
 				// matches, CurrentLocation is left unset.
 				foreach(CityInfo cty in CityDatabase.instance.cityDataList){
 					if(cty.cityIndex == newLoc){
-						make.CurrentLocation = cty;
+						trucker.CurrentLocation = cty;
 					}
 				}
 
-				make.myLevel = PlayerPrefs.GetInt ("truckermyLevel" + i, 0);
-				make.myXP = PlayerPrefs.GetInt ("truckermyXP" + i, 0);
-				make.averageSpeed = PlayerPrefs.GetFloat ("truckerTruckSpeed" + i, 0);
-				make.hasPenis = PlayerPrefs.GetInt ("truckerGender" + i) == 0 ? false : true;
+				trucker.myLevel = PlayerPrefs.GetInt ("truckermyLevel" + i, 0);
+				trucker.myXP = PlayerPrefs.GetInt ("truckermyXP" + i, 0);
+				trucker.averageSpeed = PlayerPrefs.GetFloat ("truckerTruckSpeed" + i, 0);
+				trucker.hasPenis = PlayerPrefs.GetInt ("truckerGender" + i) == 0 ? false : true;
 
-				make.SetAs ();
-				newSlot.SetData (make);
+				trucker.SetAs ();
+				newSlot.SetData (trucker);
 			}
 			OwnedTruckers.Add (newSlot);
 
