@@ -362,7 +362,7 @@ public class EmployeeManager : MonoBehaviour {
 				trucker.averageSpeed = PlayerPrefs.GetFloat ("truckerTruckSpeed" + i, 0);
 				trucker.hasPenis = PlayerPrefs.GetInt ("truckerGender" + i) == 0 ? false : true;
 
-				trucker.SetAs ();
+				trucker.RestoreAfterLoad ();
 				newSlot.SetData (trucker);
 			}
 			OwnedTruckers.Add (newSlot);

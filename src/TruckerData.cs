@@ -33,7 +33,7 @@ public class TruckerData {
 	/// After loading: the truck from its index (marked in use while the driver is on a job) and the
 	/// base speed of 22 when no speed was stored.
 	/// </summary>
-	public void SetAs () {
+	public void RestoreAfterLoad () {
 		myTruck = truckIndex == -1 ? null : Database.instance.AllTrucks [truckIndex];
 		if (myTruck != null && onJob != -1)
 			myTruck.myStats.inUse = true;
