@@ -80,7 +80,7 @@ public class EmpireManager : MonoBehaviour {
 			OverduePay ();
 			SetEmpireBalance ();
 			MapManager.instance.mapInspector.PlaceEmpireBtn.gameObject.SetActive(false);
-			SetEmpireLoction (Account.instance.BaseLocation);
+			SetEmpireLocation (Account.instance.BaseLocation);
 
 			Debug.Log ("UNLOCKED");
 		}
@@ -124,7 +124,7 @@ public class EmpireManager : MonoBehaviour {
 		Account.instance.Save ();
 	}
 
-	void SetEmpireLoction(int index){
+	void SetEmpireLocation(int index){
 
 		HeadquarterLocation = CityDatabase.instance.cityDataList [index];
 
@@ -210,14 +210,14 @@ public class EmpireManager : MonoBehaviour {
 	}
 
 	public void SetEmpireBalance(){
-		int tempAmount = 0;
+		int hiredCount = 0;
 		// Only slots in the Hired state are counted; empty slots are left out of the employee
 		// total.
 		foreach (TruckerSlot Slot in EmployeeManager.instance.OwnedTruckers) {
 			if (Slot.myState == SlotState.Hired)
-				tempAmount += 1;
+				hiredCount += 1;
 		}
-		amountEmployeesLoc.text = tempAmount.ToString ();
+		amountEmployeesLoc.text = hiredCount.ToString ();
 		totalCashEarnedLoc.text = Account.instance.totalCashEarned.ToString ();
 		monthleyBalanceLoc.text = (Account.instance.monthleyProfit - Account.instance.monthleyCosts).ToString ();
 	}
