@@ -139,11 +139,11 @@ public class EmpireManager : MonoBehaviour {
 		if(!HeadquarterLocation){
 			return;
 		}
-		Image newImg = HeadquarterLocation.myNode.theImage.GetComponent<Image> ();
+		Image nodeImg = HeadquarterLocation.myNode.theImage.GetComponent<Image> ();
 		// Returns the map node to the plain 20x20 marker; setHQ enlarges it to 50x50.
 		HeadquarterLocation.myNode.theImage.sizeDelta = new Vector2 (20, 20);
-		newImg.sprite = resetImage;
-		newImg.color = Color.white;
+		nodeImg.sprite = resetImage;
+		nodeImg.color = Color.white;
 
 		// Only the first owned trucker slot is removed here, not all of them.
 		if (EmployeeManager.instance.OwnedTruckers.Count > 0) {
@@ -189,10 +189,10 @@ public class EmpireManager : MonoBehaviour {
 		StageImage.sprite = StageSprite [Mathf.Clamp (Account.instance.EmpireStage - 1, 0, 4)];
 		EmpireStats.gameObject.SetActive (true);
 
-		Image newImg = HQ.myNode.theImage.GetComponent<Image> ();
+		Image nodeImg = HQ.myNode.theImage.GetComponent<Image> ();
 		HQ.myNode.theImage.sizeDelta = new Vector2 (50, 50);
-		newImg.sprite = StageSpriteicon[Mathf.Clamp(Account.instance.EmpireStage-1,0,4)];
-		newImg.color = Color.white; 
+		nodeImg.sprite = StageSpriteicon[Mathf.Clamp(Account.instance.EmpireStage-1,0,4)];
+		nodeImg.color = Color.white; 
 
 		mapBtn.interactable = true;
 		employeesBtn.interactable = true;
