@@ -38,7 +38,7 @@ public class JobManager : MonoBehaviour
 	/// Adds a job card at the front of the container and returns its randomized data. The route may
 	/// not be set yet when this returns.
 	/// </summary>
-	public JobData AddJobSlot(TruckerData newTrucker)
+	public JobData AddJobSlot(TruckerData trucker)
 	{
 
 		JobSlot newJob = CreateNewJob().GetComponent<JobSlot>();
@@ -48,7 +48,7 @@ public class JobManager : MonoBehaviour
 		newJob.transform.SetAsFirstSibling();
 
 		JobData data = new JobData();
-		data.randomize(newJob, newTrucker);
+		data.randomize(newJob, trucker);
 
 
 		return data;
@@ -97,16 +97,16 @@ public class JobManager : MonoBehaviour
 
 		EmployeeManager.instance.toMyEmployees();
 
-		GameObject newyobj = Instantiate(JobEndPrefab, transform.position, Quaternion.identity) as GameObject;
+		GameObject jobEndObj = Instantiate(JobEndPrefab, transform.position, Quaternion.identity) as GameObject;
 
-		newyobj.transform.SetParent(TruckerDatabase.instance.transform, false);
+		jobEndObj.transform.SetParent(TruckerDatabase.instance.transform, false);
 
-		jobExecutions.Add(newyobj.GetComponent<JobFunctions>());
+		jobExecutions.Add(jobEndObj.GetComponent<JobFunctions>());
 
-		newyobj.GetComponent<JobFunctions>().truckerIndex = jobCount;
+		jobEndObj.GetComponent<JobFunctions>().truckerIndex = jobCount;
 		// The coroutine is started by name, so it must stay a coroutine named EndJob that takes a
 		// JobData.
-		newyobj.GetComponent<JobFunctions>().StartCoroutine("EndJob", myJob);
+		jobEndObj.GetComponent<JobFunctions>().StartCoroutine("EndJob", myJob);
 		ShowTime();
 
 		EmployeeManager.instance.Save();
@@ -217,9 +217,9 @@ public class JobManager : MonoBehaviour
 		int jobExecutionCount = PlayerPrefs.GetInt("ExecutionProgramCount", 0);
 		for (int i = 0; i < jobExecutionCount; i++)
 		{
-			GameObject newJobPrefab = Instantiate(JobEndPrefab, transform.position, Quaternion.identity) as GameObject;
-			newJobPrefab.transform.SetParent(TruckerDatabase.instance.transform, false);
-			JobFunctions newJobFunc = newJobPrefab.GetComponent<JobFunctions>();
+			GameObject jobEndObj = Instantiate(JobEndPrefab, transform.position, Quaternion.identity) as GameObject;
+			jobEndObj.transform.SetParent(TruckerDatabase.instance.transform, false);
+			JobFunctions newJobFunc = jobEndObj.GetComponent<JobFunctions>();
 
 			jobExecutions.Add(newJobFunc);
 
