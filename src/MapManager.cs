@@ -57,8 +57,7 @@ public class MapManager : MonoBehaviour
 
 	public void DeSelectTruck()
 	{
-		var localCopy = JobManager.instance.jobExecutions;
-		foreach (var job in localCopy)
+		foreach (var job in JobManager.instance.jobExecutions)
 		{
 			job.HighlightProgress(false);
 		}
@@ -71,13 +70,12 @@ public class MapManager : MonoBehaviour
 		// once the window is hidden.
 		while (myWindow.gameObject.activeSelf)
 		{
-            var localCopy = JobManager.instance.jobExecutions;
 
             if (Application.isEditor)
             {
                 Debug.Log("updating Positions");
             }
-            foreach (var job in localCopy)
+            foreach (var job in JobManager.instance.jobExecutions)
 			{            
 				job.ShowJobProgress();				
 			}
