@@ -154,13 +154,13 @@ public class JobFunctions : MonoBehaviour {
         // Percent of the route per second; a 200 s job gives 0.5.
         float perSecond = 100 / myJob.timeAmount;
         float increment = (((DateTime.Now.DayOfYear - startDay) * 86400 + currTime - startTime) * perSecond);
-        float inX, newLength = tLength * (increment / 100f);
+        float roadPercent, newLength = tLength * (increment / 100f);
         float nodeLength = 0;
         for (int i = 0; i < myJob.myRoute.routeRoad.Count; i++) {
             nodeLength += myJob.myRoute.routeRoad[i].Length;
             if (newLength < nodeLength) {
                 // Percent along the current road; 30 units into a 120-unit road gives 25.
-                inX = (newLength - (nodeLength - myJob.myRoute.routeRoad[i].Length)) * (100 / myJob.myRoute.routeRoad[i].Length);
+                roadPercent = (newLength - (nodeLength - myJob.myRoute.routeRoad[i].Length)) * (100 / myJob.myRoute.routeRoad[i].Length);
                 MapNode A = null;
                 MapNode B = null;
                 // The first road starts at the job's pickup node; later roads start at the
@@ -171,17 +171,17 @@ public class JobFunctions : MonoBehaviour {
                     A = myJob.myRoute.routeNode[i-1];
                 }
                 B = myJob.myRoute.routeNode[i];
-                Vector2 lerp = Vector2.Lerp(A.GetComponent<RectTransform>().position, B.GetComponent<RectTransform>().position, inX / 100f);
+                Vector2 lerp = Vector2.Lerp(A.GetComponent<RectTransform>().position, B.GetComponent<RectTransform>().position, roadPercent / 100f);
                 myAvatar.anchoredPosition = lerp;
                 myAvatar.transform.position = lerp;
                 break;
             }
         }
     }
-    public void HighlightProgress(bool getHigh = true) {
+    public void HighlightProgress(bool highlight = true) {
             ShowJobProgress();
         if (myAvatar) {
-            if (getHigh) {
+            if (highlight) {
                 MapManager.instance.mapInspector.SetTruckerJobInspector(myJob, myTruckData);
                 myAvatar.GetComponent<Image>().color = JobManager.instance.selectedColor;
             }
